@@ -1,0 +1,50 @@
+using UnityEngine;
+
+public class EnemyTrigger : MonoBehaviour
+{
+    public Player player;
+    public Character user;
+    
+    /// <summary>
+    /// Collider names encode effects as "Kind value", with the number after the first space.
+    /// </summary>
+    void OnTriggerEnter(Collider obj)
+    {
+        if (obj != null && user.CState != CharState.Dead)
+        {
+            if (obj.CompareTag("PlayerSkill"))
+            {
+                user.ApplyDamage(player.CalculateDamage());
+                user.Break(obj.transform.position);
+            }
+
+            // A name without a space or number makes the indexing or parse below throw.
+            if (obj.name.StartsWith("Slow"))
+            {
+                if (obj.CompareTag("PlayerWeapon") || obj.CompareTag("PlayerSkill"))
+                {
+                    string[] info = obj.name.Split(' ');
+                    // The 0.2 passed here is the second Slow argument for every slow hit.
+                    StartCoroutine(StatusManagerSystem.Instance.Slow(user, float.Parse(info[1]), 0.2f));
+                }
+            }
+
+            if (obj.name.StartsWith("Stun"))
+            {
+                if (obj.CompareTag("PlayerWeapon") || obj.CompareTag("PlayerSkill"))
+                {
+                    string[] info = obj.name.Split(' ');
+                    StartCoroutine(StatusManagerSystem.Instance.Stun(user, float.Parse(info[1])));
+                }
+            }
+
+            // Summon damage is read from the name, e.g. "SummonPlayer 25" deals 25, separate from
+            // the player's own damage.
+            if (obj.CompareTag("Weapon") && obj.name.StartsWith("SummonPlayer"))
+            {
+                string[] info = obj.name.Split(' ');
+                user.ApplyDamage(int.Parse(info[1]));
+            }
+        }
+    }
+}

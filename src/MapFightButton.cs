@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MapFightButton : MonoBehaviour {
+	
+	void OnClick () {
+
+	}
+}

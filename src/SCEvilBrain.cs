@@ -1,0 +1,6 @@
+/// <summary>
+/// They are all twins.
+/// </summary>
+public class SCEvilBrain : SCLionHeart {
+
+}
