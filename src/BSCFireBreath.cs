@@ -65,7 +65,7 @@ public class BSCFireBreath : BossSkillComponent
     {
         if (track)
         {
-            user.Move(user.m_Player.transform.localPosition - user.CurrentPosition);
+            user.Move(user.m_Player.transform.localPosition - user.CurrentPosition, 0f, true, Vector3.zero);
         }
     }
 

@@ -47,7 +47,7 @@ public class BSCPoisonBreath : BossSkillComponent
 	{
 		if (track)
 		{
-			user.Move(user.m_Player.transform.localPosition - user.CurrentPosition);
+			user.Move(user.m_Player.transform.localPosition - user.CurrentPosition, 0f, true, Vector3.zero);
 		}
 	}
 

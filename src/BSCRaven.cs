@@ -62,7 +62,7 @@ public class BSCRaven : BossSkillComponent
     {
         if (track)
         {
-            user.Move(user.m_Player.transform.localPosition - user.CurrentPosition);
+            user.Move(user.m_Player.transform.localPosition - user.CurrentPosition, 0f, true, Vector3.zero);
         }
     }
 

@@ -342,9 +342,7 @@ public class BagSys : MonoSingleton<BagSys> {
 
 	public void BuyItemSlot()
 	{
-		// The check uses a fixed 2000 while the dialog shows Constants.PRICE_BAG_BUY_ITEM_SLOT and
-		// the success path deducts 2000. These need to agree.
-		if (Account.Instance.Gold < 2000)
+		if (Account.Instance.Gold < Constants.PRICE_BAG_BUY_ITEM_SLOT)
 		{
 			Constants.NOT_ENOUGH_MONEY_TO_PAYMENT("payment");
 		}
@@ -384,7 +382,7 @@ public class BagSys : MonoSingleton<BagSys> {
 			{
 				if (requestJSON["status"].str == "success")
 				{
-					Account.Instance.Gold -= 2000;
+					Account.Instance.Gold -= Constants.PRICE_BAG_BUY_ITEM_SLOT;
 					Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 
 					// The character is copied out, changed and written back; this suggests

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class BossBuca : Boss {
 	public Transform m_EnergyBall;

@@ -44,7 +44,7 @@ public class BossCaveInvitePlayerBtn : MonoBehaviour {
 				// A non-success status sets ForceStopRequesting and shows the status itself as
 				// alert text, with no retry.
 				MonoSingleton<ServerHelper>.Instance.ForceStopRequesting = true;
-				Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK,
+				Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE,
 					requestJSON["status"].str);
 				return;
 			}

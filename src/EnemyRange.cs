@@ -71,7 +71,7 @@ public class EnemyRange : Mob
 		}
 		else if (m_DisableAttackTime <= 0f)
 		{
-			DoAction("idle");
+			DoAction("idle", WrapMode.Loop);
 		}
 	}
 

@@ -50,9 +50,8 @@ public class MainMenu : MonoBehaviour
 		}
 		MonoSingleton<ServerHelper>.Instance.GetNoticeNotication (delegate(JSONObject requestJSON, string error) {
 			if (error != null) {
-				// This alert uses the plain notice event, but passes a callback that reloads the
-				// main menu through the loading scene.
-				Messenger.Broadcast<string, System.Action> (Constants.NOTIFICATION_SHOW_ALERT_NOTICE, Localization.Get ("Connection to server failed"), delegate() {
+				// The alert's callback reloads the main menu through the loading scene.
+				Messenger.Broadcast<string, System.Action> (Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK, Localization.Get ("Connection to server failed"), delegate() {
 					Global.nextScene = "MainMenu";
 					Application.LoadLevelAsync("Loading");});
 				return;

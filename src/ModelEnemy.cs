@@ -60,14 +60,14 @@ public class ModelEnemy
 
 			foreach(int InfoKey in InfoKeys)
 			{
-				if(EnemyInfo[ID][InfoKey] != null)
+				if(ModelEnemy.EnemyInfo[ID][InfoKey] != null)
 					continue;
 
 				// Levels are 1-based and the "info" array is 0-based, so level 3 reads info[2]; a
 				// level past the array's end fails.
 				BSONObject Info = (BSONObject)EnemyConfigData["info"][InfoKey - 1];
-				// This local shadows the static EnemyInfo, which is why the store below is
-				// qualified with ModelEnemy.
+				// This local shadows the static EnemyInfo, which is why the static is qualified
+				// with ModelEnemy throughout this loop.
 				EnemyData EnemyInfo = new EnemyData();
 
 				EnemyInfo.ID = ID;
@@ -183,14 +183,14 @@ public class ModelEnemy
 			{
 				string ID = EnemyConfigData["id"].stringValue;
 
-				if (!EnemyInfo.ContainsKey(ID))
+				if (!ModelEnemy.EnemyInfo.ContainsKey(ID))
 				{
-					EnemyInfo.Add(ID, new Dictionary<int, EnemyData>());
+					ModelEnemy.EnemyInfo.Add(ID, new Dictionary<int, EnemyData>());
 				}
 				
-				if(!EnemyInfo[ID].ContainsKey(1))
+				if(!ModelEnemy.EnemyInfo[ID].ContainsKey(1))
 				{
-					EnemyInfo[ID].Add(1, null);
+					ModelEnemy.EnemyInfo[ID].Add(1, null);
 				}
 
 				if(!m_NameMapping.ContainsKey(EnemyConfigData["name"].stringValue))
@@ -262,14 +262,14 @@ public class ModelEnemy
 			{
 				string ID = BossConfigData["id"].stringValue;
 				
-				if (!BossInfo.ContainsKey(ID))
+				if (!ModelEnemy.BossInfo.ContainsKey(ID))
 				{
-					BossInfo.Add(ID, new Dictionary<int, BossData>());
+					ModelEnemy.BossInfo.Add(ID, new Dictionary<int, BossData>());
 				}
 				
-				if(!BossInfo[ID].ContainsKey(1))
+				if(!ModelEnemy.BossInfo[ID].ContainsKey(1))
 				{
-					BossInfo[ID].Add(1, null);
+					ModelEnemy.BossInfo[ID].Add(1, null);
 				}
 
 				if(!m_NameMapping.ContainsKey(BossConfigData["name"].stringValue))

@@ -1,4 +1,3 @@
-using CodeStage.AntiCheat.ObscuredTypes;
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;

@@ -22,7 +22,7 @@ public class ShopBoxInfo : MonoBehaviour {
 	
 	private void OnEnable()
 	{
-		m_ViewBox.SetBoxData(m_Box);
+		m_ViewBox.SetBoxData(m_Box, -1);
 		m_ViewBox.gameObject.SetActive(true);
 
 		m_LbDescription.text = m_Box.Description;

@@ -1,0 +1,112 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// The game's alert / confirmation window, one per scene: shows the text of the four
+/// NOTIFICATION_SHOW_ALERT_* events with their buttons (OK; Yes + No; Yes + Cancel) and runs the given
+/// action when one is pressed. Alerts raised while one is open wait their turn. The buttons call
+/// OnOk / OnYes / OnNo / OnCancel (NGUI button delegates in the scene).
+/// </summary>
+public class AlertPopup : MonoBehaviour {
+	public GameObject m_Window;
+	public UILabel m_Text;
+	public GameObject m_OkButton;
+	public GameObject m_YesButton;
+	public GameObject m_NoButton;
+	public GameObject m_CancelButton;
+
+	private class Alert {
+		public string text;
+		public bool confirm;	// Yes + No / Cancel instead of OK
+		public bool cancel;		// the negative button is Cancel
+		public Action onOk;		// OK or Yes
+		public Action onNo;		// No or Cancel
+	}
+
+	private Queue<Alert> m_Pending = new Queue<Alert>();
+	private Alert m_Shown;
+
+	void Awake() {
+		m_Window.SetActive(false);
+	}
+
+	// Messenger drops every listener when a scene unloads, so each scene's popup listens while enabled.
+	void OnEnable() {
+		Messenger.AddListener<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, Notice);
+		Messenger.AddListener<string, Action>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK, NoticeCallback);
+		Messenger.AddListener<string, Action>(Constants.NOTIFICATION_SHOW_ALERT_YESNO_CALLBACK, YesNoCallback);
+		Messenger.AddListener<string, Action, Action>(Constants.NOTIFICATION_SHOW_ALERT_YESNO_CANCEL_CALLBACK, YesNoCancelCallback);
+	}
+
+	void OnDisable() {
+		Messenger.RemoveListener<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, Notice);
+		Messenger.RemoveListener<string, Action>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK, NoticeCallback);
+		Messenger.RemoveListener<string, Action>(Constants.NOTIFICATION_SHOW_ALERT_YESNO_CALLBACK, YesNoCallback);
+		Messenger.RemoveListener<string, Action, Action>(Constants.NOTIFICATION_SHOW_ALERT_YESNO_CANCEL_CALLBACK, YesNoCancelCallback);
+	}
+
+	void Notice(string text) {
+		Enqueue(new Alert { text = text });
+	}
+
+	void NoticeCallback(string text, Action onOk) {
+		Enqueue(new Alert { text = text, onOk = onOk });
+	}
+
+	void YesNoCallback(string text, Action onYes) {
+		Enqueue(new Alert { text = text, confirm = true, onOk = onYes });
+	}
+
+	void YesNoCancelCallback(string text, Action onYes, Action onCancel) {
+		Enqueue(new Alert { text = text, confirm = true, cancel = true, onOk = onYes, onNo = onCancel });
+	}
+
+	public void OnOk() {
+		Close(true);
+	}
+
+	public void OnYes() {
+		Close(true);
+	}
+
+	public void OnNo() {
+		Close(false);
+	}
+
+	public void OnCancel() {
+		Close(false);
+	}
+
+	private void Enqueue(Alert alert) {
+		m_Pending.Enqueue(alert);
+		if (m_Shown == null) {
+			ShowNext();
+		}
+	}
+
+	private void ShowNext() {
+		m_Shown = m_Pending.Count > 0 ? m_Pending.Dequeue() : null;
+		m_Window.SetActive(m_Shown != null);
+		if (m_Shown == null) {
+			return;
+		}
+		m_Text.text = m_Shown.text;
+		m_OkButton.SetActive(!m_Shown.confirm);
+		m_YesButton.SetActive(m_Shown.confirm);
+		m_NoButton.SetActive(m_Shown.confirm && !m_Shown.cancel);
+		m_CancelButton.SetActive(m_Shown.cancel);
+	}
+
+	// The window closes before the action runs, since the action may raise the next alert.
+	private void Close(bool positive) {
+		if (m_Shown == null) {
+			return;
+		}
+		Action action = positive ? m_Shown.onOk : m_Shown.onNo;
+		ShowNext();
+		if (action != null) {
+			action();
+		}
+	}
+}

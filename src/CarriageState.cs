@@ -1,0 +1,5 @@
+// Escort carriage state.
+public enum CarriageState
+{
+	Walk, Hit, Die
+}

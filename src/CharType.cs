@@ -1,0 +1,5 @@
+// Kind of character.
+public enum CharType
+{
+	Player, Mob, Boss, Opponent, Ally
+}

@@ -1,0 +1,5 @@
+// What a stage's mobs go after.
+public enum EnemyTarget
+{
+	Player, Carriage
+}

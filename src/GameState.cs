@@ -1,0 +1,5 @@
+// State of a running battle.
+public enum GameState
+{
+	Begin, Running, Win, Lose, TutorialRunning
+}
