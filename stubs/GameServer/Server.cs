@@ -15,7 +15,7 @@ using System.Web;
 
 namespace GameServer
 {
-    public class Server
+    public partial class Server
     {
         public int Port { get; private set; }
         /// <summary>Sent as game_version by /_config_files; setting GAME_SERVER_VERSION, else 1.</summary>
@@ -39,7 +39,16 @@ namespace GameServer
             GameVersion = string.IsNullOrEmpty(version) ? 1 : int.Parse(version);
             calls = new Dictionary<string, Func<Dictionary<string, string>, JsonNode>> {
                 { "SignUp", SignUp }, { "GetUserProfile", GetUserProfile }, { "ErrorReport", ErrorReport }, { "GetChatLog", GetChatLog } };
+            AddAccountCalls(); AddStageCalls(); AddPersonalCalls(); AddRewardCalls(); AddArenaCalls(); AddBossCaveCalls();
         }
+
+        // Each group of calls registers its paths in its own file (Server.<Group>.cs).
+        partial void AddAccountCalls();
+        partial void AddStageCalls();
+        partial void AddPersonalCalls();
+        partial void AddRewardCalls();
+        partial void AddArenaCalls();
+        partial void AddBossCaveCalls();
 
         /// <summary>Listens on http://127.0.0.1:port/ (and localhost) (port 0: a free port, then in Port).</summary>
         public void Start(int port)
@@ -167,6 +176,41 @@ namespace GameServer
         }
 
         static JsonObject Error(string text) { return new JsonObject { ["status"] = "error", ["errors"] = text }; }
+
+        /// <summary>Applies the client's quest arrays (fields "quests" [{quest_id, quest_progress?, hash?}] and "dailyQuests"
+        /// [{quest_id, quest_progress}]) to the account's quests in progress; a quest reaching its config's unit is Completed.</summary>
+        void ApplyQuests(AccountRecord a, Dictionary<string, string> form)
+        {
+            foreach (JsonNode e in JsonArrayField(form, "quests"))
+            {
+                QuestRecord q = a.Quests.Find(x => x.Id == (string)e["quest_id"]);
+                if (q == null || q.State != "In progress") continue;
+                if (e["quest_progress"] != null) q.Progress = (int)(double)e["quest_progress"];
+                if (e["hash"] is JsonObject h) q.Hash = (JsonObject)h.DeepClone();
+                if (q.Progress >= QuestUnit("quest", q.TypeId)) q.State = "Completed";
+            }
+            foreach (JsonNode e in JsonArrayField(form, "dailyQuests"))
+            {
+                DailyQuestRecord q = a.DailyQuests.Find(x => x.Id == (string)e["quest_id"]);
+                if (q == null || (q.State != "Uncompleted" && q.State != "In progress" && q.State != "New")) continue;
+                if (e["quest_progress"] != null) q.Progress = (int)(double)e["quest_progress"];
+                if (q.Progress >= QuestUnit("daily_quest", q.TypeId)) q.State = "Completed";
+            }
+        }
+
+        int QuestUnit(string kind, string typeId)
+        {
+            foreach (JsonNode t in (JsonArray)Data.Json["all_items"][kind]) if ((string)t["id"] == typeId) return (int)t["unit"];
+            return int.MaxValue;
+        }
+
+        /// <summary>A form field holding a JSON array (absent or not an array: empty).</summary>
+        static JsonArray JsonArrayField(Dictionary<string, string> form, string name)
+        {
+            string text = Field(form, name);
+            JsonNode node = string.IsNullOrEmpty(text) ? null : JsonNode.Parse(text);
+            return node as JsonArray ?? new JsonArray();
+        }
 
         AccountRecord Auth(Dictionary<string, string> form) { return State.Authenticate(Field(form, "auth_email"), Field(form, "auth_token")); }
 

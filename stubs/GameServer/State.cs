@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-    public class State
+    public partial class State
     {
         public readonly GameData Data;
         /// <summary>Accounts by id.</summary>
@@ -105,7 +105,7 @@ namespace GameServer
         }
     }
 
-    public class AccountRecord
+    public partial class AccountRecord
     {
         public string Id, Email, Password, Token;
         public int Gold, Gem, Honor;
@@ -134,7 +134,7 @@ namespace GameServer
         }
     }
 
-    public class CharacterRecord
+    public partial class CharacterRecord
     {
         public string Id, Name, ClassKey;
         public int Exp, BonusEnergy, EnergyTurnAvailable, Rank, RankGamePlayed, RankGameAvailable, ItemSlots;
@@ -188,14 +188,14 @@ namespace GameServer
         }
     }
 
-    public class SkillRecord
+    public partial class SkillRecord
     {
         public string Id, TypeId;
         /// <summary>Level 0 is unlearned; EquipOrder 1..5 is the skill slot, 0 unequipped (active skills only).</summary>
         public int Level, EquipOrder;
     }
 
-    public class ItemRecord
+    public partial class ItemRecord
     {
         public string Id, TypeId;
         public bool IsEquipped, NoRequiredLevel;
@@ -210,7 +210,7 @@ namespace GameServer
         }
     }
 
-    public class AvatarRecord
+    public partial class AvatarRecord
     {
         public string Id, Name, ClassKey, SellCurrency;
         public bool IsDefault, IsEquipped;
@@ -225,7 +225,7 @@ namespace GameServer
         }
     }
 
-    public class QuestRecord
+    public partial class QuestRecord
     {
         public string Id, TypeId;
         /// <summary>"Locked", "In progress", "Completed" or "Rewarded".</summary>
@@ -234,7 +234,7 @@ namespace GameServer
         public JsonObject Hash = new JsonObject();
     }
 
-    public class DailyQuestRecord
+    public partial class DailyQuestRecord
     {
         public string Id, TypeId;
         /// <summary>A DailyQuestState name ("Uncompleted" until done, then "Completed", "Rewarded").</summary>

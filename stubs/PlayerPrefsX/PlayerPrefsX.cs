@@ -9,6 +9,6 @@ public static class PlayerPrefsX
     public static void SetInt(string key, int value) { PlayerPrefs.SetInt(key, value); }
     public static int GetInt(string key, int defaultValue) { return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key) : defaultValue; }
     public static void SetString(string key, string value) { PlayerPrefs.SetString(key, value); }
-    public static string GetString(string key, string defaultValue) { return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetString(key) : defaultValue; }
+    public static string GetString(string key, string defaultValue) { return PlayerPrefs.GetString(key, defaultValue); }
     public static void DeleteKey(string key) { PlayerPrefs.DeleteKey(key); }
 }
