@@ -68,7 +68,6 @@ public class JSONObject
 	}
 	public void AddField(string key, string value) { AddField(key, Str(value)); }
 	public void AddField(string key, int value) { AddField(key, Num(value)); }
-	public void AddField(string key, float value) { AddField(key, Num(value)); }
 	public void AddField(string key, bool value) { AddField(key, new JSONObject(Type.BOOL) { b = value }); }
 	public void SetField(string key, int value) { AddField(key, Num(value)); }
 
