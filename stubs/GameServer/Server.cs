@@ -178,14 +178,17 @@ namespace GameServer
         static JsonObject Error(string text) { return new JsonObject { ["status"] = "error", ["errors"] = text }; }
 
         /// <summary>Applies the client's quest arrays (fields "quests" [{quest_id, quest_progress?, hash?}] and "dailyQuests"
-        /// [{quest_id, quest_progress}]) to the account's quests in progress; a quest reaching its config's unit is Completed.</summary>
+        /// [{quest_id, quest_progress}]) to the account's quests in progress; a HAS_GOLD/HAS_GEM entry sent without progress takes
+        /// the account's gold/gem; a quest reaching its config's unit is Completed.</summary>
         void ApplyQuests(AccountRecord a, Dictionary<string, string> form)
         {
             foreach (JsonNode e in JsonArrayField(form, "quests"))
             {
                 QuestRecord q = a.Quests.Find(x => x.Id == (string)e["quest_id"]);
                 if (q == null || q.State != "In progress") continue;
+                string type = (string)GameData.Find(Data.Json["all_items"]["quest"], "id", q.TypeId)["type"];
                 if (e["quest_progress"] != null) q.Progress = (int)(double)e["quest_progress"];
+                else if (type == "HAS_GOLD" || type == "HAS_GEM") q.Progress = type == "HAS_GOLD" ? a.Gold : a.Gem;
                 if (e["hash"] is JsonObject h) q.Hash = (JsonObject)h.DeepClone();
                 if (q.Progress >= QuestUnit("quest", q.TypeId)) q.State = "Completed";
             }
