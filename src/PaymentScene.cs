@@ -4,8 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// The Payment screen: lists the gem packs (bought through the store's billing) and the currency
 /// exchanges from the server's GetPaymentItems; Global.PaymentState "payment" shows the packs, any
-/// other state the exchanges. A paid pack is credited by the server (BuyGemPack: its gems with the sale
-/// bonus), whose gem total replaces the account's; a failed or cancelled purchase only tells the player.
+/// other state the exchanges. A paid pack adds its gems (with the sale bonus) to the account; a failed
+/// or cancelled purchase only tells the player.
 /// </summary>
 public class PaymentScene : MonoSingleton<PaymentScene> {
 	/// <summary>
@@ -17,6 +17,8 @@ public class PaymentScene : MonoSingleton<PaymentScene> {
 	public GameObject m_PaymentGrid;
 	public GameObject m_ExchangeItemPrefab;
 	public GameObject m_ExchangeGrid;
+
+	private JSONObject m_PaymentItems;
 
 	void OnEnable() {
 		OnePF.OpenIAB.purchaseSucceededEvent += OnPurchaseSucceeded;
@@ -50,7 +52,8 @@ public class PaymentScene : MonoSingleton<PaymentScene> {
 				Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, requestJSON["errors"].str);
 				return;
 			}
-			Fill(m_PaymentGrid, m_PaymentItemPrefab, requestJSON["payment_items"], true);
+			m_PaymentItems = requestJSON["payment_items"];
+			Fill(m_PaymentGrid, m_PaymentItemPrefab, m_PaymentItems, true);
 			Fill(m_ExchangeGrid, m_ExchangeItemPrefab, requestJSON["exchanges"], false);
 		});
 	}
@@ -78,30 +81,20 @@ public class PaymentScene : MonoSingleton<PaymentScene> {
 
 	void OnPurchaseSucceeded(string sku) {
 		// Only the purchase started here is credited, and only once.
-		if (this == null || sku != lastSKU) {
+		if (this == null || m_PaymentItems == null || sku != lastSKU) {
 			return;
 		}
 		lastSKU = null;
-		CreditPurchase(sku);
-	}
-
-	void CreditPurchase(string sku) {
-		MonoSingleton<ServerHelper>.Instance.BuyGemPack(sku, (requestJSON, error) => {
-			if (error != null) {
-				Messenger.Broadcast<string, System.Action>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK, Localization.Get("Connection to server failed"), () => {
-					CreditPurchase(sku);
-				});
+		foreach (JSONObject pack in m_PaymentItems.list) {
+			if (pack["sku"].str == sku) {
+				// Same rounding as the pack's label: 100 gems at 15% sale give 115.
+				int gems = (int)(pack["gem_amount"].f * (1 + pack["sale"].f / 100f));
+				Account.Instance.Gem += gems;
+				Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
+				Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, "+" + gems + " " + Localization.Get("Gem"));
 				return;
 			}
-			if (requestJSON["status"].str != "success") {
-				MonoSingleton<ServerHelper>.Instance.ForceStopRequesting = true;
-				Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, requestJSON["errors"].str);
-				return;
-			}
-			Account.Instance.Gem = (int)requestJSON["gem"].f;
-			Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
-			Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, "+" + requestJSON["amount"].f + " " + Localization.Get("Gem"));
-		});
+		}
 	}
 
 	void OnPurchaseFailed(string error) {

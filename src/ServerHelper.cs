@@ -55,7 +55,6 @@ public class ServerHelper : MonoSingleton<ServerHelper> {
 	public void InputGiftCode(string characterId, string code, JSONObject quests, Action<JSONObject, string> callback) { Send("InputGiftCode", callback, "characterId", characterId, "code", code, "quests", quests); }
 	public void Exchange(string exchangeId, Action<JSONObject, string> callback) { Send("Exchange", callback, "exchangeId", exchangeId); }
 	public void GetPaymentItems(Action<JSONObject, string> callback) { Send("GetPaymentItems", callback); }
-	public void BuyGemPack(string sku, Action<JSONObject, string> callback) { Send("BuyGemPack", callback, "sku", sku); }
 	public void StartQuests(string characterId, string questIdsCsv, Action<JSONObject, string> callback) { Send("StartQuests", callback, "characterId", characterId, "questIdsCsv", questIdsCsv); }
 	public void ClaimQuest(string questId, string characterId, JSONObject quests, Action<JSONObject, string> callback) { Send("ClaimQuest", callback, "questId", questId, "characterId", characterId, "quests", quests); }
 	public void ClaimDailyQuest(string dailyQuestId, string characterId, Action<JSONObject, string> callback) { Send("ClaimDailyQuest", callback, "dailyQuestId", dailyQuestId, "characterId", characterId); }

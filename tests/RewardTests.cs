@@ -67,30 +67,18 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J25_MoneyHeaderOpensPaymentAPaidPackIsCreditedByTheServerAndAnExchangeConverts()
+    public void J25_MoneyHeaderOpensPaymentAnExchangeConvertsAndAPaidPackIsCredited()
     {
         GameServer.AccountRecord a = SignIn(null);
         SceneBuilders["Payment"] = BuildPayment;
-        GameObject money = SceneObjects.Object("Money", null, typeof(MoneyStatsBtn));
-        money.GetComponent<MoneyStatsBtn>().Function = "payment";
-        money.SetActive(true);
-        money.SendMessage("OnSelect");
+        MoneyHeader("payment");
         Assert.True(Run(delegate() { return LoadedScenes.Contains("Payment") && Global.DestroyLoadingImmediate; }));
         PaymentScene scene = UnityEngine.Object.FindObjectOfType<PaymentScene>();
         PaymentItemUI big = Rows<PaymentItemUI>(scene.m_PaymentGrid)[1];
         Assert.Equal(new[] { "Big Pack", "1150", "$9.99", "+15%" }, new[] { big.m_lbName.text, big.m_GemAmount.text, big.m_Price.text, big.m_LbSale.text });
 
-        OnePF.OpenIAB.TestMarkPaid("gems.big");
-        big.SendMessage("OnClick");
-        Assert.True(Run(delegate() { return AlertText == "+1150 Gem"; }), AlertText);
-        Assert.Equal(1200, Account.Instance.Gem);
-        PressAlert("OK");
-
         ExchangeItemUI toGold = Rows<ExchangeItemUI>(scene.m_ExchangeGrid)[0];
-        money = SceneObjects.Object("Money", null, typeof(MoneyStatsBtn));
-        money.GetComponent<MoneyStatsBtn>().Function = "exchange";
-        money.SetActive(true);
-        money.SendMessage("OnSelect");
+        MoneyHeader("exchange");
         Assert.True(Run(delegate() { return scene.m_ExchangeGrid.activeSelf && Rows<ExchangeItemUI>(scene.m_ExchangeGrid)[0] != toGold; }));
         Assert.False(scene.m_PaymentGrid.activeSelf);
         toGold = Rows<ExchangeItemUI>(scene.m_ExchangeGrid)[0];
@@ -98,8 +86,16 @@ public class RewardTests : GameTest
         Assert.Equal("Are you sure to exchange 10 gem for 1000 gold", AlertText);
         PressAlert("Yes");
         Assert.True(Run(delegate() { return Account.Instance.Gold == 2000; }));
+        Assert.Equal(40, Account.Instance.Gem);
+        lock (Server.State) Assert.Equal(new[] { 2000, 40 }, new[] { a.Gold, a.Gem });
+
+        MoneyHeader("payment");
+        Assert.True(Run(delegate() { return scene.m_PaymentGrid.activeSelf && Rows<PaymentItemUI>(scene.m_PaymentGrid)[1] != big; }));
+        OnePF.OpenIAB.TestMarkPaid("gems.big");
+        Rows<PaymentItemUI>(scene.m_PaymentGrid)[1].SendMessage("OnClick");
+        Assert.True(Run(delegate() { return AlertText == "+1150 Gem"; }), AlertText);
         Assert.Equal(1190, Account.Instance.Gem);
-        lock (Server.State) Assert.Equal(new[] { 2000, 1190 }, new[] { a.Gold, a.Gem });
+        PressAlert("OK");
     }
 
     [Fact]
@@ -115,6 +111,15 @@ public class RewardTests : GameTest
         RunFrames(20);
         Assert.Equal(50, Account.Instance.Gem);
         lock (Server.State) Assert.Equal(50, a.Gem);
+    }
+
+    // A tap on the money header's button of that function.
+    static void MoneyHeader(string function)
+    {
+        GameObject money = SceneObjects.Object("Money", null, typeof(MoneyStatsBtn));
+        money.GetComponent<MoneyStatsBtn>().Function = function;
+        money.SetActive(true);
+        money.SendMessage("OnSelect");
     }
 
     // The login-gift button and the panel prefab it adds (LoginGift with its Grid and day prefab).

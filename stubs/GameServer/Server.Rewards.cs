@@ -10,7 +10,6 @@ namespace GameServer
         partial void AddRewardCalls()
         {
             calls["GetPaymentItems"] = GetPaymentItems;
-            calls["BuyGemPack"] = BuyGemPack;
             calls["Exchange"] = Exchange;
             calls["ReceiveLoginGift"] = ReceiveLoginGift;
             calls["ClaimQuest"] = ClaimQuest;
@@ -22,20 +21,6 @@ namespace GameServer
         {
             JsonObject o = Success("payment_items", Data.Server["payment_items"].DeepClone());
             o["exchanges"] = Data.Server["exchanges"].DeepClone();
-            return o;
-        }
-
-        // A paid purchase of a pack: its gems with the sale bonus (rounded down, as the pack's label shows them).
-        JsonNode BuyGemPack(Dictionary<string, string> form)
-        {
-            AccountRecord a = Auth(form);
-            if (a == null) return Error("Invalid email or authentication token");
-            JsonObject pack = GameData.Find(Data.Server["payment_items"], "sku", Field(form, "sku"));
-            if (pack == null) return Error("Unknown pack");
-            int gems = (int)((float)pack["gem_amount"] * (1 + (float)pack["sale"] / 100f));
-            a.Gem += gems;
-            JsonObject o = Success("gem", a.Gem);
-            o["amount"] = gems;
             return o;
         }
 
