@@ -12,8 +12,6 @@ public class AccountTests : GameTest
 
     public AccountTests()
     {
-        // A test that ended while a loading screen ran leaves its once-per-transition flag set (a static Reset can't reach).
-        typeof(LoadingScene).GetField("oneTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         SceneBuilders["MainMenu"] = BuildMainMenu;
         SceneBuilders["CreateCharacter"] = BuildCreateCharacter;
         SceneBuilders["Intro"] = BuildIntro;

@@ -30,6 +30,8 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", DataPath);
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + Server.Port);
         typeof(Account).GetField("instanceAccount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // A test that ended while a loading screen ran leaves its once-per-transition flag set.
+        typeof(LoadingScene).GetField("oneTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Global.nextScene = null;
         Global.DestroyLoadingImmediate = true;
         Host.Reset();
