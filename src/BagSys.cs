@@ -740,8 +740,7 @@ public class BagSys : MonoSingleton<BagSys> {
 				{
 					if (requestJSON["status"].str == "success")
 					{
-						// Gold is not added locally for soul stones, unlike materials, so the
-						// refreshed money display shows the old amount.
+						Account.Instance.Gold += currentSlot.miscItemData.SellPrice;
 						Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 						
 						GameObject refreshSlot = UIToggle.GetActiveToggle(Constants.GROUP_ITEM_SLOT).gameObject;

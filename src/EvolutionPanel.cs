@@ -103,11 +103,9 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 				MiscItem item = Account.Instance.CurrentCharacter.Misc.AddCharacterMaterials(requestJSON["materials"][0]);
 				MonoSingleton<BagSys>.Instance.AddMisc(item);
 				if (item.Currency == "gold") {
-					// Deducts one unit price, although the confirmation quotes the price for the
-					// whole shortfall.
-					Account.Instance.Gold -= item.Price;
+					Account.Instance.Gold -= item.Price * requestJSON["materials"][0]["ids"].Count;
 				} else {
-					Account.Instance.Gem -= item.Price;
+					Account.Instance.Gem -= item.Price * requestJSON["materials"][0]["ids"].Count;
 				}
 				Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 				Analytics.gua.sendItemHit("Hellgate", item.SpriteName, item.Price, requestJSON["materials"][0]["ids"].list.Count, null, "material", item.Currency);

@@ -310,12 +310,10 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 			MiscItem soulStone = Account.Instance.CurrentCharacter.Misc.AddCharacterSoulStones(requestJSON["materials"][0]);
 			MonoSingleton<BagSys>.Instance.AddMisc(soulStone);
 
-			// The price is charged once per response, whatever number of stones is in the
-			// materials list.
 			if(soulStone.Currency == "gold")
-				Account.Instance.Gold -= soulStone.Price;
+				Account.Instance.Gold -= soulStone.Price * requestJSON["materials"][0]["ids"].Count;
 			else
-				Account.Instance.Gem -= soulStone.Price;
+				Account.Instance.Gem -= soulStone.Price * requestJSON["materials"][0]["ids"].Count;
 
 			Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 

@@ -248,9 +248,7 @@ public class ShopSys : MonoSingleton<ShopSys>
             {
                 MiscItem box = ModelMiscItem.AddShopBoxes(shopBox["box"]);
                 box.TotalFree = (int)shopBox["today_free_total"].f;
-                // OpenedFree is filled from the remaining count field, while ResetLabel counts it
-                // upward as opens.
-                box.OpenedFree = (int)shopBox["today_free_remaining_count"].f;
+                box.OpenedFree = box.TotalFree - (int)shopBox["today_free_remaining_count"].f;
                 box.FreeIn = (int)shopBox["will_be_free_in"].f;
             }
 

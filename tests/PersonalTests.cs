@@ -1,0 +1,392 @@
+// J19–J24: the personal screen (tabs and stats, bag, forge, evolution, skills, shop), entered from the map's top buttons.
+using System;
+using System.Collections.Generic;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class PersonalTests : GameTest
+{
+    AccountRecord account;
+    CharacterRecord hero;
+    // The Personal scene's objects the tests press or read.
+    readonly Dictionary<string, GameObject> ui = new Dictionary<string, GameObject>();
+    UILabel stats;
+
+    public PersonalTests()
+    {
+        // Static scene state the engine reset leaves behind (a scene change would clear it).
+        PersonalBackButton.PrevScene.Clear();
+        PlayerInfoItemSlot.m_Character = null;
+        PlayerLevelLabel.m_Character = null;
+        SceneBuilders["Personal"] = BuildPersonal;
+    }
+
+    /// <summary>A scene object (inactive while it has no parent, so a whole scene or prefab is built before it gets messages).</summary>
+    static GameObject Obj(string name, GameObject parent, params Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null) go.transform.parent = parent.transform;
+        foreach (Type t in components) go.AddComponent(t.Name);
+        if (parent != null) go.SetActive(true);
+        return go;
+    }
+
+    static T Add<T>(string name, GameObject parent) where T : Component { return Obj(name, parent, typeof(T)).GetComponent<T>(); }
+
+    static GameObject Button(string name, GameObject parent, EventDelegate.Callback onClick)
+    {
+        GameObject go = Obj(name, parent, typeof(UIButton));
+        EventDelegate.Add(go.GetComponent<UIButton>().onClick, onClick);
+        return go;
+    }
+
+    // An item picture with its labels (the forge's and evolution's item views).
+    static Transform ItemView(string name, GameObject parent)
+    {
+        GameObject go = Obj(name, parent, typeof(UISprite));
+        foreach (string n in new[] { "lb-item-name", "lb-force", "lb-item-value", "lb-req-lv" }) Add<UILabel>(n, go);
+        return go.transform;
+    }
+
+    // A shop box tile: its price, free countdown, sale mark and exclamation.
+    static ShopBoxView BoxTile(GameObject go)
+    {
+        go.AddComponent<BoxCollider>();
+        ShopBoxView v = go.AddComponent<ShopBoxView>();
+        v.m_IconCurrency = Add<UISprite>("icon-currency", go);
+        v.m_LbCurrency = Add<UILabel>("lb-currency", go);
+        v.m_lbTime = Add<UILabel>("lb-time", go);
+        v.m_Exclamation = Obj("exclamation", go);
+        v.m_SaleOff = Obj("sale-off", go);
+        v.m_BtnTime = Obj("btn-time", go);
+        return v;
+    }
+
+    /// <summary>The Personal scene as its file holds it: the tab buttons over the bag, skill and shop views (their systems stay
+    /// active), the stats, gear slot, level and money views, the character model, the item info, forge, evolution, box info and
+    /// open-box popups, Back, and the prefabs it instantiates.</summary>
+    void BuildPersonal()
+    {
+        GameObject root = Obj("Personal", null);
+        GameObject uiCam = Obj("UICamera", root, typeof(Camera), typeof(UICamera), typeof(TweenRotation));
+        PlayerModelLoader model = Obj("ModelCamera", root, typeof(Camera), typeof(PlayerModelLoader)).GetComponent<PlayerModelLoader>();
+        model.m_AnchorCamera = uiCam.GetComponent<Camera>();
+        model.m_PlayerAnchor = Obj("ModelAnchor", root).transform;
+        GameObject character = Host.MakePrefab(new GameObject("WARRIOR"));
+        character.AddComponent<SkinnedMeshRenderer>();
+        character.AddComponent<PlayerAvatarLoader>();
+        Host.RegisterPrefab("Prefabs/CharacterPersonal/WARRIOR", character);
+
+        stats = Obj("Stats", root, typeof(UILabel), typeof(PlayerInfoPanel)).GetComponent<UILabel>();
+        ui["weapon-slot"] = Obj("SlotWeapon", root, typeof(UISprite), typeof(UIToggle), typeof(PlayerInfoItemSlot));
+        ui["weapon-slot"].GetComponent<PlayerInfoItemSlot>().m_SlotType = "weapon";
+        Add<UISprite>("bg", ui["weapon-slot"]);
+        ui["level"] = Obj("Level", root, typeof(UILabel), typeof(PlayerLevelLabel));
+        ui["level"].GetComponent<PlayerLevelLabel>().m_levelName = "Level";
+        MoneyStatView money = Add<MoneyStatView>("Money", root);
+        money.m_LbGold = Add<UILabel>("gold", money.gameObject);
+        money.m_LbGem = Add<UILabel>("gem", money.gameObject);
+        money.m_LbHonor = Add<UILabel>("honor", money.gameObject);
+        money.m_LbEnergy = Add<UILabel>("energy", money.gameObject);
+        ui["money"] = money.gameObject;
+
+        GameObject skillSys = Obj("Skills", root, typeof(SkillsSys), typeof(AudioSource));
+        foreach (string tab in new[] { "bag", "skill", "shop" })
+        {
+            ui[tab] = Obj(tab + "View", root);
+            GameObject b = ui["tab-" + tab] = Obj("tab-" + tab, root);
+            Component top = b.AddComponent("PersonalTopBtn");
+            UIToggle toggle = b.AddComponent<UIToggle>();
+            toggle.group = 1;
+            b.AddComponent<UIToggledObjects>().activate.Add(ui[tab]);
+            Obj("exclamation", b).SetActive(false);
+            foreach (KeyValuePair<string, object> f in new Dictionary<string, object> { { "m_btnName", tab }, { "m_BtnSelected", toggle }, { "m_SkillPanel", skillSys } })
+                top.GetType().GetField(f.Key).SetValue(top, f.Value);
+        }
+
+        // The bag: its grid, capacity and buttons (the upgrade button hands the selected slot to the forge).
+        GameObject slot = Host.MakePrefab(new GameObject("ScrollItemSlot"));
+        slot.AddComponent<UISprite>();
+        slot.AddComponent<UIToggle>().group = Constants.GROUP_ITEM_SLOT;
+        slot.AddComponent<ItemSlotView>();
+        foreach (string n in new[] { "lb-new", "lb-item-name", "lb-force", "lb-currency", "lb-required" }) Add<UILabel>(n, slot);
+        Host.RegisterPrefab("Prefabs/UI/ScrollItemSlot", slot);
+        BagSys bag = Obj("Bag", root, typeof(BagSys), typeof(AudioSource)).GetComponent<BagSys>();
+        bag.m_ItemSlotCap = Add<UILabel>("cap", ui["bag"]);
+        bag.m_ScrollParent = ui["bag-grid"] = Obj("Grid", Obj("Scroll", ui["bag"], typeof(UIScrollView)), typeof(UIGrid));
+        Dictionary<string, EventDelegate.Callback> actions = new Dictionary<string, EventDelegate.Callback> {
+            { "info", bag.ViewItemInfo }, { "equip", bag.EquipItem }, { "sell", bag.SellItem },
+            { "upgrade", delegate() { ForcePanel.Instance.SetItemForce(UIToggle.GetActiveToggle(Constants.GROUP_ITEM_SLOT).gameObject); } } };
+        foreach (KeyValuePair<string, EventDelegate.Callback> a in actions)
+            (ui["btn-" + a.Key] = Button("btn-" + a.Key, ui["bag"], a.Value)).AddComponent<BagButton>().m_BtnName = a.Key;
+        ui["btn-buy-slot"] = Button("btn-buy-slot", ui["bag"], bag.BuyItemSlot);
+        ui["info"] = Obj("ItemInfo", root, typeof(TweenScale), typeof(ItemInfoView));
+        Add<UILabel>("lb-item-name", ui["info"]);
+
+        // The forge.
+        ForcePanel force = Add<ForcePanel>("Force", root);
+        GameObject fp = force.gameObject;
+        force.m_LbCost = Add<UILabel>("lb-cost", fp);
+        force.m_LbQuality = Add<UILabel>("lb-quality", fp);
+        force.m_LbLevel = Add<UILabel>("lb-level", fp);
+        force.m_LbValue = Add<UILabel>("lb-value", fp);
+        force.m_LbProperty = Add<UILabel>("lb-property", fp);
+        force.m_LbEXP = Add<UILabel>("lb-exp", fp);
+        Add<UISprite>("progress-bar", force.m_LbEXP.gameObject);
+        Add<UISprite>("pre-apply-progress-bar", force.m_LbEXP.gameObject);
+        force.m_OriginalItem = ItemView("original", fp);
+        force.m_TributeItem = ItemView("tribute", fp);
+        force.m_SoulStoneSlot = Add<UISprite>("soul-stone", fp);
+        Add<UILabel>("lb-material-amount", force.m_SoulStoneSlot.gameObject);
+        Obj("bg-material-item", fp);
+        foreach (string n in new[] { "fuse", "evolve", "rankup" })
+            (ui["btn-" + n] = Obj("btn-" + n, fp, typeof(UIButton), typeof(BoxCollider), typeof(ForceButton))).GetComponent<ForceButton>().m_BtnName = n;
+        force.m_TributeParent = Obj("Tributes", Obj("TributeScroll", fp, typeof(UIScrollView)), typeof(UITable));
+        force.m_TributeSlotPrefab = slot;
+        force.m_SuccessLb = Add<TweenScale>("lb-success", fp);
+        force.m_FailLb = Add<TweenScale>("lb-fail", fp);
+        force.m_ItemEff1 = Add<ParticleSystem>("eff", fp);
+
+        // Evolution, with one material slot (each item kind has one evolution material here).
+        EvolutionPanel evo = Add<EvolutionPanel>("Evolution", root);
+        evo.m_OriginalObj = ItemView("original", evo.gameObject);
+        evo.m_EvolvedObj = ItemView("evolved", evo.gameObject);
+        evo.m_LbCost = Add<UILabel>("lb-cost", evo.gameObject);
+        evo.m_MaterialIcons = new[] { (ui["material-0"] = Obj("material-0", evo.gameObject, typeof(UISprite), typeof(ButtonBuyMaterial))).GetComponent<UISprite>() };
+        Add<UILabel>("lb-material-amount", ui["material-0"]);
+        foreach (GameObject popup in new[] { fp, evo.gameObject })
+            foreach (Transform t in popup.transform) t.gameObject.SetActive(false);
+
+        // Skills: the tabs, the five slots, the details and the plate list.
+        SkillsSys skills = skillSys.GetComponent<SkillsSys>();
+        GameObject sv = ui["skill"];
+        skills.m_ActiveTab = Obj("tab-active", sv, typeof(TabSkillButton));
+        skills.m_ActiveTab.GetComponent<TabSkillButton>().isActiveTab = true;
+        skills.m_PassiveTab = Obj("tab-passive", sv, typeof(TabSkillButton));
+        skills.m_SlotParent = Obj("Slots", sv);
+        skills.m_Slots = new SkillSlot[5];
+        for (int i = 0; i < 5; i++) skills.m_Slots[i] = Obj("slot-" + i, skills.m_SlotParent, typeof(UISprite), typeof(SkillSlot)).GetComponent<SkillSlot>();
+        skills.m_SlotBG = Obj("slot-bg", sv).transform;
+        skills.m_CurrentLv = Add<UILabel>("lb-current", sv);
+        skills.m_NextLv = Add<UILabel>("lb-next", sv);
+        skills.m_Description = Add<UILabel>("lb-description", sv);
+        skills.m_Price = Add<UILabel>("lb-price", sv);
+        skills.m_UpgradeBtn = Obj("btn-upgrade", sv, typeof(UILabel), typeof(BoxCollider), typeof(SkillPanelButton)).GetComponent<UILabel>();
+        skills.m_UpgradeBtn.GetComponent<SkillPanelButton>().m_Function = "upgrade";
+        skills.m_EquipBtn = Obj("btn-equip", sv, typeof(UIButton), typeof(BoxCollider), typeof(SkillPanelButton));
+        skills.m_EquipBtn.GetComponent<SkillPanelButton>().m_Function = "equip";
+        Add<UILabel>("label", skills.m_EquipBtn);
+        skills.m_CurrencyIcon = Add<UISprite>("currency", sv);
+        skills.m_ScrollParent = Obj("Grid", Obj("Scroll", sv, typeof(UIScrollView)), typeof(UIGrid));
+        GameObject plate = Host.MakePrefab(new GameObject("ScrollSkillPlate"));
+        SkillInfoView pv = plate.AddComponent<SkillInfoView>();
+        pv.BG = Obj("bg", plate);
+        pv.Exclamation = Obj("exclamation", plate);
+        pv.Icon = Add<UISprite>("icon", plate);
+        pv.SkillName = Add<UILabel>("name", plate);
+        pv.Level = Add<UILabel>("level", plate);
+        pv.LvUp = Add<ParticleSystem>("lv-up", plate);
+        Host.RegisterPrefab("Prefabs/UI/ScrollSkillPlate", plate);
+
+        // The shop: the box tiles, the box info popup with its previews and buy buttons, and the open-box popup.
+        ShopSys shop = Obj("Shop", root, typeof(ShopSys), typeof(AudioSource)).GetComponent<ShopSys>();
+        shop.m_ScrollParent = ui["shop-grid"] = Obj("Grid", ui["shop"], typeof(UIGrid));
+        GameObject tile = Host.MakePrefab(new GameObject("ShopBox"));
+        tile.SetActive(false);
+        BoxTile(tile);
+        shop.m_BoxPrefab = tile;
+        ShopBoxInfo boxInfo = Add<ShopBoxInfo>("BoxInfo", root);
+        GameObject bi = shop.m_BoxInfoPanel = ui["box-info"] = boxInfo.gameObject;
+        boxInfo.m_IconCurrency1 = Add<UISprite>("icon-currency-1", bi);
+        boxInfo.m_IconCurrency10 = Add<UISprite>("icon-currency-10", bi);
+        boxInfo.m_LbCurrency1 = Add<UILabel>("lb-currency-1", bi);
+        boxInfo.m_LbCurrency10 = Add<UILabel>("lb-currency-10", bi);
+        boxInfo.m_LbSaleOff1 = Add<UILabel>("lb-sale-1", bi);
+        boxInfo.m_LbSaleOff10 = Add<UILabel>("lb-sale-10", bi);
+        boxInfo.m_LbDescription = Add<UILabel>("lb-description", bi);
+        GameObject infoTile = Obj("box", bi);
+        infoTile.SetActive(false);
+        boxInfo.m_ViewBox = BoxTile(infoTile);
+        boxInfo.m_Goods = new BoxGoodView[4];
+        for (int i = 0; i < boxInfo.m_Goods.Length; i++)
+        {
+            BoxGoodView g = boxInfo.m_Goods[i] = Add<BoxGoodView>("good-" + i, bi);
+            g.m_Bg = Add<UISprite>("bg", g.gameObject);
+            g.m_Icon = Add<UISprite>("icon", g.gameObject);
+            g.m_Arrow = Add<UISprite>("arrow", g.gameObject);
+            g.m_LbChange = Add<UILabel>("lb-change", g.gameObject);
+        }
+        (ui["buy-1"] = Obj("buy-1", bi, typeof(ShopBuyButton))).GetComponent<ShopBuyButton>().amount = 1;
+        (ui["buy-10"] = Obj("buy-10", bi, typeof(ShopBuyButton))).GetComponent<ShopBuyButton>().amount = 10;
+        bi.SetActive(false);
+        OpenBoxPanel open = Obj("OpenBox", root, typeof(AudioSource), typeof(OpenBoxPanel)).GetComponent<OpenBoxPanel>();
+        open.m_ScrollParent = Obj("Rewards", Obj("RewardPanel", open.gameObject, typeof(UIPanel)), typeof(UITable));
+        GameObject unbox = Host.MakePrefab(new GameObject("Unbox"));
+        unbox.AddComponent<UISprite>();
+        unbox.AddComponent<TweenScale>();
+        unbox.AddComponent<TweenAlpha>();
+        Add<UILabel>("lb-name", unbox);
+        Add<UISprite>("bg", unbox);
+        open.m_ObjectUnbox = unbox;
+        open.m_BtnExit = ui["open-exit"] = Obj("btn-exit", open.gameObject, typeof(OpenBoxDisable));
+        open.m_Eff = Obj("eff", open.gameObject, typeof(ParticleSystem)).transform;
+        open.m_CameraTween = uiCam.GetComponent<TweenRotation>();
+        bag.m_OpenBox = ui["open-box"] = open.gameObject;
+        open.gameObject.SetActive(false);
+
+        ui["back"] = Obj("btn-back", root, typeof(PersonalBackButton));
+        root.SetActive(true);
+    }
+
+    /// <summary>A registered account with a warrior on the server (changed by setup first), signed in, the character picked as
+    /// the main menu does.</summary>
+    void SignIn(Action setup = null)
+    {
+        lock (Server.State)
+        {
+            account = Server.State.NewAccount("p" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@mail.test", "secret123");
+            hero = Server.State.NewCharacter(account, "Hero", "warrior");
+            if (setup != null) setup();
+        }
+        PlayerPrefsX.SetString("email", account.Email);
+        PlayerPrefsX.SetString("token", account.Token);
+        StartGame();
+        Account.Instance.CurrentCharacter.Character.ReloadCurrentPlayerData();
+    }
+
+    ItemRecord Give(string typeId, int star = 1, int exp = 0)
+    {
+        ItemRecord item = new ItemRecord { Id = Server.State.NewId("item"), TypeId = typeId, Star = star, Exp = exp };
+        hero.Items.Add(item);
+        return item;
+    }
+
+    /// <summary>From a map holding the top button of the tab, as a player taps it, to the Personal scene with the loading
+    /// screen gone.</summary>
+    void OpenPersonal(string tab)
+    {
+        SceneBuilders["Map"] = delegate() {
+            GameObject b = Obj("top-" + tab, null, typeof(MapTopBtn));
+            b.GetComponent<MapTopBtn>().m_btnName = tab;
+            b.SetActive(true);
+        };
+        Application.LoadLevel("Map");
+        RunFrames(2);
+        UICamera.Touch(UnityEngine.Object.FindObjectOfType<MapTopBtn>().gameObject);
+        Assert.True(Run(delegate() { return LoadedScenes.Contains("Personal") && UnityEngine.Object.FindObjectOfType<LoadingScene>() == null; }), AlertText);
+    }
+
+    // The bag slot of an item or avatar id.
+    ItemSlotView Slot(string id)
+    {
+        foreach (Transform t in ui["bag-grid"].transform)
+        {
+            ItemSlotView s = t.GetComponent<ItemSlotView>();
+            if ((s.itemData != null && s.itemData.ID == id) || (s.avatarData != null && s.avatarData.ID == id)) return s;
+        }
+        return null;
+    }
+
+    static int Shown(GameObject parent)
+    {
+        int n = 0;
+        foreach (Transform t in parent.transform) if (t.gameObject.activeSelf) n++;
+        return n;
+    }
+
+    static bool Enabled(GameObject button) { return button.GetComponent<UIButton>().isEnabled; }
+
+    // Runs until the request sent last is answered (nothing waits in ServerHelper).
+    static void Answered() { RunFrames(1); Assert.True(Run(delegate() { return !ServerHelper.Instance.m_IsRequesting; })); RunFrames(2); }
+
+    void Confirm(string expected = null)
+    {
+        Assert.True(Run(delegate() { return AlertText != null; }));
+        if (expected != null) Assert.Equal(expected, AlertText);
+        PressAlert("Yes");
+        Answered();
+    }
+
+    [Fact]
+    public void J19_TheMapsBagButtonOpensThePersonalScreenWithStatsTabsAndBack()
+    {
+        SignIn();
+        PlayerPrefsX.SetBool("hasNewItem-" + hero.Id, true);
+        OpenPersonal("bag");
+        Assert.True(ui["bag"].activeInHierarchy);
+        Assert.False(ui["shop"].activeInHierarchy);
+        Assert.False(PlayerPrefsX.GetBool("hasNewItem-" + hero.Id, true));
+        Assert.Equal("[11e824]6/20", ui["bag"].GetComponentInChildren<UILabel>().text);
+        // Warrior level 1 (HP 300, MP 80, attack 30, defense 20) with its starting gear (+10 attack, +40 HP, +10 defense).
+        Assert.Equal("340\n80\n40\n30\n10.0%\n150.0%\n5.0%\n10.0%\n10.0%", stats.text);
+        Assert.Equal("Lv1", ui["level"].GetComponent<UILabel>().text);
+        Assert.Equal("1000", ui["money"].GetComponentInChildren<UILabel>().text);
+
+        UICamera.Touch(ui["tab-skill"]);
+        RunFrames(5);
+        Assert.True(ui["skill"].activeInHierarchy);
+        Assert.False(ui["bag"].activeInHierarchy);
+        Assert.Equal(3, Shown(SkillsSys.Instance.m_ScrollParent));
+        Assert.StartsWith("[00ffff]Lv1[-]", SkillsSys.Instance.m_CurrentLv.text);
+
+        ui["back"].SendMessage("OnClick");
+        Assert.True(Run(delegate() { return LoadedScenes.FindAll(s => s == "Map").Count == 2; }));
+        Global.DestroyLoadingImmediate = true; // as the map does once its MapNotification is answered
+        Assert.True(Run(delegate() { return UnityEngine.Object.FindObjectOfType<LoadingScene>() == null; }));
+    }
+
+    [Fact]
+    public void J20_TheBagEquipsGearAndAvatarsSellsAndBuysSlots()
+    {
+        ItemRecord better = null, oldSword = null;
+        AvatarRecord robe = null;
+        SignIn(delegate() {
+            account.Gold = 5000;
+            oldSword = hero.Items.Find(i => i.TypeId == "it-warrior-weapon-1");
+            better = Give("it-warrior-weapon-1", 3);
+            robe = new AvatarRecord { Id = Server.State.NewId("avatar"), Name = "Dragon Robe", ClassKey = "warrior", SellPrice = 300, SellCurrency = "gold" };
+            hero.Avatars.Add(robe);
+        });
+        OpenPersonal("bag");
+        Assert.Equal(8, ui["bag-grid"].transform.childCount);
+        Assert.False(Enabled(ui["btn-equip"]));
+
+        UICamera.Touch(Slot(better.Id).gameObject);
+        Assert.StartsWith("340\n80\n[00ff00]42 (+2)[-]\n", stats.text);
+        Assert.True(Enabled(ui["btn-equip"]) && Enabled(ui["btn-sell"]));
+        ui["btn-equip"].SendMessage("OnClick");
+        Answered();
+        lock (Server.State) Assert.True(better.IsEquipped && !oldSword.IsEquipped);
+        Assert.Equal(better.Id, Account.Instance.CurrentCharacter.Items.CharacterWeaponEquipped.ID);
+        Assert.StartsWith("340\n80\n42\n", stats.text);
+        Assert.Equal("Layout/bg-item-slot-uncommon", ui["weapon-slot"].transform.FindChild("bg").GetComponent<UISprite>().spriteName);
+        Assert.StartsWith(Constants.GET_PREFIX_EUIPPED_BY_ITEM("weapon"), Slot(better.Id).name);
+        Assert.False(Enabled(ui["btn-equip"]) || Enabled(ui["btn-sell"]));
+
+        UICamera.Touch(Slot(robe.Id).gameObject);
+        ui["btn-equip"].SendMessage("OnClick");
+        Answered();
+        lock (Server.State) Assert.True(robe.IsEquipped && !hero.Avatars[0].IsEquipped);
+        Assert.Equal(robe.Id, Account.Instance.CurrentCharacter.Items.CharacterAvatarEquipped.ID);
+
+        UICamera.Touch(Slot(oldSword.Id).gameObject);
+        ui["btn-info"].SendMessage("OnClick");
+        Assert.Equal("[808080]Old Sword[-]", ui["info"].GetComponentInChildren<UILabel>().text);
+        ui["btn-sell"].SendMessage("OnClick");
+        Answered();
+        lock (Server.State) Assert.Equal(5050, account.Gold);
+        Assert.Equal(5050, Account.Instance.Gold);
+        Assert.DoesNotContain(hero.Items, i => i.Id == oldSword.Id);
+        Assert.Null(Slot(oldSword.Id));
+        Assert.Equal("[11e824]7/20", ui["bag"].GetComponentInChildren<UILabel>().text);
+        Assert.False(Enabled(ui["btn-sell"]) || Enabled(ui["btn-info"]));
+
+        ui["btn-buy-slot"].SendMessage("OnClick");
+        Confirm("Buy Item Slot");
+        lock (Server.State) Assert.Equal(22, hero.ItemSlots);
+        Assert.Equal(3050, Account.Instance.Gold);
+        Assert.Equal("[11e824]7/22", ui["bag"].GetComponentInChildren<UILabel>().text);
+    }
+}
