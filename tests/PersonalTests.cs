@@ -1,6 +1,7 @@
 // J19–J24: the personal screen (tabs and stats, bag, forge, evolution, skills, shop), entered from the map's top buttons.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -17,6 +18,7 @@ public class PersonalTests : GameTest
     {
         // Static scene state the engine reset leaves behind (a scene change would clear it).
         PersonalBackButton.PrevScene.Clear();
+        typeof(LoadingScene).GetField("oneTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         PlayerInfoItemSlot.m_Character = null;
         PlayerLevelLabel.m_Character = null;
         SceneBuilders["Personal"] = BuildPersonal;
@@ -301,6 +303,51 @@ public class PersonalTests : GameTest
     // Runs until the request sent last is answered (nothing waits in ServerHelper).
     static void Answered() { RunFrames(1); Assert.True(Run(delegate() { return !ServerHelper.Instance.m_IsRequesting; })); RunFrames(2); }
 
+    /// <summary>Runs until the scene a button left for is loaded, and lets its loading screen go as that scene's script does.</summary>
+    void LeaveTo(string scene)
+    {
+        Assert.True(Run(delegate() { return LoadedScenes.LastIndexOf(scene) > LoadedScenes.IndexOf("Personal"); }));
+        Global.DestroyLoadingImmediate = true;
+        Assert.True(Run(delegate() { return UnityEngine.Object.FindObjectOfType<LoadingScene>() == null; }));
+    }
+
+    GameObject Tribute(string id)
+    {
+        foreach (Transform t in ForcePanel.Instance.m_TributeParent.transform)
+            if (t.GetComponent<ItemSlotView>().itemData.ID == id) return t.gameObject;
+        return null;
+    }
+
+    /// <summary>Taps the item's bag slot, then the upgrade button, and lets the forge's tribute list start.</summary>
+    void OpenForge(string itemId)
+    {
+        UICamera.Touch(Slot(itemId).gameObject);
+        ui["btn-upgrade"].SendMessage("OnClick");
+        RunFrames(2);
+    }
+
+    // The client's gold, gems, items, materials and soul stones, and the bag grid, agree with the server's.
+    void BagMatchesServer()
+    {
+        CharacterStruct me = Account.Instance.CurrentCharacter;
+        int materials = 0;
+        foreach (List<string> ids in me.Misc.CharacterMaterials.Values) materials += ids.Count;
+        lock (Server.State)
+        {
+            Assert.Equal(new[] { account.Gold, account.Gem, hero.Items.Count, hero.Materials.Count, hero.SoulStones.Count },
+                new[] { Account.Instance.Gold, Account.Instance.Gem, me.Items.CharacterItems.Count, materials, me.Misc.CharacterSoulStone.Count });
+            Assert.Equal(hero.Items.Count + hero.Avatars.Count + new HashSet<string>(hero.Materials.Values).Count + (hero.SoulStones.Count > 0 ? 1 : 0),
+                Shown(ui["bag-grid"]));
+        }
+    }
+
+    static void Notice(string text)
+    {
+        Assert.True(Run(delegate() { return AlertText != null; }));
+        Assert.Equal(text, AlertText);
+        PressAlert("OK");
+    }
+
     void Confirm(string expected = null)
     {
         Assert.True(Run(delegate() { return AlertText != null; }));
@@ -332,9 +379,7 @@ public class PersonalTests : GameTest
         Assert.StartsWith("[00ffff]Lv1[-]", SkillsSys.Instance.m_CurrentLv.text);
 
         ui["back"].SendMessage("OnClick");
-        Assert.True(Run(delegate() { return LoadedScenes.FindAll(s => s == "Map").Count == 2; }));
-        Global.DestroyLoadingImmediate = true; // as the map does once its MapNotification is answered
-        Assert.True(Run(delegate() { return UnityEngine.Object.FindObjectOfType<LoadingScene>() == null; }));
+        LeaveTo("Map");
     }
 
     [Fact]
@@ -348,9 +393,12 @@ public class PersonalTests : GameTest
             better = Give("it-warrior-weapon-1", 3);
             robe = new AvatarRecord { Id = Server.State.NewId("avatar"), Name = "Dragon Robe", ClassKey = "warrior", SellPrice = 300, SellCurrency = "gold" };
             hero.Avatars.Add(robe);
+            hero.Materials[Server.State.NewId("material")] = "mt-1";
+            hero.Materials[Server.State.NewId("material")] = "mt-1";
+            hero.SoulStones.Add(Server.State.NewId("soulstone"));
         });
         OpenPersonal("bag");
-        Assert.Equal(8, ui["bag-grid"].transform.childCount);
+        Assert.Equal(10, ui["bag-grid"].transform.childCount);
         Assert.False(Enabled(ui["btn-equip"]));
 
         UICamera.Touch(Slot(better.Id).gameObject);
@@ -376,17 +424,270 @@ public class PersonalTests : GameTest
         Assert.Equal("[808080]Old Sword[-]", ui["info"].GetComponentInChildren<UILabel>().text);
         ui["btn-sell"].SendMessage("OnClick");
         Answered();
-        lock (Server.State) Assert.Equal(5050, account.Gold);
-        Assert.Equal(5050, Account.Instance.Gold);
-        Assert.DoesNotContain(hero.Items, i => i.Id == oldSword.Id);
         Assert.Null(Slot(oldSword.Id));
-        Assert.Equal("[11e824]7/20", ui["bag"].GetComponentInChildren<UILabel>().text);
         Assert.False(Enabled(ui["btn-sell"]) || Enabled(ui["btn-info"]));
+        // A material sells one unit of its stack, the soul stone its slot; each for its sell price.
+        foreach (string prefix in new[] { Constants.ITEM_PREFIX_MATERIAL, Constants.ITEM_PREFIX_SOUL_STONE })
+        {
+            foreach (Transform t in ui["bag-grid"].transform) if (t.name.StartsWith(prefix)) UICamera.Touch(t.gameObject);
+            Assert.False(Enabled(ui["btn-equip"]));
+            ui["btn-sell"].SendMessage("OnClick");
+            Answered();
+        }
+        lock (Server.State) Assert.Equal(5000 + 50 + 50 + 30, account.Gold);
+        BagMatchesServer();
+        Assert.Equal("[11e824]8/20", ui["bag"].GetComponentInChildren<UILabel>().text);
 
         ui["btn-buy-slot"].SendMessage("OnClick");
         Confirm("Buy Item Slot");
         lock (Server.State) Assert.Equal(22, hero.ItemSlots);
-        Assert.Equal(3050, Account.Instance.Gold);
-        Assert.Equal("[11e824]7/22", ui["bag"].GetComponentInChildren<UILabel>().text);
+        Assert.Equal(3130, Account.Instance.Gold);
+        Assert.Equal("[11e824]8/22", ui["bag"].GetComponentInChildren<UILabel>().text);
+    }
+
+    [Fact]
+    public void J21_FusingAddsTheTributesExpForItsCostOrFailsAndLosesTheTribute()
+    {
+        ItemRecord sword = null, tribute = null, sixStar = null, weak = null;
+        SignIn(delegate() {
+            sword = hero.Items.Find(i => i.TypeId == "it-warrior-weapon-1");
+            tribute = Give("it-warrior-weapon-1", 1, 50);
+            sixStar = Give("it-warrior-weapon-1", 6);
+            weak = Give("it-warrior-weapon-1");
+        });
+        OpenPersonal("bag");
+        OpenForge(sword.Id);
+        ForcePanel force = ForcePanel.Instance;
+        Assert.Equal(3, force.m_TributeParent.transform.childCount);
+        UICamera.Touch(Tribute(tribute.Id));
+        // (100 + 0.65 × 50) EXP for UPGRADE_ITEM_COST(level_required 1, level 0) gold.
+        Assert.Equal("0/200 [ffee99](+132)[-]", force.m_LbEXP.text);
+        Assert.Equal("200", force.m_LbCost.text);
+        ui["btn-fuse"].SendMessage("OnClick");
+        Answered();
+        lock (Server.State) Assert.Equal(new[] { 132, 800, 0 }, new[] { sword.Exp, account.Gold, hero.Items.FindAll(i => i == tribute).Count });
+        Assert.Equal(132, Account.Instance.CurrentCharacter.Items.CharacterWeaponEquipped.EXP);
+        Assert.Equal("132/200", force.m_LbEXP.text);
+        Assert.Null(Slot(tribute.Id));
+        BagMatchesServer();
+
+        // A tribute five stars below the item fails: it is used up and the cost paid, the item gains nothing.
+        force.OnClickOut();
+        OpenForge(sixStar.Id);
+        UICamera.Touch(Tribute(weak.Id));
+        ui["btn-fuse"].SendMessage("OnClick");
+        Answered();
+        Assert.True(force.m_FailLb.gameObject.activeSelf);
+        lock (Server.State) Assert.Equal(new[] { 0, 600 }, new[] { sixStar.Exp, account.Gold });
+        Assert.Equal("0/1200", force.m_LbEXP.text);
+        Assert.Null(Slot(weak.Id));
+        BagMatchesServer();
+    }
+
+    [Fact]
+    public void J21_RankUpTakesTheTwinAndSoulStonesWhichAreBoughtUpToTheNeed()
+    {
+        ItemRecord target = null, twin = null;
+        SignIn(delegate() {
+            account.Gold = 5000;
+            target = Give("it-warrior-weapon-1", 2, 400);
+            twin = Give("it-warrior-weapon-1", 2, 400);
+        });
+        OpenPersonal("bag");
+        OpenForge(target.Id);
+        ForcePanel force = ForcePanel.Instance;
+        Assert.False(ui["btn-fuse"].collider.enabled);
+        Assert.Equal(1, force.m_TributeParent.transform.childCount);
+        UICamera.Touch(Tribute(twin.Id));
+        UILabel stones = force.m_SoulStoneSlot.GetComponentInChildren<UILabel>();
+        Assert.Equal("0/2", stones.text);
+        Assert.True(ui["btn-rankup"].collider.enabled);
+        ui["btn-rankup"].SendMessage("OnClick");
+        Notice("Rankup not enough soulstone");
+
+        force.BuySoulStone();
+        Confirm();
+        Assert.Equal("2/2", stones.text);
+        BagMatchesServer();
+        force.BuySoulStone();
+        Notice("Cannot buy more");
+
+        ui["btn-rankup"].SendMessage("OnClick");
+        Answered();
+        // RANKUP_SOUL_STONE_AMOUNT(1, 2) stones at 3 gems, RANKUP_ITEM_COST(1, 3) gold; one property more.
+        lock (Server.State) Assert.Equal(new[] { 3, 1, 50 - 6, 5000 - 3000 }, new[] { target.Star, target.Effects.Count, account.Gem, account.Gold });
+        Assert.Equal(3, force.getItem.Star);
+        Assert.Single(force.getItem.Passive);
+        BagMatchesServer();
+    }
+
+    [Fact]
+    public void J22_EvolvingTakesTheMaterialsWhichAreBoughtUpToTheNeed()
+    {
+        ItemRecord sword = null;
+        SignIn(delegate() {
+            account.Gold = 10000;
+            sword = Give("it-warrior-weapon-1", 1, 200);
+        });
+        OpenPersonal("bag");
+        OpenForge(sword.Id);
+        ui["btn-evolve"].SendMessage("OnClick");
+        EvolutionPanel evo = EvolutionPanel.Instance;
+        UILabel amount = ui["material-0"].GetComponentInChildren<UILabel>();
+        Assert.Equal("0/2", amount.text);
+        Assert.Equal("6000", evo.m_LbCost.text);
+        evo.EvolveItem();
+        Notice("Evolve not enough material");
+
+        ui["material-0"].SendMessage("OnClick");
+        Confirm();
+        Assert.Equal("2/2", amount.text);
+        BagMatchesServer();
+        ui["material-0"].SendMessage("OnClick");
+        Notice("Cannot buy more");
+
+        evo.EvolveItem();
+        Answered();
+        lock (Server.State) Assert.Equal(new object[] { "it-warrior-weapon-2", 100, 4000 }, new object[] { sword.TypeId, sword.Exp, account.Gold });
+        Assert.Equal("Fine Sword", ForcePanel.Instance.getItem.data.Name);
+        Assert.Equal("0/4", amount.text);
+        BagMatchesServer();
+    }
+
+    [Fact]
+    public void J23_SkillsAreUpgradedLearnedAndEquippedAndTheOrderIsSavedOnBack()
+    {
+        SignIn(delegate() { account.Gem = 200; });
+        OpenPersonal("skill");
+        SkillsSys skills = SkillsSys.Instance;
+        // Fast Sword at level 1: level 2 unlocks at character level 3, so the level-1 character pays 15 gems a missing level.
+        Assert.Equal("[66f7e3]30[-]", skills.m_Price.text);
+        skills.m_UpgradeBtn.SendMessage("OnClick");
+        Answered();
+        Assert.Equal("[66f7e3]60[-]", skills.m_Price.text);
+        skills.m_UpgradeBtn.SendMessage("OnClick");
+        Answered();
+        Assert.Equal("Max", skills.m_UpgradeBtn.text);
+        skills.m_UpgradeBtn.SendMessage("OnClick");
+        Notice("Skill max level");
+
+        foreach (Transform plate in skills.m_ScrollParent.transform)
+            if (plate.gameObject.activeSelf && plate.GetComponent<SkillInfoView>().m_SkillIndex == 1) UICamera.Touch(plate.gameObject);
+        Assert.Equal("Learn", skills.m_UpgradeBtn.text);
+        skills.m_UpgradeBtn.SendMessage("OnClick");
+        Answered();
+        UICamera.Touch(skills.m_Slots[1].gameObject);
+        skills.m_EquipBtn.SendMessage("OnClick");
+        Assert.Equal("Unequip", skills.m_EquipBtn.GetComponentInChildren<UILabel>().text);
+        Assert.Equal(200 - 30 - 60 - 45, Account.Instance.Gem);
+
+        ui["back"].SendMessage("OnClick");
+        LeaveTo("Map");
+        lock (Server.State)
+            Assert.Equal(new[] { 3, 1, 1, 2, 0, 0, 65 }, new[] { hero.ActiveSkills[0].Level, hero.ActiveSkills[0].EquipOrder, hero.ActiveSkills[1].Level,
+                hero.ActiveSkills[1].EquipOrder, hero.ActiveSkills[2].Level, hero.ActiveSkills[2].EquipOrder, account.Gem });
+    }
+
+    [Fact]
+    public void J24_TheShopOpensABoxFreeThenTenForTheirPriceIntoTheBag()
+    {
+        SignIn(delegate() { account.Gold = 10000; });
+        OpenPersonal("shop");
+        Assert.Equal(2, Shown(ui["shop-grid"]));
+        ShopBoxView wooden = ui["shop-grid"].transform.FindChild("0 box-1").GetComponent<ShopBoxView>();
+        RunFrames(2);
+        Assert.Equal("[00fff6]Free[-] (0/5)", wooden.m_lbTime.text);
+        UICamera.Touch(wooden.gameObject);
+        ShopBoxInfo info = ui["box-info"].GetComponent<ShopBoxInfo>();
+        Assert.Equal(new[] { "[ffff00]Free[-]", "[ffff00]4500[-]" }, new[] { info.m_LbCurrency1.text, info.m_LbCurrency10.text });
+        Assert.Equal(new[] { "Consume/goldpack", "Consume/Material/ironore", "Equip/weapon/oldsword" },
+            new[] { info.m_Goods[0].m_Icon.spriteName, info.m_Goods[1].m_Icon.spriteName, info.m_Goods[2].m_Icon.spriteName });
+
+        ui["buy-1"].SendMessage("OnClick");
+        Confirm();
+        Assert.True(Run(delegate() { return ui["open-exit"].activeSelf; }));
+        BagMatchesServer();
+        lock (Server.State) Assert.True(account.Gold >= 10000);
+        Assert.StartsWith("[00fff6]Free[-] in 00:04:", wooden.m_lbTime.text);
+        Assert.Equal("[ffff00]500[-]", info.m_LbCurrency1.text);
+
+        ui["buy-10"].SendMessage("OnClick");
+        Confirm();
+        Assert.True(Run(delegate() { return ui["open-exit"].activeSelf; }, 60));
+        Assert.Equal(10, OpenBoxPanel.Instance.m_ScrollParent.transform.childCount);
+        BagMatchesServer();
+        lock (Server.State) Assert.Equal(1, hero.BoxFreeUsed["box-1"]);
+        ui["open-exit"].SendMessage("OnClick");
+        Assert.False(ui["open-box"].activeSelf);
+    }
+
+    [Fact]
+    public void WithoutEnoughGoldOrGemsBuyingAsksToGoToThePaymentScreen()
+    {
+        ItemRecord sword = null, tribute = null;
+        SignIn(delegate() {
+            account.Gold = 100;
+            account.Gem = 10;
+            sword = hero.Items.Find(i => i.TypeId == "it-warrior-weapon-1");
+            tribute = Give("it-warrior-weapon-1");
+        });
+        OpenPersonal("bag");
+        ui["btn-buy-slot"].SendMessage("OnClick");
+        NotEnoughMoney("No");
+        OpenForge(sword.Id);
+        UICamera.Touch(Tribute(tribute.Id));
+        ui["btn-fuse"].SendMessage("OnClick");
+        NotEnoughMoney("No");
+        ForcePanel.Instance.OnClickOut();
+
+        UICamera.Touch(ui["tab-skill"]);
+        RunFrames(5);
+        SkillsSys.Instance.m_UpgradeBtn.SendMessage("OnClick");
+        NotEnoughMoney("No");
+
+        UICamera.Touch(ui["tab-shop"]);
+        RunFrames(5);
+        UICamera.Touch(ui["shop-grid"].transform.FindChild("0 box-1").gameObject);
+        ui["buy-10"].SendMessage("OnClick");
+        lock (Server.State) Assert.Equal(new[] { 100, 10, 6 }, new[] { account.Gold, account.Gem, hero.Items.Count });
+        NotEnoughMoney("Yes");
+        Assert.Equal("Payment", Global.nextScene);
+        LeaveTo("Payment");
+    }
+
+    void NotEnoughMoney(string answer)
+    {
+        Assert.True(Run(delegate() { return AlertText != null; }));
+        Assert.Equal("Not enough money", AlertText);
+        PressAlert(answer);
+    }
+
+    [Fact]
+    public void GearAboveTheLevelCannotBeEquippedAndAFullBagTakesNoBox()
+    {
+        ItemRecord fine = null;
+        SignIn(delegate() {
+            fine = Give("it-warrior-weapon-2");
+            hero.ItemSlots = 7;
+        });
+        OpenPersonal("bag");
+        ItemSlotView slot = Slot(fine.Id);
+        Assert.Equal("REQ LV5", slot.transform.FindChild("lb-required").GetComponent<UILabel>().text);
+        UICamera.Touch(slot.gameObject);
+        Assert.False(Enabled(ui["btn-equip"]));
+        ui["btn-equip"].SendMessage("OnClick");
+        BagSys.Instance.EquipItem();
+        RunFrames(10);
+        lock (Server.State) Assert.False(fine.IsEquipped);
+        Assert.False(Account.Instance.CurrentCharacter.Items.CharacterItems.Find(i => i.ID == fine.Id).IsEquipped);
+
+        UICamera.Touch(ui["tab-shop"]);
+        RunFrames(5);
+        UICamera.Touch(ui["shop-grid"].transform.FindChild("0 box-1").gameObject);
+        ui["buy-1"].SendMessage("OnClick");
+        PressAlert("Yes");
+        Notice("Full Bag");
+        RunFrames(10);
+        lock (Server.State) Assert.Equal(6, hero.Items.Count);
     }
 }
