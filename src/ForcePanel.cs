@@ -317,7 +317,7 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 
 			Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 
-			Analytics.gua.sendItemHit("Hellgate", "Soul Stone", soulStone.Price, requestJSON["materials"][0].list.Count, null, "soul_stone", soulStone.Currency);
+			Analytics.gua.sendItemHit("Hellgate", "Soul Stone", soulStone.Price, requestJSON["materials"][0]["ids"].Count, null, "soul_stone", soulStone.Currency);
 
 			m_LbAmountSoulStone.text = Account.Instance.CurrentCharacter.Misc.CharacterSoulStone.Count + "/" + Constants.RANKUP_SOUL_STONE_AMOUNT(m_Item.data.LevelRequired, m_Item.Star);
 

@@ -52,18 +52,24 @@ public class PersonalTests : GameTest
         return go.transform;
     }
 
+    /// <summary>Sets each named field of c (a GameObject, Transform or component) to a new child named after it.</summary>
+    static T Fill<T>(T c, params string[] fields) where T : Component
+    {
+        foreach (string f in fields)
+        {
+            FieldInfo fi = c.GetType().GetField(f);
+            bool bare = fi.FieldType == typeof(GameObject) || fi.FieldType == typeof(Transform);
+            GameObject child = Obj(f, c.gameObject, bare ? new Type[0] : new[] { fi.FieldType });
+            fi.SetValue(c, fi.FieldType == typeof(GameObject) ? child : bare ? child.transform : (object)child.GetComponent(fi.FieldType));
+        }
+        return c;
+    }
+
     // A shop box tile: its price, free countdown, sale mark and exclamation.
     static ShopBoxView BoxTile(GameObject go)
     {
         go.AddComponent<BoxCollider>();
-        ShopBoxView v = go.AddComponent<ShopBoxView>();
-        v.m_IconCurrency = Add<UISprite>("icon-currency", go);
-        v.m_LbCurrency = Add<UILabel>("lb-currency", go);
-        v.m_lbTime = Add<UILabel>("lb-time", go);
-        v.m_Exclamation = Obj("exclamation", go);
-        v.m_SaleOff = Obj("sale-off", go);
-        v.m_BtnTime = Obj("btn-time", go);
-        return v;
+        return Fill(go.AddComponent<ShopBoxView>(), "m_IconCurrency", "m_LbCurrency", "m_lbTime", "m_Exclamation", "m_SaleOff", "m_BtnTime");
     }
 
     /// <summary>The Personal scene as its file holds it: the tab buttons over the bag, skill and shop views (their systems stay
@@ -87,12 +93,8 @@ public class PersonalTests : GameTest
         Add<UISprite>("bg", ui["weapon-slot"]);
         ui["level"] = Obj("Level", root, typeof(UILabel), typeof(PlayerLevelLabel));
         ui["level"].GetComponent<PlayerLevelLabel>().m_levelName = "Level";
-        MoneyStatView money = Add<MoneyStatView>("Money", root);
-        money.m_LbGold = Add<UILabel>("gold", money.gameObject);
-        money.m_LbGem = Add<UILabel>("gem", money.gameObject);
-        money.m_LbHonor = Add<UILabel>("honor", money.gameObject);
-        money.m_LbEnergy = Add<UILabel>("energy", money.gameObject);
-        ui["money"] = money.gameObject;
+        ui["money"] = Obj("Money", root, typeof(MoneyStatView));
+        Fill(ui["money"].GetComponent<MoneyStatView>(), "m_LbGold", "m_LbGem", "m_LbHonor", "m_LbEnergy");
 
         GameObject skillSys = Obj("Skills", root, typeof(SkillsSys), typeof(AudioSource));
         foreach (string tab in new[] { "bag", "skill", "shop" })
@@ -105,7 +107,7 @@ public class PersonalTests : GameTest
             b.AddComponent<UIToggledObjects>().activate.Add(ui[tab]);
             Obj("exclamation", b).SetActive(false);
             foreach (KeyValuePair<string, object> f in new Dictionary<string, object> { { "m_btnName", tab }, { "m_BtnSelected", toggle }, { "m_SkillPanel", skillSys } })
-                top.GetType().GetField(f.Key).SetValue(top, f.Value);
+                top.GetType().GetField(f.Key).SetValue(top, f.Value); // PersonalTopBtn is internal to the game
         }
 
         // The bag: its grid, capacity and buttons (the upgrade button hands the selected slot to the forge).
@@ -130,26 +132,17 @@ public class PersonalTests : GameTest
         // The forge.
         ForcePanel force = Add<ForcePanel>("Force", root);
         GameObject fp = force.gameObject;
-        force.m_LbCost = Add<UILabel>("lb-cost", fp);
-        force.m_LbQuality = Add<UILabel>("lb-quality", fp);
-        force.m_LbLevel = Add<UILabel>("lb-level", fp);
-        force.m_LbValue = Add<UILabel>("lb-value", fp);
-        force.m_LbProperty = Add<UILabel>("lb-property", fp);
-        force.m_LbEXP = Add<UILabel>("lb-exp", fp);
+        Fill(force, "m_LbCost", "m_LbQuality", "m_LbLevel", "m_LbValue", "m_LbProperty", "m_LbEXP", "m_SoulStoneSlot", "m_SuccessLb", "m_FailLb", "m_ItemEff1");
         Add<UISprite>("progress-bar", force.m_LbEXP.gameObject);
         Add<UISprite>("pre-apply-progress-bar", force.m_LbEXP.gameObject);
+        Add<UILabel>("lb-material-amount", force.m_SoulStoneSlot.gameObject);
         force.m_OriginalItem = ItemView("original", fp);
         force.m_TributeItem = ItemView("tribute", fp);
-        force.m_SoulStoneSlot = Add<UISprite>("soul-stone", fp);
-        Add<UILabel>("lb-material-amount", force.m_SoulStoneSlot.gameObject);
         Obj("bg-material-item", fp);
         foreach (string n in new[] { "fuse", "evolve", "rankup" })
             (ui["btn-" + n] = Obj("btn-" + n, fp, typeof(UIButton), typeof(BoxCollider), typeof(ForceButton))).GetComponent<ForceButton>().m_BtnName = n;
         force.m_TributeParent = Obj("Tributes", Obj("TributeScroll", fp, typeof(UIScrollView)), typeof(UITable));
         force.m_TributeSlotPrefab = slot;
-        force.m_SuccessLb = Add<TweenScale>("lb-success", fp);
-        force.m_FailLb = Add<TweenScale>("lb-fail", fp);
-        force.m_ItemEff1 = Add<ParticleSystem>("eff", fp);
 
         // Evolution, with one material slot (each item kind has one evolution material here).
         EvolutionPanel evo = Add<EvolutionPanel>("Evolution", root);
@@ -170,26 +163,15 @@ public class PersonalTests : GameTest
         skills.m_SlotParent = Obj("Slots", sv);
         skills.m_Slots = new SkillSlot[5];
         for (int i = 0; i < 5; i++) skills.m_Slots[i] = Obj("slot-" + i, skills.m_SlotParent, typeof(UISprite), typeof(SkillSlot)).GetComponent<SkillSlot>();
-        skills.m_SlotBG = Obj("slot-bg", sv).transform;
-        skills.m_CurrentLv = Add<UILabel>("lb-current", sv);
-        skills.m_NextLv = Add<UILabel>("lb-next", sv);
-        skills.m_Description = Add<UILabel>("lb-description", sv);
-        skills.m_Price = Add<UILabel>("lb-price", sv);
+        Fill(skills, "m_SlotBG", "m_CurrentLv", "m_NextLv", "m_Description", "m_Price", "m_CurrencyIcon");
         skills.m_UpgradeBtn = Obj("btn-upgrade", sv, typeof(UILabel), typeof(BoxCollider), typeof(SkillPanelButton)).GetComponent<UILabel>();
         skills.m_UpgradeBtn.GetComponent<SkillPanelButton>().m_Function = "upgrade";
         skills.m_EquipBtn = Obj("btn-equip", sv, typeof(UIButton), typeof(BoxCollider), typeof(SkillPanelButton));
         skills.m_EquipBtn.GetComponent<SkillPanelButton>().m_Function = "equip";
         Add<UILabel>("label", skills.m_EquipBtn);
-        skills.m_CurrencyIcon = Add<UISprite>("currency", sv);
         skills.m_ScrollParent = Obj("Grid", Obj("Scroll", sv, typeof(UIScrollView)), typeof(UIGrid));
         GameObject plate = Host.MakePrefab(new GameObject("ScrollSkillPlate"));
-        SkillInfoView pv = plate.AddComponent<SkillInfoView>();
-        pv.BG = Obj("bg", plate);
-        pv.Exclamation = Obj("exclamation", plate);
-        pv.Icon = Add<UISprite>("icon", plate);
-        pv.SkillName = Add<UILabel>("name", plate);
-        pv.Level = Add<UILabel>("level", plate);
-        pv.LvUp = Add<ParticleSystem>("lv-up", plate);
+        Fill(plate.AddComponent<SkillInfoView>(), "BG", "Exclamation", "Icon", "SkillName", "Level", "LvUp");
         Host.RegisterPrefab("Prefabs/UI/ScrollSkillPlate", plate);
 
         // The shop: the box tiles, the box info popup with its previews and buy buttons, and the open-box popup.
@@ -201,25 +183,13 @@ public class PersonalTests : GameTest
         shop.m_BoxPrefab = tile;
         ShopBoxInfo boxInfo = Add<ShopBoxInfo>("BoxInfo", root);
         GameObject bi = shop.m_BoxInfoPanel = ui["box-info"] = boxInfo.gameObject;
-        boxInfo.m_IconCurrency1 = Add<UISprite>("icon-currency-1", bi);
-        boxInfo.m_IconCurrency10 = Add<UISprite>("icon-currency-10", bi);
-        boxInfo.m_LbCurrency1 = Add<UILabel>("lb-currency-1", bi);
-        boxInfo.m_LbCurrency10 = Add<UILabel>("lb-currency-10", bi);
-        boxInfo.m_LbSaleOff1 = Add<UILabel>("lb-sale-1", bi);
-        boxInfo.m_LbSaleOff10 = Add<UILabel>("lb-sale-10", bi);
-        boxInfo.m_LbDescription = Add<UILabel>("lb-description", bi);
+        Fill(boxInfo, "m_IconCurrency1", "m_IconCurrency10", "m_LbCurrency1", "m_LbCurrency10", "m_LbSaleOff1", "m_LbSaleOff10", "m_LbDescription");
         GameObject infoTile = Obj("box", bi);
         infoTile.SetActive(false);
         boxInfo.m_ViewBox = BoxTile(infoTile);
         boxInfo.m_Goods = new BoxGoodView[4];
         for (int i = 0; i < boxInfo.m_Goods.Length; i++)
-        {
-            BoxGoodView g = boxInfo.m_Goods[i] = Add<BoxGoodView>("good-" + i, bi);
-            g.m_Bg = Add<UISprite>("bg", g.gameObject);
-            g.m_Icon = Add<UISprite>("icon", g.gameObject);
-            g.m_Arrow = Add<UISprite>("arrow", g.gameObject);
-            g.m_LbChange = Add<UILabel>("lb-change", g.gameObject);
-        }
+            boxInfo.m_Goods[i] = Fill(Add<BoxGoodView>("good-" + i, bi), "m_Bg", "m_Icon", "m_Arrow", "m_LbChange");
         (ui["buy-1"] = Obj("buy-1", bi, typeof(ShopBuyButton))).GetComponent<ShopBuyButton>().amount = 1;
         (ui["buy-10"] = Obj("buy-10", bi, typeof(ShopBuyButton))).GetComponent<ShopBuyButton>().amount = 10;
         bi.SetActive(false);
@@ -508,6 +478,7 @@ public class PersonalTests : GameTest
         force.BuySoulStone();
         Confirm();
         Assert.Equal("2/2", stones.text);
+        Assert.Contains(Host.Log, l => l.Contains("item=Soul Stone price=3 quantity=2 "));
         BagMatchesServer();
         force.BuySoulStone();
         Notice("Cannot buy more");
