@@ -310,16 +310,14 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 			MiscItem soulStone = Account.Instance.CurrentCharacter.Misc.AddCharacterSoulStones(requestJSON["materials"][0]);
 			MonoSingleton<BagSys>.Instance.AddMisc(soulStone);
 
-			// The price is charged once per response, whatever number of stones is in the
-			// materials list.
 			if(soulStone.Currency == "gold")
-				Account.Instance.Gold -= soulStone.Price;
+				Account.Instance.Gold -= soulStone.Price * requestJSON["materials"][0]["ids"].Count;
 			else
-				Account.Instance.Gem -= soulStone.Price;
+				Account.Instance.Gem -= soulStone.Price * requestJSON["materials"][0]["ids"].Count;
 
 			Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 
-			Analytics.gua.sendItemHit("Hellgate", "Soul Stone", soulStone.Price, requestJSON["materials"][0].list.Count, null, "soul_stone", soulStone.Currency);
+			Analytics.gua.sendItemHit("Hellgate", "Soul Stone", soulStone.Price, requestJSON["materials"][0]["ids"].Count, null, "soul_stone", soulStone.Currency);
 
 			m_LbAmountSoulStone.text = Account.Instance.CurrentCharacter.Misc.CharacterSoulStone.Count + "/" + Constants.RANKUP_SOUL_STONE_AMOUNT(m_Item.data.LevelRequired, m_Item.Star);
 
