@@ -18,7 +18,6 @@ public class PersonalTests : GameTest
     {
         // Static scene state the engine reset leaves behind (a scene change would clear it).
         PersonalBackButton.PrevScene.Clear();
-        typeof(LoadingScene).GetField("oneTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         PlayerInfoItemSlot.m_Character = null;
         PlayerLevelLabel.m_Character = null;
         SceneBuilders["Personal"] = BuildPersonal;

@@ -31,6 +31,7 @@ public static class Messenger
 	public static void AddListener<T, U>(string eventType, Callback<T, U> handler) { Add(eventType, handler); }
 	public static void AddListener<T, U, V>(string eventType, Callback<T, U, V> handler) { Add(eventType, handler); }
 
+	public static void RemoveListener(string eventType, Callback handler) { Remove(eventType, handler); }
 	public static void RemoveListener<T>(string eventType, Callback<T> handler) { Remove(eventType, handler); }
 	public static void RemoveListener<T, U>(string eventType, Callback<T, U> handler) { Remove(eventType, handler); }
 	public static void RemoveListener<T, U, V>(string eventType, Callback<T, U, V> handler) { Remove(eventType, handler); }
