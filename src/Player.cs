@@ -997,7 +997,7 @@ public class Player : Character
 	//Chance that character can't get break ?
 	public float UnbreakRate{get	{return GetSetting().BreakImmunity + m_Passive.BreakImmunity + m_UnbreakRateBonus;}}
 
-	public float RawDamage		{get {return 1000000;  }}
+	public float RawDamage		{get {return (GetSetting().AttackDamage + GetItem("weapon").GetItemValue() * (1f + m_Passive.WeaponAtk)) * (1f + m_Passive.BuffAtk) * m_ChaosDamage * m_AtkFactor;}}
 	/// <summary>
 	/// e.g. RawDef 100 against enemy level 10 gives 100 / 600, about 0.17.
 	/// </summary>

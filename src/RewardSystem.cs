@@ -57,17 +57,17 @@ public class RewardSystem : MonoSingleton<RewardSystem> {
 	}
 	
 	public void PickGold() {
-		// Each pick lowers m_Gold by twice the scene order. For example, order 3 gives -6. m_Gold
+		// Each pick adds twice the scene order to m_Gold. For example, order 3 gives 6. m_Gold
 		// goes into the gold sent with the story report.
-		m_Gold -= ModelScene.Scene.Order * 2;
+		m_Gold += ModelScene.Scene.Order * 2;
 	}
 	
 	public void PickGem(int value) {
-		m_Gem -= value;
+		m_Gem += value;
 	}
 	
 	public void PickChest(int value) {
-		m_Chest -= value;
+		m_Chest += value;
 	}
 	
 	private int oldLevel;

@@ -57,7 +57,7 @@ namespace UnityEngine
         public static float time { get { return (float)(s_InFixed ? s_FixedTime : s_Time); } }
         public static float timeScale { get; set; } = 1f;
         public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelStart); } }
-        public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+        public static float realtimeSinceStartup { get { return (float)(s_Clock.Elapsed.TotalSeconds + Host.RealTimeOffset); } }
     }
 
     public static class Debug

@@ -13,6 +13,8 @@ namespace UnityEngine
         internal static readonly List<string> Levels = new List<string> { "Login" };
         static readonly List<AsyncOperation> s_Loads = new List<AsyncOperation>();
         internal static bool s_Quit;
+        /// <summary>Added to Time.realtimeSinceStartup (0 after Reset): stands for real time the host lets pass.</summary>
+        public static double RealTimeOffset;
 
         public static bool QuitRequested { get { return s_Quit; } }
 
@@ -36,6 +38,7 @@ namespace UnityEngine
             Application.s_LevelName = "";
             Application.s_LogCallback = null;
             s_Quit = false;
+            RealTimeOffset = 0;
             Input.mousePosition = Vector3.zero;
             lock (Log) Log.Clear();
             PlayerPrefs.Load();

@@ -1,0 +1,88 @@
+using UnityEngine;
+
+/// <summary>
+/// Turns the InputManager's touches into the local hero's moves: a tap runs to the touched ground point and a hold
+/// keeps running while held; a swipe slides toward it. Once the run may attack (Player._Update sets EnableAttack), a
+/// foe within reach is faced and attacked until none is left in reach.
+/// </summary>
+public class PlayerController : MonoBehaviour {
+	// Squared reach, as Player.DealDamage measures a hit.
+	private const float ATTACK_RANGE = 10f;
+
+	private Player m_Player;
+
+	void Awake() {
+		m_Player = GetComponent<Player>();
+	}
+
+	void Update() {
+		CharState state = m_Player.CState;
+		if (MonoSingleton<GameScene>.Instance.State != GameState.Running || !m_Player.IsEnable() || !m_Player.EnableController
+		    || (state != CharState.Idle && state != CharState.Walk && state != CharState.Run && state != CharState.Attack)) {
+			return;
+		}
+		InputManager input = MonoSingleton<InputManager>.Instance;
+		Vector3 point = input.LastClickPosition;
+		point.y = m_Player.CurrentPosition.y;
+		Vector3 toPoint = point - m_Player.CurrentPosition;
+		PlayerData setting = m_Player.GetSetting();
+
+		if (input.ClickState == InputState.Slide) {
+			m_Player.SlideDirection = toPoint.normalized;
+			m_Player.TimeToMove = setting.DistanceSlide / setting.SpeedSlide;
+			m_Player.SetState(CharState.Slide);
+			return;
+		}
+		m_Player.isHolding = input.ClickState == InputState.Hold;
+		if (input.ClickState != InputState.Idle && toPoint.sqrMagnitude > setting.DistanceStopRun) {
+			m_Player.CurrentDirection = toPoint.normalized;
+			m_Player.TargetPosition = point;
+			m_Player.TimeToMove = toPoint.magnitude / (setting.SpeedRun * m_Player.SpeedFactor);
+			if (state != CharState.Run) {
+				m_Player.SetState(CharState.Run);
+			} else {
+				m_Player.Move(m_Player.CurrentDirection, setting.SpeedRun * m_Player.SpeedFactor, true, Vector3.zero);
+			}
+			return;
+		}
+		if (state == CharState.Run || state == CharState.Walk) {
+			// The distance left is measured again as the hero moves.
+			m_Player.TargetPosition = m_Player.TargetPosition;
+		}
+
+		Character foe = FoeInReach();
+		if (foe != null && (state == CharState.Attack || m_Player.EnableAttack)) {
+			if (state != CharState.Attack) {
+				Vector3 toFoe = foe.CurrentPosition - m_Player.CurrentPosition;
+				toFoe.y = 0;
+				if (toFoe != Vector3.zero) {
+					m_Player.CurrentDirection = toFoe.normalized;
+					m_Player.m_Transform.rotation = Quaternion.LookRotation(toFoe);
+				}
+				// A first combo, or one after a skill, starts as after a finished combo.
+				if (m_Player.AState == AtkState.NotAtk) {
+					m_Player.AState = AtkState.PostAtk;
+				}
+				m_Player.SetState(CharState.Attack);
+			}
+		} else if (state == CharState.Attack) {
+			m_Player.SetState(CharState.Idle);
+		}
+	}
+
+	Character FoeInReach() {
+		Character nearest = null;
+		float best = ATTACK_RANGE;
+		foreach (Character enemy in Global.m_Enemies) {
+			if (enemy != null && enemy.CState != CharState.Dead) {
+				Vector3 offset = enemy.CurrentPosition - m_Player.CurrentPosition;
+				offset.y = 0;
+				if (offset.sqrMagnitude <= best) {
+					best = offset.sqrMagnitude;
+					nearest = enemy;
+				}
+			}
+		}
+		return nearest;
+	}
+}

@@ -1,0 +1,456 @@
+// J13–J15 and J41: the map, a story stage played from GameScene.Awake to its reported result, revive and the rate
+// reward; Battle builds the battle's engine assets and stage scenes for every battle test.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The battle as the project's prefabs and scene files hold it (player, enemy and boss prefabs, the
+/// environment and Game-* scenes), and the host's part in it: touches, trigger contacts, and placing bodies, as
+/// physics is not simulated (bodies stay where they are put).</summary>
+public static class Battle
+{
+    public static GameObject Node(Transform parent, string name, params Type[] types)
+    {
+        GameObject g = new GameObject(name);
+        if (parent != null) g.transform.parent = parent;
+        foreach (Type t in types) g.AddComponent(t.Name);
+        return g;
+    }
+
+    public static T Add<T>(Transform parent, string name) where T : Component { return Node(parent, name, typeof(T)).GetComponent<T>(); }
+
+    static GameObject Prefab(string path, params Type[] types)
+    {
+        GameObject g = Host.MakePrefab(new GameObject(path.Substring(path.LastIndexOf('/') + 1)));
+        foreach (Type t in types) g.AddComponent(t.Name);
+        Host.RegisterPrefab(path, g);
+        return g;
+    }
+
+    /// <summary>A character's body (rigidbody, capsule, animation, audio, motor, the components in front of the
+    /// character's own), with its shadow, body and head points.</summary>
+    static Character Body(string path, string tag, Type type, params Type[] before)
+    {
+        GameObject g = Prefab(path, typeof(Rigidbody), typeof(CapsuleCollider), typeof(Animation), typeof(AudioSource), typeof(MovementMotor));
+        g.tag = tag;
+        foreach (Type t in before) g.AddComponent(t.Name);
+        Character c = (Character)g.AddComponent(type.Name);
+        c.m_Shadow = Node(g.transform, "Shadow").transform;
+        c.m_BodyPos = Node(g.transform, "Body").transform;
+        c.m_HeadPos = Node(g.transform, "Head").transform;
+        return c;
+    }
+
+    /// <summary>The hero prefab of a class (Player, PlayerWitch or PlayerTaoist with its controller), with the class's
+    /// weapon models and its skills (SC* component and effect collider) registered.</summary>
+    public static Player RegisterPlayer(CharacterClassType cls)
+    {
+        Type type = cls == CharacterClassType.WITCH ? typeof(PlayerWitch) : cls == CharacterClassType.TAOIST ? typeof(PlayerTaoist) : typeof(Player);
+        Player p = (Player)Body(Constants.CHARACTER_PREFAS + cls, "Player", type);
+        Transform t = p.transform;
+        p.CharClass = cls;
+        p.WeaponParent = Node(t, "WeaponParent").transform;
+        p.Chaos = Add<ParticleSystem>(t, "Chaos");
+        p.Slide = Add<ParticleSystem>(t, "Slide");
+        p.Heal = Add<ParticleSystem>(t, "Heal");
+        p.m_WalkingEffect = Add<ParticleSystem>(t, "Walking");
+        p.WeaponEffects = new[] { Add<ParticleSystem>(t, "Effect1"), Add<ParticleSystem>(t, "Effect2"), Add<ParticleSystem>(t, "Effect3") };
+        p.m_GOAudioFootsteps = Add<AudioSource>(t, "Footsteps");
+        p.Sound = p.gameObject.AddComponent<PlayerSound>();
+        p.Circle = Add<AnimationPlane>(t, "Circle");
+        p.Circle.gameObject.AddComponent<Renderer>().material.color = Color.white;
+        p.Circle.frames = new[] { (Texture)Resources.Load("Effects/circle", typeof(Texture)) };
+        p.m_Skin = Add<SkinnedMeshRenderer>(t, "Skin");
+        p.m_Skin.gameObject.AddComponent<PlayerAvatarLoader>();
+        PlayerSkillSystem skills = p.gameObject.AddComponent<PlayerSkillSystem>();
+        skills.m_TerminalPoint = Node(t, "Terminal").transform;
+        skills.m_TerminalPoint.localPosition = new Vector3(0, 0, 5);
+        p.gameObject.AddComponent<PlayerController>();
+        if (cls == CharacterClassType.WITCH)
+        {
+            WitchController w = p.gameObject.AddComponent<WitchController>();
+            w.m_Player = p;
+            w.m_HandLeft = Add<AudioSource>(t, "HandLeft").transform;
+            w.m_HandRight = Node(t, "HandRight").transform;
+            ((PlayerWitch)p).m_Witch = w;
+            Prefab("Prefabs/Weapons/Witch/Projectiles/EnergyBall", typeof(BoxCollider), typeof(PwpProjectile)).tag = "PlayerWeapon";
+            Prefab("Prefabs/Effects/Explosion", typeof(ParticleSystem));
+        }
+        if (cls == CharacterClassType.TAOIST)
+        {
+            TaoistController tc = p.gameObject.AddComponent<TaoistController>();
+            tc.m_Player = p;
+            ((PlayerTaoist)p).m_Taoist = tc;
+        }
+        string key = cls.ToString().ToLower();
+        foreach (JsonObject item in GameServer.GameData.Entries(GameTest.Server.Data.Json["item_type"]))
+            if ((string)item["character_class"] == key && (string)item["item_type"] == "weapon")
+                Prefab("Prefabs/Weapons/" + cls + "/" + ((string)item["name"]).ConvertName(), typeof(AudioSource));
+        foreach (JsonObject skill in GameServer.GameData.Entries(GameTest.Server.Data.Json["skills_info"]["active_skills"]))
+            if ((string)skill["character_class"] == key)
+            {
+                string name = ((string)skill["name"]["en"]).Replace(" ", string.Empty);
+                Prefab(Constants.SKILL_PREFABS + "Player/" + name, typeof(Player).Assembly.GetType("SC" + name) ?? typeof(PlayerSkillComponent));
+                Prefab(Constants.EFFECT_PREFABS + "Skills/" + name, typeof(BoxCollider)).GetComponent<Collider>().isTrigger = true;
+            }
+        return p;
+    }
+
+    /// <summary>An enemy or boss prefab under Prefabs/Enemies/ (a boss also gets its skill system).</summary>
+    public static Enemy RegisterEnemy(string name, Type type)
+    {
+        Enemy e = (Enemy)Body(Constants.ENEMY_PREFABS + name, "Enemy", type, typeof(Boss).IsAssignableFrom(type) ? new[] { typeof(BossSkillSystem) } : new Type[0]);
+        e.m_Slash = Add<ParticleSystem>(e.transform, "Slash");
+        e.m_Blood = Add<ParticleSystem>(e.transform, "Blood");
+        e.m_WeaponEffect = new ParticleSystem[0];
+        e.gameObject.AddComponent<EnemyTrigger>();
+        e.gameObject.AddComponent<EnemyNavigator>().Target = e;
+        return e;
+    }
+
+    /// <summary>The environment scene: four walls on the axes 30 units out and the ground.</summary>
+    public static void BuildEnvironment()
+    {
+        Vector3[] walls = { new Vector3(0, 0, 30), new Vector3(0, 0, -30), new Vector3(30, 0, 0), new Vector3(-30, 0, 0) };
+        foreach (Vector3 at in walls)
+        {
+            GameObject w = SceneObjects.Object("Wall", null, typeof(BoxCollider));
+            w.tag = "Wall";
+            w.transform.localPosition = at;
+            w.SetActive(true);
+        }
+        GameObject ground = SceneObjects.Object("Ground", null, typeof(BoxCollider));
+        ground.tag = "Ground";
+        ground.SetActive(true);
+    }
+
+    static UILabel Label(Transform parent, string name, bool tween = false)
+    {
+        GameObject g = Node(parent, name, typeof(UILabel));
+        if (tween) g.AddComponent<TweenPosition>();
+        return g.GetComponent<UILabel>();
+    }
+
+    /// <summary>A Game-* scene: camera, touch input, HUD, the battle systems, the reward and pause panels and, last,
+    /// GameScene as the scene sets it (mode, what enemies target); its UI prefabs are registered.</summary>
+    public static GameScene BuildGame(GameMode mode = GameMode.Normal, EnemyTarget target = EnemyTarget.Player)
+    {
+        List<GameObject> roots = new List<GameObject>();
+        Func<string, Type[], GameObject> root = delegate(string n, Type[] ts) { GameObject g = SceneObjects.Object(n, null, ts); roots.Add(g); return g; };
+        root("Main Camera", new[] { typeof(Camera), typeof(TweenRotation), typeof(Cam), typeof(CamShake) }).tag = "MainCamera";
+        root("Touch", new[] { typeof(TouchScript.TouchManager), typeof(InputManager) });
+        root("Items", new[] { typeof(ItemManager) });
+        GameObject audio = root("Audio", new[] { typeof(AudioSource), typeof(SceneAudio) });
+        audio.GetComponent<SceneAudio>().Source = audio.GetComponent<AudioSource>();
+        Transform ui = root("UI Root", new Type[0]).transform;
+
+        DamageLabelSystem labels = Node(ui, "Labels", typeof(DamageLabelSystem)).GetComponent<DamageLabelSystem>();
+        labels.m_Container = labels.transform;
+        labels.m_DamLabel = Host.MakePrefab(new GameObject("DamLabel")).AddComponent<UILabel>();
+        ComboSystem combo = Node(ui, "Combo", typeof(ComboSystem)).GetComponent<ComboSystem>();
+        combo.m_ComboLb = Label(combo.transform, "lb-combo");
+        combo.m_Digits = Label(combo.transform, "lb-digits");
+        combo.m_Digits.gameObject.AddComponent<TweenScale>();
+        Node(ui, "RedFrame", typeof(Renderer), typeof(RedFrame)).GetComponent<RedFrame>().m_Rend = ui.FindChild("RedFrame").GetComponent<Renderer>();
+        Node(ui, "HP", typeof(PlayerHealthBar)).GetComponent<PlayerHealthBar>().m_Bar = Add<UISprite>(ui.FindChild("HP"), "bar");
+        Node(ui, "MP", typeof(PlayerManaBar)).GetComponent<PlayerManaBar>().m_Bar = Add<UISprite>(ui.FindChild("MP"), "bar");
+        PlayerExpBar exp = Node(ui, "EXP", typeof(PlayerExpBar)).GetComponent<PlayerExpBar>();
+        exp.m_Bar = Add<UISprite>(exp.transform, "bar");
+        exp.m_Level = Label(exp.transform, "lb-level");
+        exp.m_LvUp = Node(exp.transform, "level-up");
+        exp.m_LvUp.SetActive(false);
+        Node(ui, "Blood", typeof(BloodDropSystem)).GetComponent<BloodDropSystem>().m_Blood = Host.MakePrefab(new GameObject("Blood"));
+        ui.FindChild("Blood").GetComponent<BloodDropSystem>().m_Blood.AddComponent<Renderer>();
+        ChaosSystem chaos = Node(ui, "Chaos", typeof(AudioSource), typeof(ChaosSystem)).GetComponent<ChaosSystem>();
+        chaos.m_Bar = Add<UISprite>(chaos.transform, "bar");
+        PlayerSkillController skills = Node(ui, "Skills", typeof(PlayerSkillController)).GetComponent<PlayerSkillController>();
+        skills.m_SkillButtons = new SkillButton[5];
+        for (int i = 0; i < 5; i++)
+        {
+            skills.m_SkillButtons[i] = Node(skills.transform, "Skill" + i, typeof(UISprite), typeof(TweenScale), typeof(SkillButton)).GetComponent<SkillButton>();
+            skills.m_SkillButtons[i].m_Order = i;
+            Add<UISprite>(skills.m_SkillButtons[i].transform, "Disable");
+        }
+        Node(ui, "Pause", typeof(PauseButton));
+
+        RewardSystem reward = Node(ui, "Reward", typeof(RewardSystem)).GetComponent<RewardSystem>();
+        Transform r = reward.transform;
+        reward.m_MainLb = Add<UISprite>(r, "lb-main");
+        reward.m_SubLb = Label(r, "lb-sub");
+        reward.m_CdLb = Label(r, "lb-countdown");
+        reward.m_GemLb = Label(r, "lb-gem");
+        reward.m_GoldLb = Label(r, "lb-gold", true);
+        reward.m_GoldComboLb = Label(r, "lb-gold-combo", true);
+        reward.m_GoldCollectedLb = Label(r, "lb-gold-collected", true);
+        reward.m_ItemSound = reward.gameObject.AddComponent<AudioSource>();
+        for (int i = 1; i <= 6; i++)
+        {
+            Transform slot = Node(r, "ItemSlot" + i).transform;
+            Add<UISprite>(slot, "item");
+            Label(slot, "amount");
+            Add<UISprite>(slot, "rarity");
+        }
+        foreach (string f in new[] { "revive", "retry", "map" })
+            Node(r, "btn-" + f, typeof(BoxCollider), typeof(RewardButton)).GetComponent<RewardButton>().m_Function = f;
+        reward.m_ReviveBtn = r.FindChild("btn-revive").gameObject;
+        foreach (Transform child in r) child.gameObject.SetActive(false);
+
+        GameObject prefab = Prefab("Prefabs/UI/BossAvatar", typeof(UISprite), typeof(TweenPosition), typeof(BossHpBar));
+        prefab.GetComponent<BossHpBar>().Foreground = Node(prefab.transform, "Foreground", typeof(UISprite));
+        prefab.GetComponent<BossHpBar>().m_NameLb = Label(prefab.transform, "lb-name");
+
+        GameObject gs = root("GameScene", new[] { typeof(AudioSource), typeof(GameScene) });
+        GameScene s = gs.GetComponent<GameScene>();
+        s.Mode = mode;
+        s.EnemyTargetType = target;
+        s.EnemyObjParent = Node(null, "Enemies").transform;
+        s.CharSpeakingParent = Node(ui, "Speaking");
+        Add<UISprite>(s.CharSpeakingParent.transform, "messageBox");
+        Label(s.CharSpeakingParent.transform, "messageText");
+        s.m_BreakLB = Label(ui, "lb-break");
+        s.m_BreakLB.gameObject.AddComponent<TweenScale>();
+        s.m_TimerLabel = Label(ui, "lb-timer");
+        s.m_TimerLabel.gameObject.SetActive(false);
+        s.m_WaveLabel = Label(ui, "lb-wave");
+        s.m_CenterLabel = Node(ui, "lb-ready");
+        s.m_CenterLabel.SetActive(false);
+        s.m_PauseLb = Node(ui, "PausePanel");
+        foreach (string b in new[] { "resume", "exit" }) Node(s.m_PauseLb.transform, b, typeof(PausePanelButton)).GetComponent<PausePanelButton>().m_btnName = b;
+        s.m_PauseLb.SetActive(false);
+        s.m_CenterAnchor = Node(ui, "Center", typeof(UIAnchor));
+        s.m_BarAnchor = Node(ui, "Bars");
+        s.m_EHBar = Host.MakePrefab(new GameObject("EnemyHealthBar"));
+        s.m_EHBar.AddComponent<UISprite>();
+        Add<UISprite>(s.m_EHBar.transform, "bg");
+        s.m_EHBar.AddComponent<EnemyHealthBar>();
+        s.m_ENavigator = Host.MakePrefab(new GameObject("Navigator"));
+        foreach (GameObject g in roots) g.SetActive(true);
+        return s;
+    }
+
+    /// <summary>A finger taps the ground at this point (the host stands in for the touch's ray that finds it).</summary>
+    public static void Tap(Vector3 ground)
+    {
+        MonoSingleton<InputManager>.Instance.LastClickPosition = ground;
+        TouchScript.TouchManager.Instance.RaiseTouchesBegan(new Vector2(640, 360));
+        Host.Frame();
+        TouchScript.TouchManager.Instance.RaiseTouchesEnded(new Vector2(640, 360));
+    }
+
+    /// <summary>A trigger contact, as physics reports it to the touched object.</summary>
+    public static void Touch(Collider weapon, Component target) { target.gameObject.SendMessage("OnTriggerEnter", weapon, SendMessageOptions.DontRequireReceiver); }
+
+    public static Character NearestFoe(Vector3 from)
+    {
+        Character nearest = null;
+        foreach (Character e in Global.m_Enemies)
+            if (e != null && e.CState != CharState.Dead && (nearest == null || (e.CurrentPosition - from).sqrMagnitude < (nearest.CurrentPosition - from).sqrMagnitude))
+                nearest = e;
+        return nearest;
+    }
+
+    /// <summary>Plays the hero until done() holds (or the time is up): while it stands idle, it is put within reach of
+    /// the nearest risen foe, on the arena's side, and taps that foe, as a player runs up to each foe in turn.</summary>
+    public static bool Fight(Func<bool> done, float seconds = 60f)
+    {
+        return Host.RunUntil(delegate() {
+            if (done()) return true;
+            Player p = MonoSingleton<GameScene>.Instance.getPlayer;
+            Character foe = NearestFoe(p.CurrentPosition);
+            if (foe != null && p.CState == CharState.Idle && MonoSingleton<GameScene>.Instance.State == GameState.Running)
+            {
+                Vector3 inward = -foe.CurrentPosition;
+                inward.y = 0;
+                p.CurrentPosition = foe.CurrentPosition + (inward == Vector3.zero ? Vector3.forward : inward.normalized) * 2.9f;
+                Tap(foe.CurrentPosition);
+            }
+            return false;
+        }, seconds, 0.05f);
+    }
+}
+
+public class StageTests : GameTest
+{
+    GameServer.AccountRecord account;
+    GameServer.CharacterRecord hero;
+
+    /// <summary>A warrior signed in (its best mode by stage order from 1, then setup on the server), its battle
+    /// prefabs registered, and the Map, environment and Game-Survival scenes ready to build.</summary>
+    void SignIn(int[] bestModes, Action<GameServer.AccountRecord, GameServer.CharacterRecord> setup = null)
+    {
+        lock (Server.State)
+        {
+            account = Server.State.NewAccount("hero" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@mail.test", "secret123");
+            hero = Server.State.NewCharacter(account, "Hero", "warrior");
+            account.LastLoginGift = DateTime.UtcNow;
+            for (int i = 0; i < bestModes.Length; i++) hero.SceneModes[i + 1] = bestModes[i];
+            if (setup != null) setup(account, hero);
+        }
+        PlayerPrefsX.SetString("email", account.Email);
+        PlayerPrefsX.SetString("token", account.Token);
+        StartGame();
+        ModelScene.Scene.CurrentWaveIndex = 1;
+        Battle.RegisterPlayer(CharacterClassType.WARRIOR);
+        Battle.RegisterEnemy("Imp", typeof(EnemyImp));
+        Battle.RegisterEnemy("DemonBoar", typeof(EnemyBoar));
+        Battle.RegisterEnemy("Dote", typeof(BossDote));
+        SceneBuilders["Environment-Forest-Survival"] = Battle.BuildEnvironment;
+        SceneBuilders["Game-Survival"] = delegate() { Battle.BuildGame(); };
+    }
+
+    MapChooser LoadMap()
+    {
+        MapChooser map = null;
+        SceneBuilders["Map"] = delegate() { map = BuildMap(); };
+        Application.LoadLevel("Map");
+        Assert.True(Run(delegate() { return map != null && Global.DestroyLoadingImmediate && !MonoSingleton<ServerHelper>.Instance.m_IsRequesting; }));
+        return map;
+    }
+
+    /// <summary>The Map scene: MapScene, the chooser with villages 1..12 (stars, arrow), flag, title and top buttons,
+    /// the stage info with its labels, mode toggles and fight button, and the shop and arena badges.</summary>
+    static MapChooser BuildMap()
+    {
+        GameObject scene = SceneObjects.Object("MapScene", null, typeof(MapScene));
+        GameObject top = SceneObjects.Object("TopBtns", null);
+        foreach (string b in new[] { "arena", "boss", "bag", "skill", "shop" })
+        {
+            Battle.Node(top.transform, b, typeof(MapTopBtn)).GetComponent<MapTopBtn>().m_btnName = b;
+            Battle.Node(top.transform.FindChild(b), "exclamation").SetActive(false);
+        }
+        foreach (string key in new[] { "noti-shop", "noti-arena" })
+        {
+            MapNotification n = Battle.Node(top.transform, key, typeof(MapNotification)).GetComponent<MapNotification>();
+            n.m_Key = key;
+            n.m_Exclamation = Battle.Node(n.transform, "exclamation");
+        }
+        GameObject info = SceneObjects.Object("StageInfo", null, typeof(MapStageInfoView));
+        MapStageInfoView view = info.GetComponent<MapStageInfoView>();
+        foreach (string l in new[] { "lb-stage-id", "lb-stage-name", "lb-mode", "lb-reward" }) Battle.Node(info.transform, l, typeof(UILabel));
+        view.m_StageMode = info.transform.FindChild("lb-mode").GetComponent<UILabel>();
+        view.m_StageReward = info.transform.FindChild("lb-reward").GetComponent<UILabel>();
+        foreach (string m in new[] { "normal", "time", "hardcore" })
+        {
+            GameObject b = Battle.Node(info.transform, "btn-mode-" + m, typeof(UIButton), typeof(UIToggle), typeof(MapModeBtn));
+            b.GetComponent<UIToggle>().group = 1;
+            b.GetComponent<MapModeBtn>().m_btnName = m;
+        }
+        EventDelegate.Add(Battle.Node(info.transform, "btn-fight", typeof(UIButton)).GetComponent<UIButton>().onClick, view.OnFightBtnClicked);
+        view.SetActive(false);
+
+        GameObject map = SceneObjects.Object("Map", null, typeof(TweenPosition), typeof(MapChooser));
+        MapChooser chooser = map.GetComponent<MapChooser>();
+        chooser.m_StageInfo = view;
+        chooser.m_TopBtns = top;
+        chooser.m_Flag = Battle.Node(map.transform, "Flag");
+        chooser.m_TitleLb = Battle.Add<UILabel>(map.transform, "lb-title");
+        chooser.m_VillageContainer = Battle.Node(map.transform, "Villages").transform;
+        for (int i = 1; i <= 12; i++)
+        {
+            GameObject v = Battle.Node(chooser.m_VillageContainer, i.ToString(), typeof(UISprite), typeof(MapVillageButton));
+            v.transform.localPosition = new Vector3(90 * i, 0, 0);
+            Battle.Node(v.transform, "arrow").SetActive(false);
+            Transform stars = Battle.Node(v.transform, "Stars").transform;
+            for (int s = 1; s <= 3; s++) Battle.Node(stars, s.ToString(), typeof(UISprite));
+        }
+        foreach (GameObject g in new[] { scene, top, info, map }) g.SetActive(true);
+        return chooser;
+    }
+
+    static MapVillageButton Village(MapChooser map, int order) { return map.m_VillageContainer.FindChild(order.ToString()).GetComponent<MapVillageButton>(); }
+
+    static string Star(MapChooser map, int order, int star) { return map.m_VillageContainer.FindChild(order + "/Stars/" + star).GetComponent<UISprite>().spriteName; }
+
+    /// <summary>Chooses the stage and mode on the map and presses Fight; runs until the stage's battle is running.</summary>
+    GameScene Fight(MapChooser map, int order, string mode)
+    {
+        Village(map, order).SendMessage("OnClick");
+        map.m_StageInfo.transform.FindChild("btn-mode-" + mode).SendMessage("OnClick");
+        map.m_StageInfo.transform.FindChild("btn-fight").SendMessage("OnClick");
+        Assert.True(Run(delegate() { return MonoSingleton<GameScene>.isInstanced && GameScene.Instance.State == GameState.Running; }), "no battle: " + AlertText);
+        return GameScene.Instance;
+    }
+
+    static RewardSystem Panel { get { return MonoSingleton<RewardSystem>.Instance; } }
+
+    static bool Reported(string art) { return Panel.m_MainLb.gameObject.activeSelf && Panel.m_MainLb.spriteName == art && MonoSingleton<ServerHelper>.Instance.m_IsRequesting == false; }
+
+    [Fact]
+    public void J13_TheMapShowsUnlockedStagesAndBadges_AndFightSpendsStaminaAndLoadsTheStage()
+    {
+        SignIn(new[] { 1 }, delegate(GameServer.AccountRecord a, GameServer.CharacterRecord c) { c.ArenaNotification = true; });
+        MapChooser map = LoadMap();
+        Assert.Equal("star-completed", Star(map, 1, 1));
+        Assert.Equal("star", Star(map, 1, 2));
+        Assert.True(Village(map, 2).gameObject.activeSelf);
+        Assert.False(map.m_VillageContainer.FindChild("2/Stars").gameObject.activeSelf);
+        Assert.False(Village(map, 3).gameObject.activeSelf);
+        Assert.True(map.m_TopBtns.transform.FindChild("noti-arena/exclamation").gameObject.activeSelf);
+        Assert.False(map.m_TopBtns.transform.FindChild("noti-shop/exclamation").gameObject.activeSelf);
+        lock (Server.State) Assert.Equal("In progress", account.Quests[0].State);
+
+        Village(map, 1).SendMessage("OnClick");
+        Transform info = map.m_StageInfo.transform;
+        Assert.Equal("Forest Gate", info.FindChild("lb-stage-name").GetComponent<UILabel>().text);
+        Assert.True(info.FindChild("btn-mode-time").GetComponent<UIToggle>().value);
+        Assert.False(info.FindChild("btn-mode-hardcore").GetComponent<UIButton>().isEnabled);
+        Assert.Equal("Time", map.m_StageInfo.m_StageMode.text);
+        Assert.Equal("Environment-Forest-Survival", Global.sceneEnvironment);
+
+        GameScene game = Fight(map, 2, "normal");
+        Assert.Equal(new[] { "Loading", "Environment-Forest-Survival", "Game-Survival" }, LoadedScenes.GetRange(LoadedScenes.Count - 3, 3).ToArray());
+        Assert.Equal("Dark Grove", ModelScene.Scene.Name);
+        Assert.Equal(0, ModelScene.Scene.PlayedMode);
+        Assert.Equal(StaminaSystem.Instance.MaxStamina() - 1, Account.Instance.CurrentCharacter.Stamina);
+        lock (Server.State)
+        {
+            Assert.Equal("sc-2", hero.PlayingScene);
+            Assert.InRange((hero.EnergyFullAt - DateTime.UtcNow).TotalSeconds, 290, 300);
+        }
+    }
+
+    [Fact]
+    public void J14_AStoryStagePlaysFromItsWavesToAReportedWin()
+    {
+        SignIn(new[] { 1 });
+        GameScene game = Fight(LoadMap(), 2, "normal");
+        Player hero = game.getPlayer;
+        Assert.Equal(Account.Instance.CurrentCharacter.Character.CurrentConfig.HP + 40, hero.MaxHP);
+
+        UnityEngine.Object.FindObjectOfType<PauseButton>().SendMessage("OnClick");
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(game.m_PauseLb.activeSelf);
+        game.m_PauseLb.transform.FindChild("resume").SendMessage("OnClick");
+        Assert.Equal(1f, Time.timeScale);
+
+        int most = 0;
+        bool skilled = false;
+        Assert.True(Battle.Fight(delegate() {
+            most = Math.Max(most, game.m_CurNumberEnemy);
+            Character foe = Battle.NearestFoe(hero.CurrentPosition);
+            if (!skilled && foe != null && hero.CState == CharState.Attack)
+            {
+                skilled = true;
+                UnityEngine.Object.FindObjectOfType<PlayerSkillController>().m_SkillButtons[0].SendMessage("OnClick");
+            }
+            if (hero.CState == CharState.Skill && foe != null)
+                foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
+                    if (c.CompareTag("PlayerSkill") && c.gameObject.activeInHierarchy) Battle.Touch(c, foe);
+            return Reported("victory");
+        }, 120f), "state " + game.State + ", enemies " + game.m_CurNumberEnemy);
+        Assert.InRange(most, 1, 5);
+        Assert.True(int.Parse(UnityEngine.Object.FindObjectOfType<PlayerExpBar>().m_Level.text) >= 2);
+        Assert.True(PlayerPrefsX.GetBool("hasNewSkill-" + Account.Instance.CurrentCharacter.CharacterID, false));
+        lock (Server.State)
+        {
+            Assert.Equal(1, this.hero.SceneModes[2]);
+            Assert.Equal((int)Account.Instance.CurrentCharacter.EXP, this.hero.Exp);
+            Assert.Contains(account.Gold - 1020 - ComboSystem.Instance.MaxCombo, new[] { 0, 4, 8, 12 });
+            Assert.Equal(51, account.Gem);
+            Assert.InRange(account.Quests.Find(q => q.TypeId == "qt-1").Progress, 6, 9);
+            Assert.Equal(1, account.Quests.Find(q => q.TypeId == "qt-2").Progress);
+        }
+    }
+}
