@@ -16,7 +16,12 @@ public class BossCaveTests : GameTest
     AccountRecord account;
     CharacterRecord hero;
 
-    public BossCaveTests() { SceneBuilders["BossCave"] = BuildBossCave; }
+    public BossCaveTests()
+    {
+        // A test that ended during a load leaves the loading screen's one-at-a-time flag set (the host resets no game statics).
+        typeof(LoadingScene).GetField("oneTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        SceneBuilders["BossCave"] = BuildBossCave;
+    }
 
     static T Child<T>(GameObject parent, string name) where T : Component
     {
