@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's scene singleton base: Instance finds the live component (making one if none exists),
-/// isInstanced only looks. Resolved lazily, so subclasses need no base Awake.
+/// isInstanced only looks. Registered at Awake when the subclass has none of its own, else resolved lazily.
 /// </summary>
 public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
 {
@@ -18,6 +18,13 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
 				m_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
 			}
 			return m_Instance;
+		}
+	}
+
+	// So one deactivated before anyone asked for it (QuestSystem in a Game-* scene) is still found.
+	protected void Awake() {
+		if (m_Instance == null) {
+			m_Instance = (T)this;
 		}
 	}
 

@@ -13,32 +13,26 @@ public class BossCaveTests : GameTest
     BossCaveInvite invite;
     GameObject friendBtn, worldBtn, buyTurn;
     BossCaveExchange exchange;
+    BossStageChooser chooser;
     AccountRecord account;
     CharacterRecord hero;
 
     public BossCaveTests()
     {
-        // A test that ended during a load leaves the loading screen's one-at-a-time flag set (the host resets no game statics).
-        typeof(LoadingScene).GetField("oneTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         SceneBuilders["BossCave"] = BuildBossCave;
-    }
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
+        SceneBuilders["BossStage"] = BuildBossStage;
+        SceneBuilders["Game-Coop"] = BuildCoop;
     }
 
     /// <summary>An ally row (BossCaveWorldCharacter) on go: name, class, level and party labels and the select button.</summary>
     static BossCaveWorldCharacter AllyRow(GameObject go)
     {
         BossCaveWorldCharacter row = go.AddComponent<BossCaveWorldCharacter>();
-        row.m_CharName = Child<UILabel>(go, "name");
-        row.m_Class = Child<UILabel>(go, "class");
-        row.m_Level = Child<UILabel>(go, "level");
-        row.m_Party = Child<UILabel>(go, "party");
-        row.m_Btn = Child<UIButton>(go, "select");
+        row.m_CharName = Battle.Add<UILabel>(go.transform, "name");
+        row.m_Class = Battle.Add<UILabel>(go.transform, "class");
+        row.m_Level = Battle.Add<UILabel>(go.transform, "level");
+        row.m_Party = Battle.Add<UILabel>(go.transform, "party");
+        row.m_Btn = Battle.Add<UIButton>(go.transform, "select");
         row.m_Btn.gameObject.AddComponent<BoxCollider>();
         return row;
     }
@@ -49,18 +43,18 @@ public class BossCaveTests : GameTest
     {
         GameObject root = SceneObjects.Object("BossCave", null, typeof(BossCaveScene), typeof(BossCaveBoost), typeof(BossCaveExchange));
         cave = root.GetComponent<BossCaveScene>();
-        cave.m_CharacterRank = Child<UILabel>(root, "rank");
-        cave.m_CharacterGamePlayed = Child<UILabel>(root, "played");
-        cave.m_CharacterBP = Child<UILabel>(root, "bp");
-        cave.m_leaderboardItemParent = Child<UITable>(root, "leaderboard").gameObject;
+        cave.m_CharacterRank = Battle.Add<UILabel>(root.transform, "rank");
+        cave.m_CharacterGamePlayed = Battle.Add<UILabel>(root.transform, "played");
+        cave.m_CharacterBP = Battle.Add<UILabel>(root.transform, "bp");
+        cave.m_leaderboardItemParent = Battle.Add<UITable>(root.transform, "leaderboard").gameObject;
         GameObject item = cave.m_leaderboardItemPrefab = Host.MakePrefab(new GameObject("LeaderboardItem"));
         item.AddComponent<EngagementLeaderBroadItem>();
-        foreach (string label in new[] { "lb-rank", "lb-level", "lb-name" }) Child<UILabel>(item, label);
-        Child<UISprite>(item, "icon-class");
-        Child<EngagementCheckInfoButton>(item, "btn-check-info");
+        foreach (string label in new[] { "lb-rank", "lb-level", "lb-name" }) Battle.Add<UILabel>(item.transform, label);
+        Battle.Add<UISprite>(item.transform, "icon-class");
+        Battle.Add<EngagementCheckInfoButton>(item.transform, "btn-check-info");
         boost = root.GetComponent<BossCaveBoost>();
-        boost.m_HealthCount = Child<UILabel>(root, "boost-hp");
-        boost.m_AttackCount = Child<UILabel>(root, "boost-atk");
+        boost.m_HealthCount = Battle.Add<UILabel>(root.transform, "boost-hp");
+        boost.m_AttackCount = Battle.Add<UILabel>(root.transform, "boost-atk");
         exchange = root.GetComponent<BossCaveExchange>();
         exchange.amount = 10;
         buyTurn = SceneObjects.Object("BuyTurn", root.transform);
@@ -68,9 +62,9 @@ public class BossCaveTests : GameTest
 
         GameObject party = SceneObjects.Object("Party", root.transform, typeof(BossCaveInvite));
         invite = party.GetComponent<BossCaveInvite>();
-        invite.m_Icon1 = Child<UISprite>(party, "icon1");
-        invite.m_Icon2 = Child<UISprite>(party, "icon2");
-        invite.m_Icon3 = Child<UISprite>(party, "icon3");
+        invite.m_Icon1 = Battle.Add<UISprite>(party.transform, "icon1");
+        invite.m_Icon2 = Battle.Add<UISprite>(party.transform, "icon2");
+        invite.m_Icon3 = Battle.Add<UISprite>(party.transform, "icon3");
         invite.m_InviteFrame = SceneObjects.Object("InviteMenu", root.transform);
         friendBtn = SceneObjects.Object("friend", invite.m_InviteFrame.transform, typeof(BossCaveInvitePlayerBtn));
         friendBtn.GetComponent<BossCaveInvitePlayerBtn>().m_btnName = "friend";
@@ -80,8 +74,8 @@ public class BossCaveTests : GameTest
         GameObject worldObj = SceneObjects.Object("World", root.transform, typeof(BossCaveWorld));
         world = worldObj.GetComponent<BossCaveWorld>();
         world.m_Child = SceneObjects.Object("WorldFrame", worldObj.transform);
-        world.m_Price = Child<UILabel>(world.m_Child, "price");
-        world.m_GemIcon = Child<UISprite>(world.m_Child, "gem").gameObject;
+        world.m_Price = Battle.Add<UILabel>(world.m_Child.transform, "price");
+        world.m_GemIcon = Battle.Add<UISprite>(world.m_Child.transform, "gem").gameObject;
         world.m_Characters = new BossCaveWorldCharacter[3];
         for (int i = 0; i < 3; i++)
         {
@@ -92,11 +86,114 @@ public class BossCaveTests : GameTest
         GameObject friendObj = SceneObjects.Object("Friends", root.transform, typeof(BossCaveFriend));
         friends = friendObj.GetComponent<BossCaveFriend>();
         friends.m_Child = SceneObjects.Object("FriendFrame", friendObj.transform);
-        friends.m_Parent = Child<UITable>(friends.m_Child, "list").gameObject;
+        friends.m_Parent = Battle.Add<UITable>(friends.m_Child.transform, "list").gameObject;
         friends.m_Prefab = Host.MakePrefab(new GameObject("FriendRow"));
         AllyRow(friends.m_Prefab);
 
         foreach (GameObject go in new[] { root, buyTurn, party, friendBtn, worldBtn, worldObj, friendObj }) go.SetActive(true);
+    }
+
+    /// <summary>The BossStage scene: the chooser's stage buttons "1" and "2" and the stage frame with its labels.</summary>
+    void BuildBossStage()
+    {
+        GameObject root = SceneObjects.Object("Stages", null, typeof(BossStageChooser));
+        chooser = root.GetComponent<BossStageChooser>();
+        for (int i = 1; i <= 2; i++) Battle.Node(root.transform, i.ToString(), typeof(BoxCollider), typeof(UIButton));
+        GameObject frame = SceneObjects.Object("StageFrame", null, typeof(BossStageFrame));
+        BossStageFrame f = chooser.m_Frame = frame.GetComponent<BossStageFrame>();
+        f.m_lbTitle = Battle.Add<UILabel>(frame.transform, "lb-title");
+        f.m_lbBP = Battle.Add<UILabel>(frame.transform, "lb-bp");
+        f.m_lbGold = Battle.Add<UILabel>(frame.transform, "lb-gold");
+        root.SetActive(true);
+    }
+
+    /// <summary>The Game-Coop scene: the battle (co-op mode) whose reward panel has the "next" button in the revive slot and
+    /// the rows player-1..3 with their labels and add-friend buttons; CoopManager, with the allies' bar anchor, is the one
+    /// GameScene.Awake makes, after the hero, whose Start must come first.</summary>
+    static void BuildCoop()
+    {
+        Battle.BuildGame(GameMode.Coop);
+        CoopManager.Instance.m_CharAnchor = Battle.Node(null, "AllyBars");
+        Transform panel = UnityEngine.Object.FindObjectOfType<RewardSystem>().transform;
+        panel.FindChild("btn-revive").GetComponent<RewardButton>().m_Function = "next";
+        for (int i = 1; i <= 3; i++)
+        {
+            Transform row = Battle.Node(panel, "player-" + i).transform;
+            foreach (string label in new[] { "lb-name", "lb-damage", "lb-bp", "lb-gold" }) Battle.Add<UILabel>(row, label);
+            Battle.Node(row, "lb-add_friend", typeof(BoxCollider), typeof(RewardButton)).GetComponent<RewardButton>().m_Function = "addfriend";
+            row.gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>The fight's prefabs: the hero, the allies, the bosses and minions of both boss stages, the ally bar and name tag.</summary>
+    static void RegisterFighters()
+    {
+        Battle.RegisterPlayer(CharacterClassType.WARRIOR);
+        Battle.RegisterPlayer(CharacterClassType.WITCH, "_Ally");
+        Battle.RegisterPlayer(CharacterClassType.TAOIST, "_Ally");
+        Battle.RegisterEnemy("Dote", typeof(BossDote));
+        BossManu manu = (BossManu)Battle.RegisterEnemy("Manu", typeof(BossManu));
+        manu.m_HandLeft = Battle.Node(manu.transform, "HandLeft").transform;
+        manu.m_HandRight = Battle.Node(manu.transform, "HandRight").transform;
+        GameObject ball = Host.MakePrefab(new GameObject("EnergyBall"));
+        ball.AddComponent<BoxCollider>();
+        ball.AddComponent<WeaponProjectile>();
+        Host.RegisterPrefab(Constants.EFFECT_PREFABS + "EnergyBall", ball);
+        Battle.RegisterEnemy("Imp", typeof(EnemyImp));
+        GameObject shot = Host.MakePrefab(new GameObject("BatShot"));
+        shot.AddComponent<BoxCollider>();
+        shot.AddComponent<EwpProjectile>();
+        ((EnemyRange)Battle.RegisterEnemy("BatDemon", typeof(EnemyBat))).ProjectilePrefab = shot.transform;
+        Battle.RegisterEnemy("DemonBoar", typeof(EnemyBoar));
+        Battle.RegisterEnemy("Lizard", typeof(EnemyLizard));
+        GameObject bar = Host.MakePrefab(new GameObject("AllyAvatar"));
+        bar.AddComponent<UISprite>();
+        bar.AddComponent<TweenPosition>();
+        bar.AddComponent<AllyHpBar>().Foreground = Battle.Node(bar.transform, "Foreground", typeof(UISprite));
+        Host.RegisterPrefab("Prefabs/UI/AllyAvatar", bar);
+        GameObject tag = Host.MakePrefab(new GameObject("AllyNameTag"));
+        tag.AddComponent<UILabel>();
+        tag.AddComponent<AllyNameTag>();
+        Host.RegisterPrefab("Prefabs/UI/AllyNameTag", tag);
+    }
+
+    static RewardSystem Panel { get { return MonoSingleton<RewardSystem>.Instance; } }
+
+    static bool Reported(string art) { return Panel.m_MainLb.gameObject.activeSelf && Panel.m_MainLb.spriteName == art && !MonoSingleton<ServerHelper>.Instance.m_IsRequesting; }
+
+    /// <summary>Fight: CreateParty, the stage chosen on BossStage, its fight pressed; runs until the co-op battle runs.</summary>
+    void FightStage(string stage)
+    {
+        cave.OnFightBtnClicked();
+        Assert.True(Run(() => chooser != null && Application.loadedLevelName == "BossStage"), "no BossStage: " + AlertText);
+        RunFrames(1);
+        Assert.False(chooser.transform.FindChild("2").GetComponent<UIButton>().isEnabled);
+        chooser.StageClicked(stage);
+        chooser.m_Frame.OnFightBtnClick();
+        Assert.True(Run(() => MonoSingleton<GameScene>.isInstanced && GameScene.Instance.State == GameState.Running && CoopManager.Instance.isStart), "no battle: " + AlertText);
+    }
+
+    /// <summary>Plays the co-op fight until done() holds: the hero as Battle.Fight plays it; the host carries each ally
+    /// running at its target into reach and reports a flying witch orb's touch of a foe, as physics would.</summary>
+    static bool CoopFight(Func<bool> done)
+    {
+        return Battle.Fight(delegate() {
+            for (int i = 1; i < Global.m_Players.Count; i++)
+            {
+                Player ally = Global.m_Players[i];
+                Character foe = ally.GetComponent<AIController>().m_Target;
+                if (foe == null || ally.CState != CharState.Run) continue;
+                Vector3 away = ally.CurrentPosition - foe.CurrentPosition;
+                away.y = 0;
+                ally.CurrentPosition = foe.CurrentPosition + (away == Vector3.zero ? Vector3.back : away.normalized) * 2.5f;
+            }
+            foreach (PwpProjectile orb in UnityEngine.Object.FindObjectsOfType<PwpProjectile>())
+            {
+                Character foe = orb.isTrigger ? null : Battle.NearestFoe(orb.transform.localPosition);
+                if (foe != null && (foe.CurrentPosition - orb.transform.localPosition).sqrMagnitude < 2f) Battle.Touch(foe.collider, orb);
+            }
+            return done();
+        }, 120f);
     }
 
     /// <summary>Another player: an account with one character of the class.</summary>
@@ -255,5 +352,81 @@ public class BossCaveTests : GameTest
         pick.OnSelectBtnClicked();
         Assert.Equal("Bosscave full party", AlertText);
         Assert.Equal(2, ModelAlly.Instance.Allies.Count);
+    }
+
+    [Fact]
+    public void J40_APartyFightsTheBossStage_IsRewarded_AddsAFriendAndGoesOn()
+    {
+        CharacterRecord witch = Other("Wanda"), taoist = Other("Tao", "taoist");
+        EnterCave(c => { c.FriendRequests.Add(witch.Id); c.SearchedAllies.Add(taoist.Id); c.BoostAttack = 2; });
+        RegisterFighters();
+        invite.SendMessage("OnClick");
+        friendBtn.SendMessage("OnClick");
+        Assert.True(Run(() => friends.m_Parent.transform.childCount == 1));
+        friends.m_Parent.transform.GetChild(0).GetComponent<BossCaveWorldCharacter>().OnSelectBtnClicked();
+        invite.SendMessage("OnClick");
+        worldBtn.SendMessage("OnClick");
+        world.m_Characters[0].OnSelectBtnClicked();
+
+        FightStage("1");
+        Assert.Equal("Stage 1", chooser.m_Frame.m_lbTitle.text);
+        Assert.Equal("Bonus Gold: [ffc600]500[-]", chooser.m_Frame.m_lbGold.text);
+        Assert.Equal(new[] { "Wanda", "Tao" }, ModelAlly.Instance.Allies.ConvertAll(a => a.Name).ToArray());
+        lock (Server.State) Assert.Equal(new object[] { 2, 1, 2, 0 }, new object[] { hero.BossGameAvailable, hero.BossGamePlayed, witch.PartyPerDayAvailable, hero.BoostAttack });
+        Assert.Equal(3, Global.m_Players.Count);
+        Assert.IsType<AllyWitch>(Global.m_Players[1]);
+        Assert.Equal(1.2f, Global.m_Players[2].m_AtkFactor, 3);
+        Assert.NotNull(Global.m_Players[2].GetComponent<AIController>().m_Target);
+
+        Assert.True(CoopFight(() => Reported("victory")), "state " + GameScene.Instance.State);
+        int[] dealt = CoopManager.Instance.m_DamageDealt;
+        Assert.True(dealt[0] > 0 && dealt[1] > 0 && dealt[2] > 0, string.Join(",", dealt));
+        Transform rows = Panel.transform;
+        Assert.Equal("Tao", rows.FindChild("player-3/lb-name").GetComponent<UILabel>().text);
+        Assert.True(Run(() => rows.FindChild("player-1/lb-gold").GetComponent<UILabel>().text == "500"));
+        Assert.False(rows.FindChild("player-2/lb-add_friend").gameObject.activeSelf);
+        lock (Server.State)
+        {
+            Assert.Equal("bs-1", hero.MaxBossStageId);
+            Assert.Equal(1500, account.Gold);
+            Assert.Equal(1500, Account.Instance.Gold);
+            CharacterRecord[] party = { hero, witch, taoist };
+            for (int i = 0; i < 3; i++) Assert.Equal((int)Math.Round(10.0 * dealt[i] / 1200), party[i].BossPoint);
+        }
+
+        rows.FindChild("player-3/lb-add_friend").SendMessage("OnSelect");
+        Assert.True(Run(() => AlertText == "Friend Request Sent"));
+        lock (Server.State) Assert.Contains(taoist.Id, hero.FriendRequests);
+        PressAlert("OK");
+
+        Panel.m_ReviveBtn.SendMessage("OnSelect");
+        Assert.True(Run(() => LoadedScenes.FindAll(n => n == "Game-Coop").Count == 2 && GameScene.Instance.State == GameState.Running));
+        Assert.Equal("bs-2", ModelBossStage.BossStage.ID);
+        Assert.Equal(3, Global.m_Players.Count);
+    }
+
+    [Fact]
+    public void ALostBossStageGivesNothingAndEndsTheParty()
+    {
+        EnterCave();
+        RegisterFighters();
+        FightStage("1");
+        Player p = GameScene.Instance.getPlayer;
+        Character boss = Global.m_Enemies[0];
+        Assert.True(Run(delegate() {
+            if (p.CState != CharState.Dead) p.CurrentPosition = boss.CurrentPosition + boss.m_Transform.forward * 2f;
+            return Reported("lose");
+        }, 120f), "state " + GameScene.Instance.State + " hp " + p.CurrentHP);
+        Assert.False(Panel.m_ReviveBtn.activeSelf);
+        Assert.False(Panel.transform.FindChild("player-2").gameObject.activeSelf);
+        lock (Server.State)
+        {
+            Assert.Null(hero.MaxBossStageId);
+            Assert.Null(hero.Party);
+            Assert.Equal(0, hero.BossPoint);
+            Assert.Equal(1000, account.Gold);
+        }
+        Panel.transform.FindChild("btn-map").SendMessage("OnSelect");
+        Assert.True(Run(() => Application.loadedLevelName == "BossCave" && !LoadingScene.isInstanced));
     }
 }

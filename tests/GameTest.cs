@@ -30,6 +30,11 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", DataPath);
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + Server.Port);
         typeof(Account).GetField("instanceAccount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // Game statics a test may leave behind: the loading screen's flag (a test ended mid-load) and the enemy stats
+        // cache (a co-op stage stores its enemies' levels with no EXP).
+        typeof(LoadingScene).GetField("oneTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        ModelEnemy.EnemyInfo.Clear();
+        ModelEnemy.BossInfo.Clear();
         Global.nextScene = null;
         Global.DestroyLoadingImmediate = true;
         Host.Reset();

@@ -43,12 +43,15 @@ public static class Battle
         return c;
     }
 
-    /// <summary>The hero prefab of a class (Player, PlayerWitch or PlayerTaoist with its controller), with the class's
+    /// <summary>The hero prefab of a class (Player, PlayerWitch or PlayerTaoist with its controller), or with suffix "_Ally"
+    /// a co-op ally's (AllyPlayer, AllyWitch or AllyTaoist driven by AIController and AIChaos), with the class's
     /// weapon models and its skills (SC* component and effect collider) registered.</summary>
-    public static Player RegisterPlayer(CharacterClassType cls)
+    public static Player RegisterPlayer(CharacterClassType cls, string suffix = "")
     {
-        Type type = cls == CharacterClassType.WITCH ? typeof(PlayerWitch) : cls == CharacterClassType.TAOIST ? typeof(PlayerTaoist) : typeof(Player);
-        Player p = (Player)Body(Constants.CHARACTER_PREFAS + cls, "Player", type);
+        bool ally = suffix == "_Ally";
+        Type type = cls == CharacterClassType.WITCH ? (ally ? typeof(AllyWitch) : typeof(PlayerWitch))
+            : cls == CharacterClassType.TAOIST ? (ally ? typeof(AllyTaoist) : typeof(PlayerTaoist)) : ally ? typeof(AllyPlayer) : typeof(Player);
+        Player p = (Player)Body(Constants.CHARACTER_PREFAS + cls + suffix, "Player", type);
         Transform t = p.transform;
         p.CharClass = cls;
         p.WeaponParent = Node(t, "WeaponParent").transform;
@@ -67,14 +70,19 @@ public static class Battle
         PlayerSkillSystem skills = p.gameObject.AddComponent<PlayerSkillSystem>();
         skills.m_TerminalPoint = Node(t, "Terminal").transform;
         skills.m_TerminalPoint.localPosition = new Vector3(0, 0, 5);
-        p.gameObject.AddComponent<PlayerController>();
+        if (ally)
+        {
+            p.gameObject.AddComponent<AIController>();
+            p.gameObject.AddComponent<AIChaos>().m_AI = p;
+        }
+        else p.gameObject.AddComponent<PlayerController>();
         if (cls == CharacterClassType.WITCH)
         {
             WitchController w = p.gameObject.AddComponent<WitchController>();
             w.m_Player = p;
             w.m_HandLeft = Add<AudioSource>(t, "HandLeft").transform;
             w.m_HandRight = Node(t, "HandRight").transform;
-            ((PlayerWitch)p).m_Witch = w;
+            if (ally) ((AllyWitch)p).m_Witch = w; else ((PlayerWitch)p).m_Witch = w;
             Prefab("Prefabs/Weapons/Witch/Projectiles/EnergyBall", typeof(BoxCollider), typeof(PwpProjectile)).tag = "PlayerWeapon";
             Prefab("Prefabs/Effects/Explosion", typeof(ParticleSystem));
         }
@@ -82,7 +90,7 @@ public static class Battle
         {
             TaoistController tc = p.gameObject.AddComponent<TaoistController>();
             tc.m_Player = p;
-            ((PlayerTaoist)p).m_Taoist = tc;
+            if (ally) ((AllyTaoist)p).m_Taoist = tc; else ((PlayerTaoist)p).m_Taoist = tc;
         }
         string key = cls.ToString().ToLower();
         foreach (JsonObject item in GameServer.GameData.Entries(GameTest.Server.Data.Json["item_type"]))
@@ -93,7 +101,7 @@ public static class Battle
             {
                 string name = ((string)skill["name"]["en"]).Replace(" ", string.Empty);
                 Prefab(Constants.SKILL_PREFABS + "Player/" + name, typeof(Player).Assembly.GetType("SC" + name) ?? typeof(PlayerSkillComponent));
-                Prefab(Constants.EFFECT_PREFABS + "Skills/" + name, typeof(BoxCollider)).GetComponent<Collider>().isTrigger = true;
+                Prefab(Constants.EFFECT_PREFABS + "Skills/" + name, typeof(BoxCollider), typeof(ParticleSystem)).GetComponent<Collider>().isTrigger = true;
             }
         return p;
     }
