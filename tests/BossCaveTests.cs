@@ -378,7 +378,9 @@ public class BossCaveTests : GameTest
         Assert.Equal(1.2f, Global.m_Players[2].m_AtkFactor, 3);
         Assert.NotNull(Global.m_Players[2].GetComponent<AIController>().m_Target);
 
-        Assert.True(CoopFight(() => Reported("victory")), "state " + GameScene.Instance.State);
+        int most = 0;
+        Assert.True(CoopFight(() => { most = Math.Max(most, Global.m_Enemies.Count); return Reported("victory"); }), "state " + GameScene.Instance.State);
+        Assert.True(most >= 6, "enemies " + most);
         int[] dealt = CoopManager.Instance.m_DamageDealt;
         Assert.True(dealt[0] > 0 && dealt[1] > 0 && dealt[2] > 0, string.Join(",", dealt));
         Transform rows = Panel.transform;
