@@ -251,6 +251,19 @@ public static class Battle
         return nearest;
     }
 
+    /// <summary>Runs until done() holds (or the time is up) while every risen foe stands next to the idle hero, as
+    /// once they have run up to it.</summary>
+    public static bool Besiege(Func<bool> done, float seconds = 60f)
+    {
+        return Host.RunUntil(delegate() {
+            Player p = MonoSingleton<GameScene>.Instance.getPlayer;
+            int i = 0;
+            foreach (Character e in Global.m_Enemies)
+                if (e != null && e.CState != CharState.Dead) e.CurrentPosition = p.CurrentPosition + Quaternion.Euler(0, 72 * i++, 0) * Vector3.forward;
+            return done();
+        }, seconds, 0.05f);
+    }
+
     /// <summary>Plays the hero until done() holds (or the time is up): while it stands idle, it is put within reach of
     /// the nearest risen foe, on the arena's side, and taps that foe, as a player runs up to each foe in turn.</summary>
     public static bool Fight(Func<bool> done, float seconds = 60f)
@@ -291,6 +304,8 @@ public class StageTests : GameTest
         PlayerPrefsX.SetString("email", account.Email);
         PlayerPrefsX.SetString("token", account.Token);
         StartGame();
+        // Statics that a new process starts without: an earlier test may have left a load or a stage halfway.
+        typeof(LoadingScene).GetField("oneTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         ModelScene.Scene.CurrentWaveIndex = 1;
         Battle.RegisterPlayer(CharacterClassType.WARRIOR);
         Battle.RegisterEnemy("Imp", typeof(EnemyImp));
@@ -425,32 +440,164 @@ public class StageTests : GameTest
         game.m_PauseLb.transform.FindChild("resume").SendMessage("OnClick");
         Assert.Equal(1f, Time.timeScale);
 
-        int most = 0;
-        bool skilled = false;
+        int most = 0, skillHits = 0;
         Assert.True(Battle.Fight(delegate() {
             most = Math.Max(most, game.m_CurNumberEnemy);
             Character foe = Battle.NearestFoe(hero.CurrentPosition);
-            if (!skilled && foe != null && hero.CState == CharState.Attack)
-            {
-                skilled = true;
+            if (foe != null && hero.CState == CharState.Attack && skillHits == 0)
                 UnityEngine.Object.FindObjectOfType<PlayerSkillController>().m_SkillButtons[0].SendMessage("OnClick");
-            }
-            if (hero.CState == CharState.Skill && foe != null)
+            if (hero.CState == CharState.Skill && foe != null && skillHits == 0)
                 foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
-                    if (c.CompareTag("PlayerSkill") && c.gameObject.activeInHierarchy) Battle.Touch(c, foe);
+                    if (c.CompareTag("PlayerSkill") && c.gameObject.activeInHierarchy)
+                    {
+                        int hp = foe.CurrentHP;
+                        Battle.Touch(c, foe);
+                        if (foe.CurrentHP < hp) skillHits++;
+                    }
             return Reported("victory");
         }, 120f), "state " + game.State + ", enemies " + game.m_CurNumberEnemy);
         Assert.InRange(most, 1, 5);
+        Assert.Equal(1, skillHits);
+        Assert.Contains(Host.Log, l => l.Contains("action=Skill Use label=Fast Sword"));
         Assert.True(int.Parse(UnityEngine.Object.FindObjectOfType<PlayerExpBar>().m_Level.text) >= 2);
         Assert.True(PlayerPrefsX.GetBool("hasNewSkill-" + Account.Instance.CurrentCharacter.CharacterID, false));
         lock (Server.State)
         {
             Assert.Equal(1, this.hero.SceneModes[2]);
             Assert.Equal((int)Account.Instance.CurrentCharacter.EXP, this.hero.Exp);
-            Assert.Contains(account.Gold - 1020 - ComboSystem.Instance.MaxCombo, new[] { 0, 4, 8, 12 });
+            Assert.Contains(account.Gold - 1020 - ComboSystem.Instance.MaxCombo, new[] { 4, 8, 12 });
             Assert.Equal(51, account.Gem);
             Assert.InRange(account.Quests.Find(q => q.TypeId == "qt-1").Progress, 6, 9);
             Assert.Equal(1, account.Quests.Find(q => q.TypeId == "qt-2").Progress);
         }
+    }
+
+    [Fact]
+    public void J15_AfterALossGemsReviveTheHeroAndTheStageGoesOnToItsNextReport()
+    {
+        SignIn(new[] { 1 });
+        GameScene game = Fight(LoadMap(), 2, "normal");
+        Assert.True(Battle.Besiege(delegate() { return Reported("lose"); }));
+        Assert.True(Panel.m_ReviveBtn.activeSelf);
+        Assert.Equal("[00deff]10[-]", Panel.m_GemLb.text);
+        lock (Server.State)
+        {
+            Assert.True(hero.PlayLost);
+            Assert.False(hero.SceneModes.ContainsKey(2));
+        }
+
+        Panel.m_ReviveBtn.SendMessage("OnSelect");
+        Assert.Equal("Revive message", AlertText);
+        PressAlert("Yes");
+        Assert.True(Run(delegate() { return game.State == GameState.Running; }));
+        Assert.Equal(game.getPlayer.MaxHP, game.getPlayer.CurrentHP);
+        Assert.False(Panel.m_MainLb.gameObject.activeSelf);
+        Assert.Equal(40, Account.Instance.Gem);
+        lock (Server.State) Assert.Equal(40, account.Gem);
+
+        Assert.True(Battle.Besiege(delegate() { return Reported("lose"); }));
+        lock (Server.State) Assert.True(hero.PlayLost);
+    }
+
+    [Fact]
+    public void WithoutEnoughGemsALossOffersNoRevive()
+    {
+        SignIn(new[] { 1 }, delegate(GameServer.AccountRecord a, GameServer.CharacterRecord c) { a.Gem = 5; });
+        GameScene game = Fight(LoadMap(), 2, "normal");
+        Assert.True(Battle.Besiege(delegate() { return Reported("lose"); }));
+        Assert.False(Panel.m_ReviveBtn.activeSelf);
+        Panel.Revive();
+        RunFrames(20);
+        Assert.Equal(GameState.Lose, game.State);
+        lock (Server.State)
+        {
+            Assert.Equal(5, account.Gem);
+            Assert.False(hero.SceneModes.ContainsKey(2));
+            Assert.Equal((int)Account.Instance.CurrentCharacter.EXP, hero.Exp);
+        }
+    }
+
+    [Fact]
+    public void TheTimeModeIsLostWhenItsTimeRunsOut()
+    {
+        SignIn(new[] { 1, 1 });
+        GameScene game = Fight(LoadMap(), 2, "time");
+        Assert.Equal("2:00", game.m_TimerLabel.text);
+        Assert.True(Host.RunUntil(delegate() { return Reported("lose"); }, 30f, 0.1f));
+        Assert.Equal("0:00", game.m_TimerLabel.text);
+        Assert.False(Panel.m_ReviveBtn.activeSelf);
+        lock (Server.State)
+        {
+            Assert.Equal(1, hero.SceneModes[2]);
+            Assert.True(hero.PlayLost);
+        }
+    }
+
+    [Fact]
+    public void AHardcoreStageCutsTheHeroToATenthAndItsWinGivesSoulStoneAndHonor()
+    {
+        SignIn(new[] { 1, 2 });
+        GameScene game = Fight(LoadMap(), 2, "hardcore");
+        Assert.Equal((300 + 40) / 10, game.getPlayer.MaxHP);
+        Assert.Equal("Hardcore", game.m_TimerLabel.text);
+        Assert.True(Battle.Fight(delegate() { return Reported("victory"); }, 120f));
+        Assert.Equal(10, Account.Instance.Honor);
+        lock (Server.State)
+        {
+            Assert.Equal(3, hero.SceneModes[2]);
+            Assert.Single(hero.SoulStones);
+            Assert.Equal(10, account.Honor);
+            Assert.Equal(53, account.Gem);
+        }
+    }
+
+    [Fact]
+    public void AFullBagAndTheLevelLocksKeepTheHeroFromFights()
+    {
+        SignIn(new[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 }, delegate(GameServer.AccountRecord a, GameServer.CharacterRecord c) { c.ItemSlots = 6; });
+        MapChooser map = LoadMap();
+        foreach (string[] lockText in new[] { new[] { "arena", "Arena Lock" }, new[] { "boss", "Boss Area Lock" } })
+        {
+            map.m_TopBtns.transform.FindChild(lockText[0]).SendMessage("OnSelect");
+            Assert.Equal(lockText[1], AlertText);
+            PressAlert("OK");
+        }
+        Village(map, 2).SendMessage("OnClick");
+        map.m_StageInfo.transform.FindChild("btn-fight").SendMessage("OnClick");
+        Assert.Equal("Full Bag", AlertText);
+        PressAlert("OK");
+
+        lock (Server.State) hero.ItemSlots = 20;
+        StartGame();
+        map = LoadMap();
+        Village(map, 12).SendMessage("OnClick");
+        Assert.Equal("Environment-Death-Survival", Global.sceneEnvironment);
+        map.m_StageInfo.transform.FindChild("btn-fight").SendMessage("OnClick");
+        Assert.Equal("required level 2", AlertText);
+        Assert.Equal("Map", Application.loadedLevelName);
+        lock (Server.State) Assert.Null(hero.PlayingScene);
+    }
+
+    [Fact]
+    public void J41_AfterALongSessionTheMapAsksForARatingAndRewardsIt()
+    {
+        SignIn(new int[0]);
+        Host.RealTimeOffset = 901;
+        LoadMap();
+        Assert.Equal("rate string", AlertText);
+        PressAlert("Cancel");
+        Assert.Equal(DateTime.Now.Day, PlayerPrefsX.GetInt("Rate", 0));
+        LoadMap();
+        Assert.Null(AlertText);
+
+        PlayerPrefsX.SetInt("Rate", 0);
+        LoadMap();
+        PressAlert("Yes");
+        Assert.True(Run(delegate() { return Account.Instance.rated; }));
+        Assert.Contains(Host.Log, l => l.StartsWith("OpenURL: "));
+        Assert.Equal(60, Account.Instance.Gem);
+        lock (Server.State) Assert.True(account.Rated);
+        LoadMap();
+        Assert.Null(AlertText);
     }
 }
