@@ -370,6 +370,7 @@ public class ArenaTests : GameTest
             Assert.Equal(4, me.RankGameAvailable);
             Assert.Equal(1000 + 200, account.Gold);
             Assert.Equal(10, account.Honor);
+            Assert.True(bot.ArenaNotification);
             Assert.Equal(51, account.Gem);
         }
         UnityEngine.Object.FindObjectOfType<RewardButton>().transform.parent.FindChild("btn-map").SendMessage("OnSelect");

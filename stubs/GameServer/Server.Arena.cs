@@ -102,7 +102,7 @@ namespace GameServer
             return o;
         }
 
-        // A win over a better-ranked defender swaps their ranks; a new best rank pays one gem per place gained.
+        // A win over a better-ranked defender swaps their ranks; a new best rank pays one gem per place gained; the defender's map shows the news.
         JsonNode FinishArenaGame(Dictionary<string, string> form)
         {
             AccountRecord a = Auth(form);
@@ -123,6 +123,7 @@ namespace GameServer
             }
             g.Result = result;
             g.CanRevenge = result == "win";
+            foe.ArenaNotification = true;
             g.AttackerRank = me.Rank;
             g.DefenderRank = foe.Rank;
             a.Gold += gold; a.Honor += honor; a.Gem += gem;
