@@ -42,7 +42,7 @@ public class AIController : MonoBehaviour {
 					m_Self.CurrentDirection = toTarget.normalized;
 					m_Self.m_Transform.rotation = Quaternion.LookRotation(toTarget);
 				}
-				// A first combo, or one after a skill, starts as after a finished combo (Player.Attack has no NotAtk step).
+				// A first combo, or one after a skill, starts as after a finished combo (Player.Attack has no step from NotAtk).
 				if (m_Self.AState == AtkState.NotAtk) {
 					m_Self.AState = AtkState.PostAtk;
 				}
