@@ -11,12 +11,6 @@ public class ArenaTests : GameTest
     CharacterRecord me;
     GameObject lobby;
 
-    /// <summary>A test that ended while a loading screen was up leaves its one-at-a-time flag set; the next load would stall.</summary>
-    public ArenaTests()
-    {
-        typeof(LoadingScene).GetField("oneTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-    }
-
     /// <summary>A child object with components (by class name); under an inactive root or a prefab it gets no messages yet.</summary>
     static GameObject Child(Transform parent, string name, params string[] components)
     {

@@ -312,8 +312,7 @@ public class StageTests : GameTest
         PlayerPrefsX.SetString("email", account.Email);
         PlayerPrefsX.SetString("token", account.Token);
         StartGame();
-        // Statics that a new process starts without: an earlier test may have left a load or a stage halfway.
-        typeof(LoadingScene).GetField("oneTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        // A static that a new process starts without: an earlier test may have left a stage halfway.
         ModelScene.Scene.CurrentWaveIndex = 1;
         Battle.RegisterPlayer(CharacterClassType.WARRIOR);
         Battle.RegisterEnemy("Imp", typeof(EnemyImp));
