@@ -61,7 +61,7 @@ public class LoginTests : GameTest
             lock (Server.State) return Server.State.ErrorReports.FindAll(r => r.Condition == condition).Count;
         };
         Debug.LogError(condition);
-        Assert.True(Run(delegate() { return reports() == 1; }));
+        Assert.True(Run(delegate() { return reports() == 1 && !MonoSingleton<ServerHelper>.Instance.m_IsRequesting; }));
         Debug.LogError(condition);
         RunFrames(20);
         Assert.Equal(1, reports());
