@@ -4,8 +4,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The game's alert / confirmation window, one per scene: shows the text of the four
-/// NOTIFICATION_SHOW_ALERT_* events with their buttons (OK; Yes + No; Yes + Cancel) and runs the given
-/// action when one is pressed. Alerts raised while one is open wait their turn. The buttons call
+/// NOTIFICATION_SHOW_ALERT_* events with their buttons (OK; Yes + No; Yes + No + Cancel) and runs the
+/// given action when one is pressed (Cancel only closes). Alerts raised while one is open wait their
+/// turn. The buttons call
 /// OnOk / OnYes / OnNo / OnCancel (NGUI button delegates in the scene).
 /// </summary>
 public class AlertPopup : MonoBehaviour {
@@ -18,10 +19,10 @@ public class AlertPopup : MonoBehaviour {
 
 	private class Alert {
 		public string text;
-		public bool confirm;	// Yes + No / Cancel instead of OK
-		public bool cancel;		// the negative button is Cancel
+		public bool confirm;	// Yes + No instead of OK
+		public bool cancel;		// a Cancel button too
 		public Action onOk;		// OK or Yes
-		public Action onNo;		// No or Cancel
+		public Action onNo;		// No
 	}
 
 	private Queue<Alert> m_Pending = new Queue<Alert>();
@@ -58,8 +59,8 @@ public class AlertPopup : MonoBehaviour {
 		Enqueue(new Alert { text = text, confirm = true, onOk = onYes });
 	}
 
-	void YesNoCancelCallback(string text, Action onYes, Action onCancel) {
-		Enqueue(new Alert { text = text, confirm = true, cancel = true, onOk = onYes, onNo = onCancel });
+	void YesNoCancelCallback(string text, Action onYes, Action onNo) {
+		Enqueue(new Alert { text = text, confirm = true, cancel = true, onOk = onYes, onNo = onNo });
 	}
 
 	public void OnOk() {
@@ -75,7 +76,7 @@ public class AlertPopup : MonoBehaviour {
 	}
 
 	public void OnCancel() {
-		Close(false);
+		Close(null);
 	}
 
 	private void Enqueue(Alert alert) {
@@ -94,16 +95,16 @@ public class AlertPopup : MonoBehaviour {
 		m_Text.text = m_Shown.text;
 		m_OkButton.SetActive(!m_Shown.confirm);
 		m_YesButton.SetActive(m_Shown.confirm);
-		m_NoButton.SetActive(m_Shown.confirm && !m_Shown.cancel);
+		m_NoButton.SetActive(m_Shown.confirm);
 		m_CancelButton.SetActive(m_Shown.cancel);
 	}
 
 	// The window closes before the action runs, since the action may raise the next alert.
-	private void Close(bool positive) {
+	private void Close(bool? positive) {
 		if (m_Shown == null) {
 			return;
 		}
-		Action action = positive ? m_Shown.onOk : m_Shown.onNo;
+		Action action = positive == null ? null : positive.Value ? m_Shown.onOk : m_Shown.onNo;
 		ShowNext();
 		if (action != null) {
 			action();

@@ -592,7 +592,7 @@ public class StageTests : GameTest
         Host.RealTimeOffset = 901;
         LoadMap();
         Assert.Equal("rate string", AlertText);
-        PressAlert("Cancel");
+        PressAlert("No");
         Assert.Equal(DateTime.Now.Day, PlayerPrefsX.GetInt("Rate", 0));
         LoadMap();
         Assert.Null(AlertText);
