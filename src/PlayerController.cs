@@ -52,9 +52,10 @@ public class PlayerController : MonoBehaviour {
 
 		Character foe = FoeInReach();
 		if (foe != null && (state == CharState.Attack || m_Player.EnableAttack)) {
-			if (state != CharState.Attack) {
-				Vector3 toFoe = foe.CurrentPosition - m_Player.CurrentPosition;
-				toFoe.y = 0;
+			Vector3 toFoe = foe.CurrentPosition - m_Player.CurrentPosition;
+			toFoe.y = 0;
+			// Starts the attack facing the foe, and turns to the next foe in reach once it is out of the hit cone.
+			if (state != CharState.Attack || Vector3.Angle(toFoe, m_Player.m_Transform.forward) >= 60f) {
 				if (toFoe != Vector3.zero) {
 					m_Player.CurrentDirection = toFoe.normalized;
 					m_Player.m_Transform.rotation = Quaternion.LookRotation(toFoe);

@@ -110,10 +110,10 @@ public static class Battle
         return e;
     }
 
-    /// <summary>The environment scene: four walls on the axes 30 units out and the ground.</summary>
-    public static void BuildEnvironment()
+    /// <summary>The environment scene: four walls on the axes (at ±x, ±z) and the ground.</summary>
+    public static void BuildEnvironment(float x = 30, float z = 30)
     {
-        Vector3[] walls = { new Vector3(0, 0, 30), new Vector3(0, 0, -30), new Vector3(30, 0, 0), new Vector3(-30, 0, 0) };
+        Vector3[] walls = { new Vector3(0, 0, z), new Vector3(0, 0, -z), new Vector3(x, 0, 0), new Vector3(-x, 0, 0) };
         foreach (Vector3 at in walls)
         {
             GameObject w = SceneObjects.Object("Wall", null, typeof(BoxCollider));
@@ -226,6 +226,13 @@ public static class Battle
         Add<UISprite>(s.m_EHBar.transform, "bg");
         s.m_EHBar.AddComponent<EnemyHealthBar>();
         s.m_ENavigator = Host.MakePrefab(new GameObject("Navigator"));
+        // The first stage's tutorial (steps on an image whose button holds time while shown), then the skill arrow.
+        GameObject tut = Prefab("Prefabs/UI/Tutorial", typeof(UIAnchor), typeof(TutorialScene));
+        GameObject image = Node(tut.transform, "Image", typeof(UISprite), typeof(AudioSource), typeof(TutorialButton));
+        tut.GetComponent<TutorialScene>().m_Image = image.GetComponent<UISprite>();
+        tut.GetComponent<TutorialScene>().m_Label = Label(image.transform, "lb-step");
+        image.SetActive(false);
+        Node(skills.m_SkillButtons[0].transform, "SkillArrow", typeof(UISprite), typeof(TutSkillArrow));
         foreach (GameObject g in roots) g.SetActive(true);
         return s;
     }
@@ -241,6 +248,16 @@ public static class Battle
 
     /// <summary>A trigger contact, as physics reports it to the touched object.</summary>
     public static void Touch(Collider weapon, Component target) { target.gameObject.SendMessage("OnTriggerEnter", weapon, SendMessageOptions.DontRequireReceiver); }
+
+    /// <summary>The battle's state, for a failed wait's message.</summary>
+    public static string Dump()
+    {
+        GameScene game = MonoSingleton<GameScene>.Instance;
+        Player p = game.getPlayer;
+        string dump = game.State + ", hero " + p.CState + " " + p.CurrentHP + " HP at " + p.CurrentPosition + ", " + game.m_CurNumberEnemy + " foes up, wave " + ModelScene.Scene.CurrentWaveIndex;
+        foreach (Character e in Global.m_Enemies) dump += "; " + e.name + " " + e.CState + " " + e.CurrentHP + " HP at " + e.CurrentPosition;
+        return dump;
+    }
 
     public static Character NearestFoe(Vector3 from)
     {
@@ -264,19 +281,31 @@ public static class Battle
         }, seconds, 0.05f);
     }
 
-    /// <summary>Plays the hero until done() holds (or the time is up): while it stands idle, it is put within reach of
-    /// the nearest risen foe, on the arena's side, and taps that foe, as a player runs up to each foe in turn.</summary>
+    /// <summary>Plays the hero until done() holds (or the time is up): while it stands idle, it is put within its reach
+    /// of the nearest risen foe (outside the foe's), inside the arena and away from the other foes, and taps that foe,
+    /// as a player runs up to each foe in turn.</summary>
     public static bool Fight(Func<bool> done, float seconds = 60f)
     {
         return Host.RunUntil(delegate() {
             if (done()) return true;
-            Player p = MonoSingleton<GameScene>.Instance.getPlayer;
+            GameScene game = MonoSingleton<GameScene>.Instance;
+            Player p = game.getPlayer;
             Character foe = NearestFoe(p.CurrentPosition);
-            if (foe != null && p.CState == CharState.Idle && MonoSingleton<GameScene>.Instance.State == GameState.Running)
+            if (foe != null && p.CState == CharState.Idle && game.State == GameState.Running)
             {
-                Vector3 inward = -foe.CurrentPosition;
-                inward.y = 0;
-                p.CurrentPosition = foe.CurrentPosition + (inward == Vector3.zero ? Vector3.forward : inward.normalized) * 2.9f;
+                float bestGap = -1f;
+                for (int angle = 0; angle < 360; angle += 30)
+                {
+                    Vector3 at = foe.CurrentPosition + Quaternion.Euler(0, angle, 0) * new Vector3(0, 0, 2.9f);
+                    float gap = float.MaxValue;
+                    foreach (Character e in Global.m_Enemies)
+                        if (e != foe && e.CState != CharState.Dead) gap = Mathf.Min(gap, (e.CurrentPosition - at).sqrMagnitude);
+                    if (gap > bestGap && at.x >= game.minX && at.x <= game.maxX && at.z >= game.minZ && at.z <= game.maxZ)
+                    {
+                        bestGap = gap;
+                        p.CurrentPosition = at;
+                    }
+                }
                 Tap(foe.CurrentPosition);
             }
             return false;
@@ -284,14 +313,15 @@ public static class Battle
     }
 }
 
-public class StageTests : GameTest
+/// <summary>A signed-in warrior with the map and story stages ready, for the stage tests.</summary>
+public abstract class StageTest : GameTest
 {
-    GameServer.AccountRecord account;
-    GameServer.CharacterRecord hero;
+    protected GameServer.AccountRecord account;
+    protected GameServer.CharacterRecord hero;
 
     /// <summary>A warrior signed in (its best mode by stage order from 1, then setup on the server), its battle
     /// prefabs registered, and the Map, environment and Game-Survival scenes ready to build.</summary>
-    void SignIn(int[] bestModes, Action<GameServer.AccountRecord, GameServer.CharacterRecord> setup = null)
+    protected void SignIn(int[] bestModes, Action<GameServer.AccountRecord, GameServer.CharacterRecord> setup = null)
     {
         lock (Server.State)
         {
@@ -307,15 +337,16 @@ public class StageTests : GameTest
         // Statics that a new process starts without: an earlier test may have left a load or a stage halfway.
         typeof(LoadingScene).GetField("oneTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         ModelScene.Scene.CurrentWaveIndex = 1;
+        Global.tutorialIsDisplayed = MapChooser.cacheDisplayLoginGift = false;
         Battle.RegisterPlayer(CharacterClassType.WARRIOR);
         Battle.RegisterEnemy("Imp", typeof(EnemyImp));
         Battle.RegisterEnemy("DemonBoar", typeof(EnemyBoar));
         Battle.RegisterEnemy("Dote", typeof(BossDote));
-        SceneBuilders["Environment-Forest-Survival"] = Battle.BuildEnvironment;
+        SceneBuilders["Environment-Forest-Survival"] = delegate() { Battle.BuildEnvironment(); };
         SceneBuilders["Game-Survival"] = delegate() { Battle.BuildGame(); };
     }
 
-    MapChooser LoadMap()
+    protected MapChooser LoadMap()
     {
         MapChooser map = null;
         SceneBuilders["Map"] = delegate() { map = BuildMap(); };
@@ -328,7 +359,7 @@ public class StageTests : GameTest
     /// the stage info with its labels, mode toggles and fight button, and the shop and arena badges.</summary>
     static MapChooser BuildMap()
     {
-        GameObject scene = SceneObjects.Object("MapScene", null, typeof(MapScene));
+        GameObject scene = SceneObjects.Object("MapScene", null, typeof(Camera), typeof(MapScene));
         GameObject top = SceneObjects.Object("TopBtns", null);
         foreach (string b in new[] { "arena", "boss", "bag", "skill", "shop" })
         {
@@ -370,16 +401,23 @@ public class StageTests : GameTest
             Transform stars = Battle.Node(v.transform, "Stars").transform;
             for (int s = 1; s <= 3; s++) Battle.Node(stars, s.ToString(), typeof(UISprite));
         }
+        // The guided tutorial's prefab: its speakers, arrow, frame and colliders, and its text label.
+        GameObject tut = Host.MakePrefab(new GameObject("Tutorial"));
+        TutDataLoader loader = tut.AddComponent<TutDataLoader>();
+        foreach (System.Reflection.FieldInfo f in typeof(TutDataLoader).GetFields())
+            if (f.FieldType == typeof(GameObject)) f.SetValue(loader, Battle.Node(tut.transform, f.Name.Substring(2)));
+        loader.m_Label = Battle.Add<UILabel>(tut.transform, "Label");
+        Host.RegisterPrefab("Prefabs/Tutorial", tut);
         foreach (GameObject g in new[] { scene, top, info, map }) g.SetActive(true);
         return chooser;
     }
 
-    static MapVillageButton Village(MapChooser map, int order) { return map.m_VillageContainer.FindChild(order.ToString()).GetComponent<MapVillageButton>(); }
+    protected static MapVillageButton Village(MapChooser map, int order) { return map.m_VillageContainer.FindChild(order.ToString()).GetComponent<MapVillageButton>(); }
 
-    static string Star(MapChooser map, int order, int star) { return map.m_VillageContainer.FindChild(order + "/Stars/" + star).GetComponent<UISprite>().spriteName; }
+    protected static string Star(MapChooser map, int order, int star) { return map.m_VillageContainer.FindChild(order + "/Stars/" + star).GetComponent<UISprite>().spriteName; }
 
     /// <summary>Chooses the stage and mode on the map and presses Fight; runs until the stage's battle is running.</summary>
-    GameScene Fight(MapChooser map, int order, string mode)
+    protected GameScene Fight(MapChooser map, int order, string mode)
     {
         Village(map, order).SendMessage("OnClick");
         map.m_StageInfo.transform.FindChild("btn-mode-" + mode).SendMessage("OnClick");
@@ -388,10 +426,14 @@ public class StageTests : GameTest
         return GameScene.Instance;
     }
 
-    static RewardSystem Panel { get { return MonoSingleton<RewardSystem>.Instance; } }
+    protected static RewardSystem Panel { get { return MonoSingleton<RewardSystem>.Instance; } }
 
-    static bool Reported(string art) { return Panel.m_MainLb.gameObject.activeSelf && Panel.m_MainLb.spriteName == art && MonoSingleton<ServerHelper>.Instance.m_IsRequesting == false; }
+    protected static bool Reported(string art) { return Panel.m_MainLb.gameObject.activeSelf && Panel.m_MainLb.spriteName == art && MonoSingleton<ServerHelper>.Instance.m_IsRequesting == false; }
 
+}
+
+public class StageTests : StageTest
+{
     [Fact]
     public void J13_TheMapShowsUnlockedStagesAndBadges_AndFightSpendsStaminaAndLoadsTheStage()
     {
@@ -455,7 +497,7 @@ public class StageTests : GameTest
                         if (foe.CurrentHP < hp) skillHits++;
                     }
             return Reported("victory");
-        }, 120f), "state " + game.State + ", enemies " + game.m_CurNumberEnemy);
+        }, 120f), Battle.Dump());
         Assert.InRange(most, 1, 5);
         Assert.Equal(1, skillHits);
         Assert.Contains(Host.Log, l => l.Contains("action=Skill Use label=Fast Sword"));
@@ -540,7 +582,7 @@ public class StageTests : GameTest
         GameScene game = Fight(LoadMap(), 2, "hardcore");
         Assert.Equal((300 + 40) / 10, game.getPlayer.MaxHP);
         Assert.Equal("Hardcore", game.m_TimerLabel.text);
-        Assert.True(Battle.Fight(delegate() { return Reported("victory"); }, 120f));
+        Assert.True(Battle.Fight(delegate() { return Reported("victory"); }, 120f), Battle.Dump());
         Assert.Equal(10, Account.Instance.Honor);
         lock (Server.State)
         {
