@@ -268,17 +268,16 @@ public static class Battle
         return nearest;
     }
 
-    /// <summary>Runs until done() holds (or the time is up) while every risen foe stands next to the idle hero, as
-    /// once they have run up to it.</summary>
-    public static bool Besiege(Func<bool> done, float seconds = 60f)
+    /// <summary>Runs until done() holds while the living foes stand in a ring around the target (the idle hero, the
+    /// carriage), as once they have run up to it.</summary>
+    public static bool Besiege(Transform target, float radius, Func<bool> done)
     {
         return Host.RunUntil(delegate() {
-            Player p = MonoSingleton<GameScene>.Instance.getPlayer;
             int i = 0;
             foreach (Character e in Global.m_Enemies)
-                if (e != null && e.CState != CharState.Dead) e.CurrentPosition = p.CurrentPosition + Quaternion.Euler(0, 72 * i++, 0) * Vector3.forward;
+                if (e.CState != CharState.Dead) e.CurrentPosition = target.localPosition + Quaternion.Euler(0, 72 * i++, 0) * new Vector3(0, 0, radius);
             return done();
-        }, seconds, 0.05f);
+        }, 60f, 0.05f);
     }
 
     /// <summary>Plays the hero until done() holds (or the time is up): while it stands idle, it is put within its reach
@@ -519,7 +518,7 @@ public class StageTests : StageTest
     {
         SignIn(new[] { 1 });
         GameScene game = Fight(LoadMap(), 2, "normal");
-        Assert.True(Battle.Besiege(delegate() { return Reported("lose"); }));
+        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Reported("lose"); }));
         Assert.True(Panel.m_ReviveBtn.activeSelf);
         Assert.Equal("[00deff]10[-]", Panel.m_GemLb.text);
         lock (Server.State)
@@ -537,7 +536,7 @@ public class StageTests : StageTest
         Assert.Equal(40, Account.Instance.Gem);
         lock (Server.State) Assert.Equal(40, account.Gem);
 
-        Assert.True(Battle.Besiege(delegate() { return Reported("lose"); }));
+        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Reported("lose"); }));
         lock (Server.State) Assert.True(hero.PlayLost);
     }
 
@@ -546,7 +545,7 @@ public class StageTests : StageTest
     {
         SignIn(new[] { 1 }, delegate(GameServer.AccountRecord a, GameServer.CharacterRecord c) { a.Gem = 5; });
         GameScene game = Fight(LoadMap(), 2, "normal");
-        Assert.True(Battle.Besiege(delegate() { return Reported("lose"); }));
+        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Reported("lose"); }));
         Assert.False(Panel.m_ReviveBtn.activeSelf);
         Panel.Revive();
         RunFrames(20);

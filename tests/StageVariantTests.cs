@@ -42,24 +42,13 @@ public class StageVariantTests : StageTest
         return carriage;
     }
 
-    /// <summary>Runs until done() holds while the living foes stand in a ring 2.5 units around the carriage.</summary>
-    static bool AtTheCarriage(Carriage carriage, Func<bool> done)
-    {
-        return Host.RunUntil(delegate() {
-            int i = 0;
-            foreach (Character e in Global.m_Enemies)
-                if (e.CState != CharState.Dead) e.CurrentPosition = carriage.transform.localPosition + Quaternion.Euler(0, 72 * i++, 0) * new Vector3(2.5f, 0, 0);
-            return done();
-        }, 60f, 0.05f);
-    }
-
     [Fact]
     public void J16_TheCarriageWalksToItsFinishWhileEnemiesGoForIt_AndArrivingWins()
     {
         Carriage carriage = EscortStage();
         Assert.Equal(new Vector3(-3, 0, -65), GameScene.Instance.getPlayer.CurrentPosition);
         UISprite health = UnityEngine.Object.FindObjectOfType<CarriageHealthBar>().m_Bar;
-        Assert.True(AtTheCarriage(carriage, delegate() { return health.fillAmount < 1f; }));
+        Assert.True(Battle.Besiege(carriage.transform, 2.5f, delegate() { return health.fillAmount < 1f; }));
         Assert.Equal(carriage.gameObject, ((Mob)Global.m_Enemies[0]).m_Target);
         Assert.InRange(health.fillAmount, 0.95f, 0.99f);
 
@@ -73,7 +62,7 @@ public class StageVariantTests : StageTest
     public void ABrokenCarriageLosesTheEscortWithoutARevive()
     {
         Carriage carriage = EscortStage();
-        Assert.True(AtTheCarriage(carriage, delegate() { return Reported("lose"); }));
+        Assert.True(Battle.Besiege(carriage.transform, 2.5f, delegate() { return Reported("lose"); }));
         Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<CarriageHealthBar>().m_Bar.fillAmount);
         Assert.True(carriage.transform.localPosition.z < -31f);
         Assert.False(Panel.m_ReviveBtn.activeSelf);
