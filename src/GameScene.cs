@@ -457,6 +457,8 @@ public class GameScene : MonoSingleton<GameScene> {
             Cam.Instance.target = bossTrans;
             Cam.Instance.smoothTime = 0.5f;
             Cam.Instance.MoveCamUnscale(2f);
+            m_BossAppearID = b.GetSetting().ID;
+            BossIsAppeared = true;
         }
     }
 
@@ -511,6 +513,11 @@ public class GameScene : MonoSingleton<GameScene> {
 
     void CharacterSpeaking() {
         if (!isSpoke) {
+            // The stage's script for this boss (none: an empty speech that ends at once).
+            ModelScene.Scene.BossScript.TryGetValue(m_BossAppearID, out m_messageStr);
+            m_messageStr = m_messageStr ?? string.Empty;
+            m_MessageBoxSprite.gameObject.SetActive(true);
+            m_MessageLabel.gameObject.SetActive(true);
             Time.timeScale = 0.5f;
 		    MonoSingleton<SceneAudio>.Instance.Source.Stop();
 		    MonoSingleton<SceneAudio>.Instance.Source.clip = MonoSingleton<SceneAudio>.Instance.AudioBossFight;

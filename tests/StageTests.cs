@@ -486,8 +486,13 @@ public class StageTests : StageTest
         Assert.Equal(1f, Time.timeScale);
 
         int most = 0, skillHits = 0;
+        string speech = null;
+        UILabel speechLabel = game.CharSpeakingParent.transform.FindChild("messageText").GetComponent<UILabel>();
         Assert.True(Battle.Fight(delegate() {
             most = Math.Max(most, game.m_CurNumberEnemy);
+            if (speechLabel.gameObject.activeSelf && speechLabel.text.Length > 0) speech = speechLabel.text;
+            foreach (Character e in Global.m_Enemies)
+                if (e is Boss && game.m_BossAppearID == null) e.CurrentPosition = Vector3.zero; // as it walks into the arena
             Character foe = Battle.NearestFoe(hero.CurrentPosition);
             if (foe != null && hero.CState == CharState.Attack && skillHits == 0)
                 UnityEngine.Object.FindObjectOfType<PlayerSkillController>().m_SkillButtons[0].SendMessage("OnClick");
@@ -502,6 +507,7 @@ public class StageTests : StageTest
             return Reported("victory");
         }, 120f), Battle.Dump());
         Assert.InRange(most, 1, 5);
+        Assert.True(speech != null && "Again you come.".StartsWith(speech), speech);
         Assert.Equal(1, skillHits);
         Assert.Contains(Host.Log, l => l.Contains("action=Skill Use label=Fast Sword"));
         Assert.True(int.Parse(UnityEngine.Object.FindObjectOfType<PlayerExpBar>().m_Level.text) >= 2);
