@@ -269,7 +269,7 @@ public class RewardSystem : MonoSingleton<RewardSystem> {
 				// The first choice retries, which rebuilds the quest lists. The second leaves for
 				// the map and discards unsaved EXP.
 				if(error != null) {
-					MonoSingleton<QuestSystem>.Instance.PopulateKillQuestProgress();
+					MonoSingleton<QuestSystem>.Instance.PopulateKillQuestProgress(true);
 					
 					Messenger.Broadcast<string, System.Action, System.Action>(Constants.NOTIFICATION_SHOW_ALERT_YESNO_CANCEL_CALLBACK,
 						Localization.Get("Connection to server failed"),
@@ -287,7 +287,7 @@ public class RewardSystem : MonoSingleton<RewardSystem> {
 					if(requestJSON["status"].str != "success") {
 						ServerHelper.Instance.ForceStopRequesting = true;
 						
-						MonoSingleton<QuestSystem>.Instance.PopulateKillQuestProgress();
+						MonoSingleton<QuestSystem>.Instance.PopulateKillQuestProgress(true);
 						
 						Messenger.Broadcast<string, System.Action>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK,
 							requestJSON["errors"].str,

@@ -551,6 +551,19 @@ public class StageTests : StageTest
     }
 
     [Fact]
+    public void ARefusedReportTakesTheStagesKillsBackFromTheQuests()
+    {
+        SignIn(new[] { 1 });
+        GameScene game = Fight(LoadMap(), 2, "normal");
+        Quest kills = ModelQuest.Quests.Find(q => q.TypeID == "qt-1");
+        int before = kills.Progress;
+        Assert.True(Battle.Fight(delegate() { return kills.tempProgress > 0; }));
+        lock (Server.State) hero.PlayingScene = null;
+        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return AlertText == "Stage not started"; }), Battle.Dump());
+        Assert.Equal(before, kills.Progress);
+    }
+
+    [Fact]
     public void WithoutEnoughGemsALossOffersNoRevive()
     {
         SignIn(new[] { 1 }, delegate(GameServer.AccountRecord a, GameServer.CharacterRecord c) { a.Gem = 5; });
