@@ -311,6 +311,7 @@ public class Boss : Enemy
 				// Kill all enemies
 				for (int i=0; i < Global.m_Enemies.Count; i++)
 				{
+					if (Global.m_Enemies[i].CState == CharState.Dead) continue;
 					Global.m_Enemies[i].CurrentHP = 0;
 					Global.m_Enemies[i].SetState(CharState.Dead);
 				}

@@ -551,6 +551,18 @@ public class StageTests : StageTest
     }
 
     [Fact]
+    public void TheLastBossKilledJustAfterAMobEndsTheWaveCountAtZeroAndTheWinPauseRuns()
+    {
+        SignIn(new[] { 1 });
+        GameScene game = Fight(LoadMap(), 2, "normal");
+        Func<Character> boss = delegate() { return Global.m_Enemies.Find(e => e is Boss); };
+        Assert.True(Battle.Fight(delegate() { return boss() != null && Global.m_Enemies.Exists(e => e is Mob && e.CState != CharState.Dead); }), Battle.Dump());
+        Global.m_Enemies.Find(e => e is Mob && e.CState != CharState.Dead).ApplyDamage(100000);
+        boss().ApplyDamage(100000);
+        Assert.True(Run(delegate() { return game.m_RunActionOneTime; }), "enemies " + game.m_CurNumberEnemy);
+    }
+
+    [Fact]
     public void ARefusedReportTakesTheStagesKillsBackFromTheQuests()
     {
         SignIn(new[] { 1 });
