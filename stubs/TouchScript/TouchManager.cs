@@ -35,9 +35,7 @@ namespace TouchScript
 
         // Host side: a finger at these screen positions; the first one also moves Input.mousePosition, as on a device.
         public void RaiseTouchesBegan(params Vector2[] positions) { Raise(TouchesBegan, positions); }
-        public void RaiseTouchesMoved(params Vector2[] positions) { Raise(TouchesMoved, positions); }
         public void RaiseTouchesEnded(params Vector2[] positions) { Raise(TouchesEnded, positions); }
-        public void RaiseTouchesCancelled(params Vector2[] positions) { Raise(TouchesCancelled, positions); }
 
         private void Raise(EventHandler<TouchEventArgs> handler, Vector2[] positions)
         {
