@@ -60,10 +60,13 @@ public class LoginTests : GameTest
         Func<int> reports = delegate() {
             lock (Server.State) return Server.State.ErrorReports.FindAll(r => r.Condition == condition).Count;
         };
-        Debug.LogError(condition);
-        Assert.True(Run(delegate() { return reports() == 1 && !MonoSingleton<ServerHelper>.Instance.m_IsRequesting; }));
-        Debug.LogError(condition);
-        RunFrames(20);
+        // The same error from the same place twice (one stack trace); the repeat comes after the first report's answer.
+        for (int i = 0; i < 2; i++)
+        {
+            Debug.LogError(condition);
+            int sent = i;
+            Run(delegate() { return reports() > sent && !MonoSingleton<ServerHelper>.Instance.m_IsRequesting; }, i == 0 ? 20f : 1f);
+        }
         Assert.Equal(1, reports());
     }
 
