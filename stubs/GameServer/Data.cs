@@ -39,6 +39,14 @@ namespace GameServer
 
         public JsonObject Server { get { return (JsonObject)Json["server"]; } }
 
+        /// <summary>The level of an EXP total, as the client counts it: the first level whose threshold is above it.</summary>
+        public int Level(int exp)
+        {
+            JsonObject levels = (JsonObject)Json["character_class_level"];
+            for (int i = 0; i < levels.Count; i++) if (exp < (int)levels[i.ToString()]) return i;
+            return levels.Count - 1;
+        }
+
         /// <summary>The entries of a config: the values of an object keyed "0".."n", or the elements of an array.</summary>
         public static List<JsonObject> Entries(JsonNode node)
         {

@@ -58,14 +58,8 @@ namespace GameServer
                 return Success("conflict", false);
             }
             JsonArray characters = new JsonArray();
-            JsonObject levels = (JsonObject)Data.Json["character_class_level"];
             foreach (CharacterRecord c in linked.Characters)
-            {
-                int level = levels.Count - 1;
-                for (int i = 0; i < levels.Count; i++)
-                    if (c.Exp < (int)levels[i.ToString()]) { level = i; break; }
-                characters.Add(new JsonObject { ["name"] = c.Name, ["level"] = level });
-            }
+                characters.Add(new JsonObject { ["name"] = c.Name, ["level"] = Data.Level(c.Exp) });
             JsonObject o = Success("conflict", true);
             o["old_user_id"] = linked.Id;
             o["user"] = characters;

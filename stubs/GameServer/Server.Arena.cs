@@ -15,23 +15,9 @@ namespace GameServer
             calls["GetArenaLeaderbroadReward"] = GetArenaLeaderbroadReward; calls["GetOtherPlayerInfo"] = GetOtherPlayerInfo;
         }
 
-        /// <summary>The signed-in account's character named by the form's characterId, or null.</summary>
-        CharacterRecord ArenaCharacter(Dictionary<string, string> form, out AccountRecord a)
-        {
-            a = Auth(form);
-            return a == null ? null : a.Characters.Find(c => c.Id == Field(form, "characterId"));
-        }
-
-        int ArenaLevel(CharacterRecord c)
-        {
-            JsonObject levels = (JsonObject)Data.Json["character_class_level"];
-            for (int i = 0; i < levels.Count; i++) if (c.Exp < (int)levels["" + i]) return i;
-            return levels.Count - 1;
-        }
-
         JsonObject ArenaRow(CharacterRecord c)
         {
-            return new JsonObject { ["id"] = c.Id, ["name"] = c.Name, ["level"] = ArenaLevel(c), ["rank"] = c.Rank, ["class_type"] = new JsonObject { ["en"] = c.ClassKey } };
+            return new JsonObject { ["id"] = c.Id, ["name"] = c.Name, ["level"] = Data.Level(c.Exp), ["rank"] = c.Rank, ["class_type"] = new JsonObject { ["en"] = c.ClassKey } };
         }
 
         JsonObject ArenaRewardTable()
@@ -49,7 +35,7 @@ namespace GameServer
         JsonNode AllArenaInfo(Dictionary<string, string> form)
         {
             AccountRecord a;
-            CharacterRecord me = ArenaCharacter(form, out a);
+            CharacterRecord me = OwnCharacter(form, out a);
             if (me == null) return Error("Character not found");
             JsonObject o = Success("reward", ArenaRewardTable());
             JsonArray top = new JsonArray(), games = new JsonArray();
@@ -72,7 +58,7 @@ namespace GameServer
         JsonNode FindOpponent(Dictionary<string, string> form)
         {
             AccountRecord a;
-            CharacterRecord me = ArenaCharacter(form, out a);
+            CharacterRecord me = OwnCharacter(form, out a);
             if (me == null) return Error("Character not found");
             List<CharacterRecord> near = new List<CharacterRecord>();
             foreach (KeyValuePair<CharacterRecord, AccountRecord> e in State.ArenaRanking()) if (e.Value != a) near.Add(e.Key);
@@ -88,7 +74,7 @@ namespace GameServer
         JsonNode StartArenaGame(Dictionary<string, string> form)
         {
             AccountRecord a, owner;
-            CharacterRecord me = ArenaCharacter(form, out a);
+            CharacterRecord me = OwnCharacter(form, out a);
             CharacterRecord opponent = State.FindCharacter(Field(form, "opponentId") ?? "", out owner);
             if (me == null || opponent == null || owner == a) return Error("Character not found");
             if (me.RankGameAvailable <= 0) return Error("Out of game");
@@ -136,7 +122,7 @@ namespace GameServer
         JsonNode BuyAttackTurn(Dictionary<string, string> form)
         {
             AccountRecord a;
-            CharacterRecord me = ArenaCharacter(form, out a);
+            CharacterRecord me = OwnCharacter(form, out a);
             if (me == null) return Error("Character not found");
             if (a.Gem < State.ArenaTurnPrice) return Error("Not enough gem");
             a.Gem -= State.ArenaTurnPrice;

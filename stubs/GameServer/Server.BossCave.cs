@@ -20,17 +20,8 @@ namespace GameServer
         /// <summary>The signed-in account's character named by "characterId" (with today's boss cave counters), or null.</summary>
         CharacterRecord CaveCharacter(Dictionary<string, string> form, out AccountRecord a)
         {
-            a = Auth(form);
-            AccountRecord owner;
-            CharacterRecord c = State.FindCharacter(Field(form, "characterId"), out owner);
-            return a != null && c != null && owner == a ? State.BossToday(c) : null;
-        }
-
-        int CaveLevel(int exp)
-        {
-            JsonObject levels = (JsonObject)Data.Json["character_class_level"];
-            for (int i = 0; i < levels.Count; i++) if (exp < (int)levels[i.ToString()]) return i;
-            return levels.Count - 1;
+            CharacterRecord c = OwnCharacter(form, out a);
+            return c == null ? null : State.BossToday(c);
         }
 
         /// <summary>The order ("stage") of a boss stage id, 0 for none or unknown.</summary>
@@ -50,7 +41,7 @@ namespace GameServer
             {
                 CharacterRecord o = State.BossToday(State.FindCharacter(id, out owner));
                 list.Add(new JsonObject { ["id"] = o.Id, ["name"] = o.Name, ["class_type"] = new JsonObject { ["en"] = o.ClassKey },
-                    ["level"] = CaveLevel(o.Exp), ["party_per_day_available"] = o.PartyPerDayAvailable, ["friend_requested_to"] = Befriended(c, o) });
+                    ["level"] = Data.Level(o.Exp), ["party_per_day_available"] = o.PartyPerDayAvailable, ["friend_requested_to"] = Befriended(c, o) });
             }
             return list;
         }

@@ -35,8 +35,8 @@ namespace GameServer
         Func<Dictionary<string, string>, JsonNode> PersonalCall(Func<AccountRecord, CharacterRecord, Dictionary<string, string>, JsonNode> call)
         {
             return form => {
-                AccountRecord a = Auth(form);
-                CharacterRecord c = a == null ? null : a.Characters.Find(x => x.Id == Field(form, "characterId"));
+                AccountRecord a;
+                CharacterRecord c = OwnCharacter(form, out a);
                 return c == null ? Error("Invalid character or authentication token") : call(a, c, form);
             };
         }
@@ -44,14 +44,6 @@ namespace GameServer
         static ItemRecord PersonalItem(CharacterRecord c, string id) { return c.Items.Find(i => i.Id == id); }
 
         JsonObject PersonalType(ItemRecord item) { return GameData.Find(Data.Json["item_type"], "id", item.TypeId); }
-
-        // The level of the character's EXP, as the client's ModelCharacter.CalculateLevelFromEXP.
-        int PersonalLevel(CharacterRecord c)
-        {
-            JsonObject levels = (JsonObject)Data.Json["character_class_level"];
-            for (int i = 0; i < levels.Count; i++) if (c.Exp < (int)levels[i.ToString()]) return i;
-            return levels.Count - 1;
-        }
 
         // Takes the amount from the account's gold, gems or honor; false (nothing taken) when short.
         static bool PersonalPay(AccountRecord a, string currency, int amount)
@@ -83,7 +75,7 @@ namespace GameServer
             if (item == null) return Error("Item not found");
             JsonObject t = PersonalType(item);
             if ((string)t["character_class"] != c.ClassKey) return Error("This item is for another class");
-            if (!item.NoRequiredLevel && PersonalLevel(c) < (int)t["level_required"]) return Error("Your level is too low for this item");
+            if (!item.NoRequiredLevel && Data.Level(c.Exp) < (int)t["level_required"]) return Error("Your level is too low for this item");
             foreach (ItemRecord i in c.Items) if ((string)PersonalType(i)["item_type"] == (string)t["item_type"]) i.IsEquipped = false;
             item.IsEquipped = true;
             return Success();
@@ -199,7 +191,7 @@ namespace GameServer
             if (i + 1 < grades.Count && (string)grades[i + 1]["character_class"] == (string)t["character_class"]) next = grades[i + 1];
             if (next == null) return Error("The item is at its highest grade");
             if (item.Exp < item.Star * 200) return Error("The item has not reached its max EXP");
-            if (item.IsEquipped && PersonalLevel(c) < (int)next["level_required"]) return Error("Your level is too low for the evolved item");
+            if (item.IsEquipped && Data.Level(c.Exp) < (int)next["level_required"]) return Error("Your level is too low for the evolved item");
             List<string> used = new List<string>();
             string[] sent = (Field(f, "materialIdsCsv") ?? "").Split(',');
             foreach (JsonObject m in GameData.Entries(Data.Json["all_items"]["material"]))
@@ -257,7 +249,7 @@ namespace GameServer
             JsonArray info = (JsonArray)GameData.Find(Data.Json["skills_info"][active ? "active_skills" : "passive_skills"], "id", s.TypeId)["info"];
             int next = active ? s.Level : s.Level + 1;
             if (next >= info.Count) return Error("The skill is at its max level");
-            int unlock = (int)info[next][active ? "unlock_level" : "level_required"], level = PersonalLevel(c);
+            int unlock = (int)info[next][active ? "unlock_level" : "level_required"], level = Data.Level(c.Exp);
             if (level >= unlock ? !PersonalPay(a, "gold", (int)info[next]["upgrade_cost"]) : !PersonalPay(a, "gem", (unlock - level) * 15))
                 return PersonalShort(level >= unlock ? "gold" : "gem");
             s.Level++;

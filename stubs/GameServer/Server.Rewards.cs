@@ -42,8 +42,8 @@ namespace GameServer
         // The gift of the account's calendar day, once a UTC day; the calendar then moves on a day (after the last, back to the first).
         JsonNode ReceiveLoginGift(Dictionary<string, string> form)
         {
-            AccountRecord a = Auth(form);
-            CharacterRecord ch = OwnCharacter(a, form);
+            AccountRecord a;
+            CharacterRecord ch = OwnCharacter(form, out a);
             if (ch == null) return Error("Invalid email or authentication token");
             if (!a.CanReceiveLoginGift) return Error("Login gift already received today");
             List<JsonObject> gifts = GameData.Entries(Data.Json["all_items"]["login_gift"]);
@@ -70,8 +70,8 @@ namespace GameServer
 
         JsonNode ClaimQuest(Dictionary<string, string> form)
         {
-            AccountRecord a = Auth(form);
-            if (OwnCharacter(a, form) == null) return Error("Invalid email or authentication token");
+            AccountRecord a;
+            if (OwnCharacter(form, out a) == null) return Error("Invalid email or authentication token");
             QuestRecord q = a.Quests.Find(x => x.Id == Field(form, "questId"));
             if (q == null) return Error("Quest not found");
             if (q.State != "Completed") return Error("Quest is not completed");
@@ -83,8 +83,8 @@ namespace GameServer
 
         JsonNode ClaimDailyQuest(Dictionary<string, string> form)
         {
-            AccountRecord a = Auth(form);
-            if (OwnCharacter(a, form) == null) return Error("Invalid email or authentication token");
+            AccountRecord a;
+            if (OwnCharacter(form, out a) == null) return Error("Invalid email or authentication token");
             DailyQuestRecord q = a.DailyQuests.Find(x => x.Id == Field(form, "dailyQuestId"));
             if (q == null) return Error("Quest not found");
             if (q.State != "Completed") return Error("Quest is not completed");
@@ -95,8 +95,8 @@ namespace GameServer
         // The goods of a code in server.json "gift_codes", once per character; answers the goods and the new gold and gem totals.
         JsonNode InputGiftCode(Dictionary<string, string> form)
         {
-            AccountRecord a = Auth(form);
-            CharacterRecord ch = OwnCharacter(a, form);
+            AccountRecord a;
+            CharacterRecord ch = OwnCharacter(form, out a);
             if (ch == null) return Error("Invalid email or authentication token");
             string code = Field(form, "code") ?? "";
             if (!(Data.Server["gift_codes"][code] is JsonArray goods)) return Error("Gift code is not valid");
@@ -126,12 +126,6 @@ namespace GameServer
             o["gem"] = a.Gem;
             o["gold"] = a.Gold;
             return o;
-        }
-
-        /// <summary>The account's character named by the form's characterId (null without a signed-in account).</summary>
-        static CharacterRecord OwnCharacter(AccountRecord a, Dictionary<string, string> form)
-        {
-            return a == null ? null : a.Characters.Find(c => c.Id == Field(form, "characterId"));
         }
 
         /// <summary>Changes the balance of "gold", "gem" or "honor"; false (and no change) when it would fall below 0.</summary>

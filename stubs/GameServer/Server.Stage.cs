@@ -18,21 +18,6 @@ namespace GameServer
             calls["Revive"] = Revive; calls["RateReward"] = RateReward; calls["StartQuests"] = StartQuests;
         }
 
-        CharacterRecord PlayCharacter(Dictionary<string, string> form, out AccountRecord a)
-        {
-            a = Auth(form);
-            string id = Field(form, "characterId");
-            return a == null ? null : a.Characters.Find(c => c.Id == id);
-        }
-
-        /// <summary>The level of an EXP total, as the client counts it: the first level whose threshold is above it.</summary>
-        public int PlayLevel(int exp)
-        {
-            JsonObject levels = (JsonObject)Data.Json["character_class_level"];
-            for (int i = 0; i < levels.Count; i++) if (exp < (int)levels[i.ToString()]) return i;
-            return levels.Count - 1;
-        }
-
         public static int ReviveCost(int order) { return 5 * order; }
 
         static int PlayInt(Dictionary<string, string> form, string name)
@@ -44,7 +29,7 @@ namespace GameServer
         JsonNode MapNotification(Dictionary<string, string> form)
         {
             AccountRecord a;
-            CharacterRecord c = PlayCharacter(form, out a);
+            CharacterRecord c = OwnCharacter(form, out a);
             if (c == null) return Error("Character not found");
             JsonObject o = Success("arena_notification", c.ArenaNotification);
             o["box_free"] = c.FreeBoxAt <= DateTime.UtcNow;
@@ -55,10 +40,10 @@ namespace GameServer
         JsonNode StartScene(Dictionary<string, string> form)
         {
             AccountRecord a;
-            CharacterRecord c = PlayCharacter(form, out a);
+            CharacterRecord c = OwnCharacter(form, out a);
             JsonObject scene = GameData.Find(Data.Json["scene"], "id", Field(form, "sceneId"));
             if (c == null || scene == null) return Error("Stage not found");
-            int order = (int)scene["scene_order"], level = PlayLevel(c.Exp);
+            int order = (int)scene["scene_order"], level = Data.Level(c.Exp);
             if (order > 1 && !c.SceneModes.ContainsKey(order - 1)) return Error("Stage locked");
             if (order - level > 10) return Error("Required level " + (order - 10));
             DateTime now = DateTime.UtcNow;
@@ -83,7 +68,7 @@ namespace GameServer
         JsonNode FinishSceneAndReward(Dictionary<string, string> form)
         {
             AccountRecord a;
-            CharacterRecord c = PlayCharacter(form, out a);
+            CharacterRecord c = OwnCharacter(form, out a);
             if (c == null) return Error("Character not found");
             if (c.PlayingScene == null || c.PlayingScene != Field(form, "sceneId")) return Error("Stage not started");
             JsonObject scene = GameData.Find(Data.Json["scene"], "id", c.PlayingScene);
@@ -93,7 +78,7 @@ namespace GameServer
             if (mode < 1 || mode > Math.Min(3, best + 1)) return Error("Mode locked");
             bool win = Field(form, "result") == "win";
             c.Exp += Math.Max(0, PlayInt(form, "exp"));
-            bool goldOnly = order + 10 < PlayLevel(c.Exp);
+            bool goldOnly = order + 10 < Data.Level(c.Exp);
             JsonArray rewards = new JsonArray();
             List<JsonObject> kinds = GameData.Entries(Data.Json["item_type"]).FindAll(t => (string)t["character_class"] == c.ClassKey && (int)t["level_required"] <= order);
             for (int i = 0; i < PlayInt(form, "chest") && !goldOnly && kinds.Count > 0; i++)
@@ -141,7 +126,7 @@ namespace GameServer
         JsonNode Revive(Dictionary<string, string> form)
         {
             AccountRecord a;
-            CharacterRecord c = PlayCharacter(form, out a);
+            CharacterRecord c = OwnCharacter(form, out a);
             if (c == null || !c.PlayLost || c.PlayingScene != Field(form, "sceneId")) return Error("Nothing to revive");
             int cost = ReviveCost((int)GameData.Find(Data.Json["scene"], "id", c.PlayingScene)["scene_order"]);
             if (a.Gem < cost) return Error("Not enough gems");
@@ -166,7 +151,7 @@ namespace GameServer
         JsonNode StartQuests(Dictionary<string, string> form)
         {
             AccountRecord a;
-            CharacterRecord c = PlayCharacter(form, out a);
+            CharacterRecord c = OwnCharacter(form, out a);
             if (c == null) return Error("Character not found");
             JsonArray started = new JsonArray();
             foreach (string id in (Field(form, "questIdsCsv") ?? "").Split(','))
@@ -174,7 +159,7 @@ namespace GameServer
                 QuestRecord q = a.Quests.Find(x => x.Id == id);
                 if (q == null || q.State != "Locked") continue;
                 JsonObject config = GameData.Find(Data.Json["all_items"]["quest"], "id", q.TypeId);
-                if ((int)config["level_require"] > PlayLevel(c.Exp)) continue;
+                if ((int)config["level_require"] > Data.Level(c.Exp)) continue;
                 q.State = "In progress";
                 started.Add(new JsonObject { ["quest_type"] = q.TypeId, ["id"] = q.Id, ["state"] = q.State, ["hash"] = q.Hash.DeepClone(), ["progress"] = q.Progress });
             }

@@ -215,6 +215,14 @@ namespace GameServer
             return node as JsonArray ?? new JsonArray();
         }
 
+        /// <summary>The signed-in account's character named by the form's characterId, or null.</summary>
+        CharacterRecord OwnCharacter(Dictionary<string, string> form, out AccountRecord a)
+        {
+            a = Auth(form);
+            string id = Field(form, "characterId");
+            return a == null ? null : a.Characters.Find(c => c.Id == id);
+        }
+
         AccountRecord Auth(Dictionary<string, string> form) { return State.Authenticate(Field(form, "auth_email"), Field(form, "auth_token")); }
 
         // email, password and passwordConfirm all absent: a guest account; else a registered one.
