@@ -37,16 +37,7 @@ public class AIController : MonoBehaviour {
 		if (toTarget.sqrMagnitude <= ATTACK_RANGE) {
 			m_Self.isHolding = false;
 			if (state != CharState.Attack) {
-				// Face the foe, so the attack's hit cone and lunge point at it.
-				if (toTarget != Vector3.zero) {
-					m_Self.CurrentDirection = toTarget.normalized;
-					m_Self.m_Transform.rotation = Quaternion.LookRotation(toTarget);
-				}
-				// A first combo, or one after a skill, starts as after a finished combo (Player.Attack has no step from NotAtk).
-				if (m_Self.AState == AtkState.NotAtk) {
-					m_Self.AState = AtkState.PostAtk;
-				}
-				m_Self.SetState(CharState.Attack);
+				PlayerController.AttackToward(m_Self, toTarget);
 			}
 			return;
 		}

@@ -56,19 +56,27 @@ public class PlayerController : MonoBehaviour {
 			toFoe.y = 0;
 			// Starts the attack facing the foe, and turns to the next foe in reach once it is out of the hit cone.
 			if (state != CharState.Attack || Vector3.Angle(toFoe, m_Player.m_Transform.forward) >= 60f) {
-				if (toFoe != Vector3.zero) {
-					m_Player.CurrentDirection = toFoe.normalized;
-					m_Player.m_Transform.rotation = Quaternion.LookRotation(toFoe);
-				}
-				// A first combo, or one after a skill, starts as after a finished combo.
-				if (m_Player.AState == AtkState.NotAtk) {
-					m_Player.AState = AtkState.PostAtk;
-				}
-				m_Player.SetState(CharState.Attack);
+				AttackToward(m_Player, toFoe);
 			}
 		} else if (state == CharState.Attack) {
 			m_Player.SetState(CharState.Idle);
 		}
+	}
+
+	/// <summary>
+	/// Faces the hero (or an AI-driven player) along toFoe, so the attack's hit cone and lunge point at the foe, and
+	/// starts the attack.
+	/// </summary>
+	public static void AttackToward(Player player, Vector3 toFoe) {
+		if (toFoe != Vector3.zero) {
+			player.CurrentDirection = toFoe.normalized;
+			player.m_Transform.rotation = Quaternion.LookRotation(toFoe);
+		}
+		// A first combo, or one after a skill, starts as after a finished combo (Player.Attack has no step from NotAtk).
+		if (player.AState == AtkState.NotAtk) {
+			player.AState = AtkState.PostAtk;
+		}
+		player.SetState(CharState.Attack);
 	}
 
 	Character FoeInReach() {
