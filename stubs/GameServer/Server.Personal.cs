@@ -46,14 +46,6 @@ namespace GameServer
         JsonObject PersonalType(ItemRecord item) { return GameData.Find(Data.Json["item_type"], "id", item.TypeId); }
 
         // Takes the amount from the account's gold, gems or honor; false (nothing taken) when short.
-        static bool PersonalPay(AccountRecord a, string currency, int amount)
-        {
-            int have = currency == "gem" ? a.Gem : currency == "honor" ? a.Honor : a.Gold;
-            if (have < amount) return false;
-            if (currency == "gem") a.Gem -= amount; else if (currency == "honor") a.Honor -= amount; else a.Gold -= amount;
-            return true;
-        }
-
         static JsonObject PersonalShort(string currency) { return Error("Not enough " + (currency == "gem" ? "gems" : currency)); }
 
         // Bag slots in use as the client counts them: items, avatars, one per material kind, one for all soul stones.
@@ -125,7 +117,7 @@ namespace GameServer
 
         JsonNode BuyItemSlot(AccountRecord a, CharacterRecord c, Dictionary<string, string> f)
         {
-            if (!PersonalPay(a, "gold", BagSlotPrice)) return PersonalShort("gold");
+            if (!AddToBalance(a, "gold", -BagSlotPrice)) return PersonalShort("gold");
             c.ItemSlots += BagSlotStep;
             ApplyQuests(a, f);
             return Success();
@@ -140,7 +132,7 @@ namespace GameServer
             JsonObject t = PersonalType(item);
             if ((string)PersonalType(tribute)["item_type"] != (string)t["item_type"] || tribute.IsEquipped) return Error("The tribute must be an unequipped item of the same kind");
             if (item.Exp >= item.Star * 200) return Error("The item has reached its max EXP");
-            if (!PersonalPay(a, (string)t["currency"], ((int)t["level_required"] + 1) * (item.Exp / 100 + 1) * 100)) return PersonalShort((string)t["currency"]);
+            if (!AddToBalance(a, (string)t["currency"], -(((int)t["level_required"] + 1) * (item.Exp / 100 + 1) * 100))) return PersonalShort((string)t["currency"]);
             c.Items.Remove(tribute);
             if (State.PersonalRandom.NextDouble() >= 1 - 0.2 * (item.Star - tribute.Star))
             {
@@ -169,7 +161,7 @@ namespace GameServer
             foreach (string s in (Field(f, "soulStoneIdsCsv") ?? "").Split(','))
                 if (c.SoulStones.Contains(s) && !stones.Contains(s) && stones.Count < need) stones.Add(s);
             if (stones.Count < need) return Error("Not enough soul stones");
-            if (!PersonalPay(a, (string)t["currency"], (lr + 1) * (item.Star + 1) * 500)) return PersonalShort((string)t["currency"]);
+            if (!AddToBalance(a, (string)t["currency"], -((lr + 1) * (item.Star + 1) * 500))) return PersonalShort((string)t["currency"]);
             c.Items.Remove(tribute);
             c.SoulStones.RemoveAll(stones.Contains);
             item.Star++;
@@ -205,7 +197,7 @@ namespace GameServer
                     if (have < (int)t["evolve_mat_count"] && c.Materials.TryGetValue(id, out type) && type == (string)m["type_id"] && !used.Contains(id)) { used.Add(id); have++; }
                 if (have < (int)t["evolve_mat_count"]) return Error("Not enough materials");
             }
-            if (!PersonalPay(a, (string)next["currency"], ((int)next["level_required"] + 1) * 1000)) return PersonalShort((string)next["currency"]);
+            if (!AddToBalance(a, (string)next["currency"], -(((int)next["level_required"] + 1) * 1000))) return PersonalShort((string)next["currency"]);
             foreach (string id in used) c.Materials.Remove(id);
             item.TypeId = (string)next["id"];
             item.Exp /= 2;
@@ -218,7 +210,7 @@ namespace GameServer
             JsonNode stone = Data.Json["all_items"]["soul_stone"][0];
             int amount;
             if (!int.TryParse(Field(f, "amount"), out amount) || amount < 1) return Error("Invalid amount");
-            if (!PersonalPay(a, (string)stone["currency"], (int)stone["price"] * amount)) return PersonalShort((string)stone["currency"]);
+            if (!AddToBalance(a, (string)stone["currency"], -((int)stone["price"] * amount))) return PersonalShort((string)stone["currency"]);
             JsonArray ids = new JsonArray();
             for (int n = 0; n < amount; n++) { string id = State.NewId("soulstone"); c.SoulStones.Add(id); ids.Add(id); }
             ApplyQuests(a, f);
@@ -230,7 +222,7 @@ namespace GameServer
             JsonObject m = GameData.Find(Data.Json["all_items"]["material"], "type_id", Field(f, "materialId"));
             int amount;
             if (m == null || !int.TryParse(Field(f, "amount"), out amount) || amount < 1) return Error("Invalid material or amount");
-            if (!PersonalPay(a, (string)m["currency"], (int)m["price"] * amount)) return PersonalShort((string)m["currency"]);
+            if (!AddToBalance(a, (string)m["currency"], -((int)m["price"] * amount))) return PersonalShort((string)m["currency"]);
             JsonArray ids = new JsonArray();
             for (int n = 0; n < amount; n++) { string id = State.NewId("material"); c.Materials[id] = (string)m["type_id"]; ids.Add(id); }
             ApplyQuests(a, f);
@@ -250,7 +242,7 @@ namespace GameServer
             int next = active ? s.Level : s.Level + 1;
             if (next >= info.Count) return Error("The skill is at its max level");
             int unlock = (int)info[next][active ? "unlock_level" : "level_required"], level = Data.Level(c.Exp);
-            if (level >= unlock ? !PersonalPay(a, "gold", (int)info[next]["upgrade_cost"]) : !PersonalPay(a, "gem", (unlock - level) * 15))
+            if (level >= unlock ? !AddToBalance(a, "gold", -(int)info[next]["upgrade_cost"]) : !AddToBalance(a, "gem", -((unlock - level) * 15)))
                 return PersonalShort(level >= unlock ? "gold" : "gem");
             s.Level++;
             ApplyQuests(a, f);
@@ -301,7 +293,7 @@ namespace GameServer
                 c.BoxFreeUsed[boxId] = PersonalFreeUsed(c, box) + 1;
                 c.BoxFreeAt[boxId] = DateTime.UtcNow.AddSeconds((int)box["free_interval"]);
             }
-            else if (!PersonalPay(a, currency, PersonalBoxPrice(box, amount))) return PersonalShort(currency);
+            else if (!AddToBalance(a, currency, -PersonalBoxPrice(box, amount))) return PersonalShort(currency);
             JsonArray goods = PersonalBoxGoods(c, box), rewards = new JsonArray(), updated = new JsonArray();
             JsonNode boxGoods = box["goods"];
             for (int n = 0; n < amount; n++)

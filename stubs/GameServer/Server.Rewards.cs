@@ -128,17 +128,6 @@ namespace GameServer
             return o;
         }
 
-        /// <summary>Changes the balance of "gold", "gem" or "honor"; false (and no change) when it would fall below 0.</summary>
-        static bool AddToBalance(AccountRecord a, string currency, int amount)
-        {
-            int now = currency == "gold" ? a.Gold : currency == "gem" ? a.Gem : currency == "honor" ? a.Honor : -1;
-            if (now < 0 || now + amount < 0) return false;
-            if (currency == "gold") a.Gold += amount;
-            else if (currency == "gem") a.Gem += amount;
-            else a.Honor += amount;
-            return true;
-        }
-
         // A quest's reward ({reward, reward_unit}) paid to the account: {type, amount}.
         static JsonObject PayQuest(AccountRecord a, JsonObject config)
         {
