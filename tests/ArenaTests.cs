@@ -334,12 +334,6 @@ public class ArenaTests : GameTest
         return (Opponent)Global.m_Enemies[0];
     }
 
-    static bool Reported(string art)
-    {
-        RewardSystem panel = MonoSingleton<RewardSystem>.Instance;
-        return panel.m_MainLb.gameObject.activeSelf && panel.m_MainLb.spriteName == art && !MonoSingleton<ServerHelper>.Instance.m_IsRequesting;
-    }
-
     [Fact]
     public void J32_AFoundOpponentIsFoughtAndItsDeathIsAWinThatSwapsTheRanks()
     {
@@ -352,7 +346,7 @@ public class ArenaTests : GameTest
         Assert.Equal(bot.Name, ModelOpponent.Instance.Opponent.Name);
         Assert.NotNull(foe.GetComponent<AIController>().m_Target);
         Player hero = GameScene.Instance.getPlayer;
-        Assert.True(Battle.Fight(delegate() { return Reported("victory"); }), "state " + GameScene.Instance.State);
+        Assert.True(Battle.Fight(delegate() { return Battle.Reported("victory"); }), "state " + GameScene.Instance.State);
         Assert.Equal(CharState.Dead, foe.CState);
         Assert.True(hero.CurrentHP < hero.MaxHP);
         Assert.Equal(botRank, Account.Instance.CurrentCharacter.Rank);
@@ -386,7 +380,7 @@ public class ArenaTests : GameTest
         // The hero stands still; the running opponent is carried up to it, as physics would move it.
         Assert.True(Run(delegate() {
             if (foe.CState == CharState.Run) foe.CurrentPosition = hero.CurrentPosition + (foe.CurrentPosition - hero.CurrentPosition).normalized * 2.5f;
-            return Reported("lose");
+            return Battle.Reported("lose");
         }, 60f));
         Assert.Equal(CharState.Dead, hero.CState);
         lock (Server.State)
@@ -409,7 +403,7 @@ public class ArenaTests : GameTest
         Player hero = GameScene.Instance.getPlayer;
         // The hero keeps away, outside the walls where supplies fall; the opponent stays where it is put (no physics).
         hero.CurrentPosition = new Vector3(0, 0, -25);
-        Assert.True(Host.RunUntil(delegate() { return Reported("lose"); }, 60f, 0.1f));
+        Assert.True(Host.RunUntil(delegate() { return Battle.Reported("lose"); }, 60f, 0.1f));
         Assert.Equal("00:00", UnityEngine.Object.FindObjectOfType<ArenaManager>().TimerLabel.text);
         Assert.Equal(hero.MaxHP, hero.CurrentHP);
         Assert.Equal(4, MonoSingleton<ItemManager>.Instance.itemsList.Count);

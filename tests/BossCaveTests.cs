@@ -159,8 +159,6 @@ public class BossCaveTests : GameTest
 
     static RewardSystem Panel { get { return MonoSingleton<RewardSystem>.Instance; } }
 
-    static bool Reported(string art) { return Panel.m_MainLb.gameObject.activeSelf && Panel.m_MainLb.spriteName == art && !MonoSingleton<ServerHelper>.Instance.m_IsRequesting; }
-
     /// <summary>Fight: CreateParty, the stage chosen on BossStage, its fight pressed; runs until the co-op battle runs.</summary>
     void FightStage(string stage)
     {
@@ -379,7 +377,7 @@ public class BossCaveTests : GameTest
         Assert.NotNull(Global.m_Players[2].GetComponent<AIController>().m_Target);
 
         int most = 0;
-        Assert.True(CoopFight(() => { most = Math.Max(most, Global.m_Enemies.Count); return Reported("victory"); }), "state " + GameScene.Instance.State);
+        Assert.True(CoopFight(() => { most = Math.Max(most, Global.m_Enemies.Count); return Battle.Reported("victory"); }), "state " + GameScene.Instance.State);
         Assert.True(most >= 6, "enemies " + most);
         int[] dealt = CoopManager.Instance.m_DamageDealt;
         Assert.True(dealt[0] > 0 && dealt[1] > 0 && dealt[2] > 0, string.Join(",", dealt));
@@ -417,7 +415,7 @@ public class BossCaveTests : GameTest
         Character boss = Global.m_Enemies[0];
         Assert.True(Run(delegate() {
             if (p.CState != CharState.Dead) p.CurrentPosition = boss.CurrentPosition + boss.m_Transform.forward * 2f;
-            return Reported("lose");
+            return Battle.Reported("lose");
         }, 120f), "state " + GameScene.Instance.State + " hp " + p.CurrentHP);
         Assert.False(Panel.m_ReviveBtn.activeSelf);
         Assert.False(Panel.transform.FindChild("player-2").gameObject.activeSelf);

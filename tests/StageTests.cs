@@ -21,6 +21,13 @@ public static class Battle
 
     public static T Add<T>(Transform parent, string name) where T : Component { return Node(parent, name, typeof(T)).GetComponent<T>(); }
 
+    /// <summary>The reward panel shows that result art and the result's report has been answered.</summary>
+    public static bool Reported(string art)
+    {
+        RewardSystem panel = MonoSingleton<RewardSystem>.Instance;
+        return panel.m_MainLb.gameObject.activeSelf && panel.m_MainLb.spriteName == art && !MonoSingleton<ServerHelper>.Instance.m_IsRequesting;
+    }
+
     static GameObject Prefab(string path, params Type[] types)
     {
         GameObject g = Host.MakePrefab(new GameObject(path.Substring(path.LastIndexOf('/') + 1)));
@@ -430,9 +437,6 @@ public abstract class StageTest : GameTest
     }
 
     protected static RewardSystem Panel { get { return MonoSingleton<RewardSystem>.Instance; } }
-
-    protected static bool Reported(string art) { return Panel.m_MainLb.gameObject.activeSelf && Panel.m_MainLb.spriteName == art && MonoSingleton<ServerHelper>.Instance.m_IsRequesting == false; }
-
 }
 
 public class StageTests : StageTest
@@ -504,7 +508,7 @@ public class StageTests : StageTest
                         Battle.Touch(c, foe);
                         if (foe.CurrentHP < hp) skillHits++;
                     }
-            return Reported("victory");
+            return Battle.Reported("victory");
         }, 120f), Battle.Dump());
         Assert.InRange(most, 1, 5);
         Assert.True(speech != null && "Again you come.".StartsWith(speech), speech);
@@ -528,7 +532,7 @@ public class StageTests : StageTest
     {
         SignIn(new[] { 1 });
         GameScene game = Fight(LoadMap(), 2, "normal");
-        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Reported("lose"); }));
+        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Battle.Reported("lose"); }));
         Assert.True(Panel.m_ReviveBtn.activeSelf);
         Assert.Equal("[00deff]10[-]", Panel.m_GemLb.text);
         lock (Server.State)
@@ -546,7 +550,7 @@ public class StageTests : StageTest
         Assert.Equal(40, Account.Instance.Gem);
         lock (Server.State) Assert.Equal(40, account.Gem);
 
-        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Reported("lose"); }));
+        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Battle.Reported("lose"); }));
         lock (Server.State) Assert.True(hero.PlayLost);
     }
 
@@ -580,7 +584,7 @@ public class StageTests : StageTest
     {
         SignIn(new[] { 1 }, delegate(GameServer.AccountRecord a, GameServer.CharacterRecord c) { a.Gem = 5; });
         GameScene game = Fight(LoadMap(), 2, "normal");
-        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Reported("lose"); }));
+        Assert.True(Battle.Besiege(game.getPlayer.transform, 1f, delegate() { return Battle.Reported("lose"); }));
         Assert.False(Panel.m_ReviveBtn.activeSelf);
         Panel.Revive();
         RunFrames(20);
@@ -599,7 +603,7 @@ public class StageTests : StageTest
         SignIn(new[] { 1, 1 });
         GameScene game = Fight(LoadMap(), 2, "time");
         Assert.Equal("2:00", game.m_TimerLabel.text);
-        Assert.True(Host.RunUntil(delegate() { return Reported("lose"); }, 30f, 0.1f));
+        Assert.True(Host.RunUntil(delegate() { return Battle.Reported("lose"); }, 30f, 0.1f));
         Assert.Equal("0:00", game.m_TimerLabel.text);
         Assert.False(Panel.m_ReviveBtn.activeSelf);
         lock (Server.State)
@@ -616,7 +620,7 @@ public class StageTests : StageTest
         GameScene game = Fight(LoadMap(), 2, "hardcore");
         Assert.Equal((300 + 40) / 10, game.getPlayer.MaxHP);
         Assert.Equal("Hardcore", game.m_TimerLabel.text);
-        Assert.True(Battle.Fight(delegate() { return Reported("victory"); }, 120f), Battle.Dump());
+        Assert.True(Battle.Fight(delegate() { return Battle.Reported("victory"); }, 120f), Battle.Dump());
         Assert.Equal(10, Account.Instance.Honor);
         lock (Server.State)
         {

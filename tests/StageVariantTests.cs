@@ -52,7 +52,7 @@ public class StageVariantTests : StageTest
         Assert.Equal(carriage.gameObject, ((Mob)Global.m_Enemies[0]).m_Target);
         Assert.InRange(health.fillAmount, 0.95f, 0.99f);
 
-        Assert.True(Battle.Fight(delegate() { return Reported("victory"); }, 60f));
+        Assert.True(Battle.Fight(delegate() { return Battle.Reported("victory"); }, 60f));
         Assert.InRange(carriage.transform.localPosition.z, -31f, -29f);
         Assert.InRange(UnityEngine.Object.FindObjectOfType<CarriageRoadBar>().m_Carriage.localPosition.x, 230f, 250f);
         lock (Server.State) Assert.Equal(1, hero.SceneModes[4]);
@@ -62,7 +62,7 @@ public class StageVariantTests : StageTest
     public void ABrokenCarriageLosesTheEscortWithoutARevive()
     {
         Carriage carriage = EscortStage();
-        Assert.True(Battle.Besiege(carriage.transform, 2.5f, delegate() { return Reported("lose"); }));
+        Assert.True(Battle.Besiege(carriage.transform, 2.5f, delegate() { return Battle.Reported("lose"); }));
         Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<CarriageHealthBar>().m_Bar.fillAmount);
         Assert.True(carriage.transform.localPosition.z < -31f);
         Assert.False(Panel.m_ReviveBtn.activeSelf);
