@@ -21,13 +21,7 @@ public class RewardTests : GameTest
         return a;
     }
 
-    static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        foreach (Type t in components) go.AddComponent(t.Name);
-        return go;
-    }
+    static GameObject Child(GameObject parent, string name, params Type[] components) { return Battle.Node(parent.transform, name, components); }
 
     static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name, typeof(T)).GetComponent<T>(); }
 
