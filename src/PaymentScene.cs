@@ -4,8 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// The Payment screen: lists the gem packs (bought through the store's billing) and the currency
 /// exchanges from the server's GetPaymentItems; Global.PaymentState "payment" shows the packs, any
-/// other state the exchanges. A paid pack adds its gems (with the sale bonus) to the account; a failed
-/// or cancelled purchase only tells the player.
+/// other state the exchanges. A paid pack is credited by the server (BuyPaymentItem: its gems with the sale
+/// bonus), whose gem total is shown; a failed or cancelled purchase only tells the player.
 /// </summary>
 public class PaymentScene : MonoSingleton<PaymentScene> {
 	/// <summary>
@@ -89,12 +89,30 @@ public class PaymentScene : MonoSingleton<PaymentScene> {
 			if (pack["sku"].str == sku) {
 				// Same rounding as the pack's label: 100 gems at 15% sale give 115.
 				int gems = (int)(pack["gem_amount"].f * (1 + pack["sale"].f / 100f));
-				Account.Instance.Gem += gems;
-				Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
-				Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, "+" + gems + " " + Localization.Get("Gem"));
+				Credit(sku, gems);
 				return;
 			}
 		}
+	}
+
+	// The server credits the paid pack and answers the account's gem total, which is shown.
+	private void Credit(string sku, int gems) {
+		MonoSingleton<ServerHelper>.Instance.BuyPaymentItem(sku, (requestJSON, error) => {
+			if (error != null) {
+				Messenger.Broadcast<string, System.Action>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK, Localization.Get("Connection to server failed"), () => {
+					Credit(sku, gems);
+				});
+				return;
+			}
+			if (requestJSON["status"].str != "success") {
+				MonoSingleton<ServerHelper>.Instance.ForceStopRequesting = true;
+				Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, requestJSON["errors"].str);
+				return;
+			}
+			Account.Instance.Gem = (int)requestJSON["gem"].f;
+			Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
+			Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, "+" + gems + " " + Localization.Get("Gem"));
+		});
 	}
 
 	void OnPurchaseFailed(string error) {

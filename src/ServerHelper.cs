@@ -44,8 +44,9 @@ public class ServerHelper : MonoSingleton<ServerHelper> {
 		Send("ErrorReport", callback, "deviceModel", deviceModel, "deviceName", deviceName, "deviceId", deviceId, "operatingSystem", operatingSystem, "condition", condition, "stackTrace", stackTrace, "logType", logType);
 	}
 	public void StartScene(string sceneId, string characterId, Action<JSONObject, string> callback) { Send("StartScene", callback, "sceneId", sceneId, "characterId", characterId); }
+	// The stage's max combo goes as its own field: the server answers requestGold without it.
 	public void FinishSceneAndReward(string sceneId, string characterId, int chest, int maxComboPlusGold, string result, float exp, int playedMode, int revived, JSONObject quests, JSONObject dailyQuests, Action<JSONObject, string> callback) {
-		Send("FinishSceneAndReward", callback, "sceneId", sceneId, "characterId", characterId, "chest", chest, "maxComboPlusGold", maxComboPlusGold, "result", result,
+		Send("FinishSceneAndReward", callback, "sceneId", sceneId, "characterId", characterId, "chest", chest, "maxComboPlusGold", maxComboPlusGold, "maxCombo", MonoSingleton<ComboSystem>.Instance.MaxCombo, "result", result,
 			"exp", exp, "playedMode", playedMode, "revived", revived, "quests", quests, "dailyQuests", dailyQuests);
 	}
 	public void Revive(string sceneId, string characterId, JSONObject quests, Action<JSONObject, string> callback) { Send("Revive", callback, "sceneId", sceneId, "characterId", characterId, "quests", quests); }
@@ -55,6 +56,7 @@ public class ServerHelper : MonoSingleton<ServerHelper> {
 	public void InputGiftCode(string characterId, string code, JSONObject quests, Action<JSONObject, string> callback) { Send("InputGiftCode", callback, "characterId", characterId, "code", code, "quests", quests); }
 	public void Exchange(string exchangeId, Action<JSONObject, string> callback) { Send("Exchange", callback, "exchangeId", exchangeId); }
 	public void GetPaymentItems(Action<JSONObject, string> callback) { Send("GetPaymentItems", callback); }
+	public void BuyPaymentItem(string sku, Action<JSONObject, string> callback) { Send("BuyPaymentItem", callback, "sku", sku); }
 	public void StartQuests(string characterId, string questIdsCsv, Action<JSONObject, string> callback) { Send("StartQuests", callback, "characterId", characterId, "questIdsCsv", questIdsCsv); }
 	public void ClaimQuest(string questId, string characterId, JSONObject quests, Action<JSONObject, string> callback) { Send("ClaimQuest", callback, "questId", questId, "characterId", characterId, "quests", quests); }
 	public void ClaimDailyQuest(string dailyQuestId, string characterId, Action<JSONObject, string> callback) { Send("ClaimDailyQuest", callback, "dailyQuestId", dailyQuestId, "characterId", characterId); }

@@ -89,6 +89,7 @@ public class RewardTests : GameTest
         Rows<PaymentItemUI>(scene.m_PaymentGrid)[1].SendMessage("OnClick");
         Assert.True(Run(delegate() { return AlertText == "+1150 Gem"; }), AlertText);
         Assert.Equal(1190, Account.Instance.Gem);
+        lock (Server.State) Assert.Equal(1190, a.Gem);
         PressAlert("OK");
     }
 

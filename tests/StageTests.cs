@@ -521,6 +521,7 @@ public class StageTests : StageTest
             Assert.Equal(1, this.hero.SceneModes[2]);
             Assert.Equal((int)Account.Instance.CurrentCharacter.EXP, this.hero.Exp);
             Assert.Contains(account.Gold - 1020 - ComboSystem.Instance.MaxCombo, new[] { 4, 8, 12 });
+            Assert.Equal(account.Gold, Account.Instance.Gold);
             Assert.Equal(51, account.Gem);
             Assert.InRange(account.Quests.Find(q => q.TypeId == "qt-1").Progress, 6, 9);
             Assert.Equal(1, account.Quests.Find(q => q.TypeId == "qt-2").Progress);

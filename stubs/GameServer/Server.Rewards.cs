@@ -10,6 +10,7 @@ namespace GameServer
         partial void AddRewardCalls()
         {
             calls["GetPaymentItems"] = GetPaymentItems;
+            calls["BuyPaymentItem"] = BuyPaymentItem;
             calls["Exchange"] = Exchange;
             calls["ReceiveLoginGift"] = ReceiveLoginGift;
             calls["ClaimQuest"] = ClaimQuest;
@@ -22,6 +23,17 @@ namespace GameServer
             JsonObject o = Success("payment_items", Data.Server["payment_items"].DeepClone());
             o["exchanges"] = Data.Server["exchanges"].DeepClone();
             return o;
+        }
+
+        // A pack that billing reported paid: its gems with the sale, rounded down as the pack's label.
+        JsonNode BuyPaymentItem(Dictionary<string, string> form)
+        {
+            AccountRecord a = Auth(form);
+            if (a == null) return Error("Invalid email or authentication token");
+            JsonObject pack = GameData.Find(Data.Server["payment_items"], "sku", Field(form, "sku"));
+            if (pack == null) return Error("Unknown pack");
+            a.Gem += (int)((int)pack["gem_amount"] * (1 + (int)pack["sale"] / 100f));
+            return Success("gem", a.Gem);
         }
 
         JsonNode Exchange(Dictionary<string, string> form)

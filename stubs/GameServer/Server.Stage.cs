@@ -64,7 +64,7 @@ namespace GameServer
         /// stage's reward: 10 gold an order, an item of the class per chest picked, a gem for a mode won the first time, a
         /// material in time mode, a soul stone and honor in hardcore; a character more than 10 levels above the stage gets
         /// the gold only. A loss shows the chest items as lost. The reported gold (combo and picked gold) and EXP count
-        /// either way.</summary>
+        /// either way; requestGold answers the reported gold less the max combo, which the game adds itself.</summary>
         JsonNode FinishSceneAndReward(Dictionary<string, string> form)
         {
             AccountRecord a;
@@ -118,7 +118,7 @@ namespace GameServer
             a.Honor += honor;
             ApplyQuests(a, form);
             JsonObject o = Success("rewarded", new JsonObject { [win ? "chest_rewarded" : "locked_items"] = rewards, ["scene_reward"] = sceneGold, ["honor_rewarded"] = honor });
-            o["requestGold"] = gold;
+            o["requestGold"] = gold - PlayInt(form, "maxCombo");
             o["revive_cost"] = ReviveCost(order);
             return o;
         }
