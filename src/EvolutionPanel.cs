@@ -186,6 +186,10 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 							break;
 						}
 					}
+					// An emptied stack is dropped, as selling in BagSys does, so the bag stops counting it.
+					if (Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]].Count == 0) {
+						Account.Instance.CurrentCharacter.Misc.CharacterMaterials.Remove(m_Materials[i]);
+					}
 					MonoSingleton<BagSys>.Instance.UpdateItemSlotCap ();
 					MonoSingleton<BagSys>.Instance.m_ScrollParent.GetComponent<UIGrid> ().repositionNow = true;
 				}
@@ -197,7 +201,7 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 			m_Item.data = ModelItem.GetItemByID(requestJSON["item"]["item_type_id"].str);
 			m_Item.EXP = (int)requestJSON["item"]["exp"].f;
 			for (int i=0; i<m_Materials.Length; i++) {
-				m_LbAmountMaterials[i].text = Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]].Count + "/" + m_Item.data.AmountEvolutionMaterial;
+				m_LbAmountMaterials[i].text = (Account.Instance.CurrentCharacter.Misc.CharacterMaterials.ContainsKey(m_Materials[i]) ? Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]].Count : 0) + "/" + m_Item.data.AmountEvolutionMaterial;
 			}
 			// The cost was worked out in GenerateNextGradeItem for the grade just reached.
 			if (m_Item.data.CurrencyType == "gold") {

@@ -46,13 +46,12 @@ public class GiftCodeForm : MonoSingleton<GiftCodeForm>
 					NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem("[00ffff]" + Localization.Get("gem bag") + "[-]", "Consume/gempack", (int)currJSON["value"].f, false);
 					continue;
 				case "material": 
-					// Every material in the list gets its own row, and each row shows the list's
-					// length as its amount rather than a per-material count.
+					// Every material in the list gets its own row, showing the number of its ids.
 					for (int l = 0; l < currJSON["value"].list.Count; l++)
 					{
 						MiscItem m = new MiscItem();
 						m = Account.Instance.CurrentCharacter.Misc.AddCharacterMaterials(currJSON["value"][l]);
-						NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem(m.Name.DisplayMiscName(), "Consume/Material/" + m.SpriteName.ConvertName(), currJSON["value"].list.Count, true);
+						NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem(m.Name.DisplayMiscName(), "Consume/Material/" + m.SpriteName.ConvertName(), currJSON["value"][l]["ids"].Count, true);
 					}
 					continue;
 				case "soul_stone": 

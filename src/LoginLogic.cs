@@ -70,6 +70,8 @@ public class LoginLogic : MonoBehaviour {
                         Account.Instance.isGuest = requestJSON["user"]["is_guest"].b;
                         Account.Instance.rated = requestJSON["user"]["rated"].b;
 
+                        // The saved credentials may belong to another account than the last one.
+                        Account.Instance.CurrentCharacterIndex = 0;
                         Account.Instance.PopulateCharacterList(requestJSON["user"]["characters"]);
 
                         ModelChaos.Duration = requestJSON["user"]["chaos"]["duration"].f;

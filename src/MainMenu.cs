@@ -158,10 +158,13 @@ public class MainMenu : MonoBehaviour
 				}
 			}
 		}
-		for (int i = 0; i < Account.Instance.AllCharactersInfo.Count; i++) {
-			// Old models are removed before the class model is loaded again.
+		for (int i = 0; i < m_CharacterSlot.Length; i++) {
+			// Old models are removed before the class model is loaded again; an emptied slot keeps none.
 			foreach(Transform child in m_CharacterSlot[i].transform) {
 				Destroy(child.gameObject);
+			}
+			if (i >= Account.Instance.AllCharactersInfo.Count) {
+				continue;
 			}
 			// Any error loading or placing a model is ignored, which leaves that slot empty.
 			try {

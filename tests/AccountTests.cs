@@ -54,7 +54,8 @@ public class AccountTests : GameTest
         string google = "g" + Guid.NewGuid().ToString("N").Substring(0, 8);
         AccountRecord old = MakeAccount(false, "witch");
         lock (Server.State) { old.GoogleId = "local-" + google; old.Characters[0].Exp = 300; }
-        EnterMainMenu(MakeAccount(false, "warrior"));
+        EnterMainMenu(MakeAccount(false, "warrior", "witch"));
+        Find("Characters/characterBtn2").SendMessage("OnClick");
         Assert.Equal("Connect", menu.m_lbGoogle.text);
         Environment.SetEnvironmentVariable("GOOGLE_PLAY_LOCAL_ACCOUNT", google);
         try
@@ -63,13 +64,14 @@ public class AccountTests : GameTest
             menu.OnClickBtnGoogle(menu.m_lbGoogle.gameObject, popup);
             Assert.True(Run(() => popup.activeSelf));
             MainMenuConflictPopulateData choice = popup.GetComponent<MainMenuConflictPopulateData>();
-            Assert.Equal("Hero1 Lv1", choice.m_localLabel.text);
+            Assert.Equal("Hero1 Lv1\nHero2 Lv1", choice.m_localLabel.text);
             Assert.Equal("Hero1 Lv3", choice.m_serverLabel.text);
             Reach("Login", choice.OnChooseServer);
             Assert.True(Run(() => UnityEngine.Object.FindObjectOfType<LoginLogic>().m_TouchObj.activeSelf));
             Assert.Equal(old.Id, Account.Instance.ID);
 
             Reach("MainMenu", UnityEngine.Object.FindObjectOfType<LoginLogic>().Next);
+            Assert.Equal("Hero1 Lv3", Find("Characters/characterBtn1/Label").GetComponent<UILabel>().text);
             Reach("Login", () => menu.OnClickBtnGoogle(menu.m_lbGoogle.gameObject, Find("Conflict")));
             Assert.False(Social.localUser.authenticated);
             Assert.False(PlayerPrefsX.GetBool(Constants.PLAYER_PREF_GOOGLE_LOGINED, true));
@@ -127,6 +129,7 @@ public class AccountTests : GameTest
         Assert.True(Run(() => Account.Instance.AllCharactersInfo.Count == 1));
         lock (Server.State) Assert.Equal("Hero1", Assert.Single(a.Characters).Name);
         Assert.True(Find("Characters/characterBtn2/plus").activeSelf);
+        Assert.Equal(0, menu.m_CharacterSlot[1].transform.childCount);
         Assert.False(Find("DeleteForm").activeSelf);
 
         Find("Delete").SendMessage("OnClick");

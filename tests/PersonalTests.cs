@@ -522,6 +522,7 @@ public class PersonalTests : GameTest
         Assert.Equal("Fine Sword", ForcePanel.Instance.getItem.data.Name);
         Assert.Equal("0/4", amount.text);
         BagMatchesServer();
+        Assert.Equal("[11e824]" + Shown(ui["bag-grid"]) + "/20", BagSys.Instance.m_ItemSlotCap.text);
     }
 
     [Fact]

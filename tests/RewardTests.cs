@@ -295,7 +295,7 @@ public class RewardTests : GameTest
         Assert.True(Run(delegate() { return !confirm.transform.parent.gameObject.activeSelf; }), AlertText);
         List<GiftCodeRewardScrollItem> rows = Rows<GiftCodeRewardScrollItem>(GiftCodeForm.Instance.m_ScrollParent);
         Assert.Equal(4, rows.Count);
-        Assert.Equal("[ffff00]500[-]", rows[0].m_LbAmount.text);
+        Assert.Equal(new[] { "[ffff00]500[-]", "[ffff00]x2[-]" }, new[] { rows[0].m_LbAmount.text, rows[2].m_LbAmount.text });
         Assert.Equal(new[] { 1500, 60 }, new[] { Account.Instance.Gold, Account.Instance.Gem });
         CharacterStruct hero = Account.Instance.CurrentCharacter;
         Assert.Single(hero.Misc.CharacterSoulStone);
