@@ -23,6 +23,14 @@ public class AlertPopup : MonoBehaviour {
 		public bool cancel;		// a Cancel button too
 		public Action onOk;		// OK or Yes
 		public Action onNo;		// No
+
+		public Alert(string text, bool confirm, bool cancel, Action onOk, Action onNo) {
+			this.text = text;
+			this.confirm = confirm;
+			this.cancel = cancel;
+			this.onOk = onOk;
+			this.onNo = onNo;
+		}
 	}
 
 	private Queue<Alert> m_Pending = new Queue<Alert>();
@@ -48,35 +56,35 @@ public class AlertPopup : MonoBehaviour {
 	}
 
 	void Notice(string text) {
-		Enqueue(new Alert { text = text });
+		Enqueue(new Alert(text, false, false, null, null));
 	}
 
 	void NoticeCallback(string text, Action onOk) {
-		Enqueue(new Alert { text = text, onOk = onOk });
+		Enqueue(new Alert(text, false, false, onOk, null));
 	}
 
 	void YesNoCallback(string text, Action onYes) {
-		Enqueue(new Alert { text = text, confirm = true, onOk = onYes });
+		Enqueue(new Alert(text, true, false, onYes, null));
 	}
 
 	void YesNoCancelCallback(string text, Action onYes, Action onNo) {
-		Enqueue(new Alert { text = text, confirm = true, cancel = true, onOk = onYes, onNo = onNo });
+		Enqueue(new Alert(text, true, true, onYes, onNo));
 	}
 
 	public void OnOk() {
-		Close(true);
+		Close(true, true);
 	}
 
 	public void OnYes() {
-		Close(true);
+		Close(true, true);
 	}
 
 	public void OnNo() {
-		Close(false);
+		Close(true, false);
 	}
 
 	public void OnCancel() {
-		Close(null);
+		Close(false, false);
 	}
 
 	private void Enqueue(Alert alert) {
@@ -99,14 +107,14 @@ public class AlertPopup : MonoBehaviour {
 		m_CancelButton.SetActive(m_Shown.cancel);
 	}
 
-	// The window closes before the action runs, since the action may raise the next alert.
-	private void Close(bool? positive) {
+	// The window closes before the action (if run) runs, since the action may raise the next alert.
+	private void Close(bool run, bool positive) {
 		if (m_Shown == null) {
 			return;
 		}
-		Action action = positive == null ? null : positive.Value ? m_Shown.onOk : m_Shown.onNo;
+		Action action = positive ? m_Shown.onOk : m_Shown.onNo;
 		ShowNext();
-		if (action != null) {
+		if (run && action != null) {
 			action();
 		}
 	}

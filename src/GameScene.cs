@@ -514,8 +514,9 @@ public class GameScene : MonoSingleton<GameScene> {
     void CharacterSpeaking() {
         if (!isSpoke) {
             // The stage's script for this boss (none: an empty speech that ends at once).
-            ModelScene.Scene.BossScript.TryGetValue(m_BossAppearID, out m_messageStr);
-            m_messageStr = m_messageStr ?? string.Empty;
+            if (!ModelScene.Scene.BossScript.TryGetValue(m_BossAppearID, out m_messageStr)) {
+                m_messageStr = string.Empty;
+            }
             m_MessageBoxSprite.gameObject.SetActive(true);
             m_MessageLabel.gameObject.SetActive(true);
             Time.timeScale = 0.5f;

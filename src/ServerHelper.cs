@@ -167,7 +167,9 @@ public class ServerHelper : MonoSingleton<ServerHelper> {
 		if (strings != null) {
 			JSONObject array = JSONObject.arr;
 			foreach (string s in strings) {
-				array.Add(new JSONObject(JSONObject.Type.STRING) { str = s });
+				JSONObject item = new JSONObject(JSONObject.Type.STRING);
+				item.str = s;
+				array.Add(item);
 			}
 			return array.ToString();
 		}

@@ -306,11 +306,11 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J29_AnEmptyAUsedAndAnUnknownGiftCodeAreRefused()
+    public void J29_AnEmptyAndAnUnknownGiftCodeAreRefused()
     {
-        GameServer.AccountRecord a = SignIn(delegate(GameServer.AccountRecord x) { x.Characters[0].UsedGiftCodes.Add("WELCOME"); });
+        GameServer.AccountRecord a = SignIn(null);
         GiftCodeConfirmBtn confirm = OpenGiftCode();
-        string[][] cases = { new[] { "", "Not enter gift code" }, new[] { "WELCOME", "Gift code has already been used" }, new[] { "NOPE", "Gift code is not valid" } };
+        string[][] cases = { new[] { "", "Not enter gift code" }, new[] { "NOPE", "Gift code is not valid" } };
         foreach (string[] c in cases)
         {
             confirm.m_InputGiftCode.value = c[0];

@@ -1,4 +1,4 @@
-// Stand-ins for NGUI's UIButtonColor and UIButton: the button state (the target widget takes the disabled colour while disabled) and the onClick list run when the button gets OnClick.
+// Stand-ins for NGUI's UIButtonColor and UIButton: the button state and the onClick list run when the button gets OnClick.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,22 +6,14 @@ public class UIButtonColor : MonoBehaviour
 {
 	public enum State { Normal, Hover, Pressed, Disabled }
 
-	public GameObject tweenTarget;
-	public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
-	[System.NonSerialized] Color mDefaultColor;
-	[System.NonSerialized] bool mHasDefault;
 	[System.NonSerialized] State mState;
 
 	public State state { get { return mState; } set { SetState(value, false); } }
 
-	// Colours change at once here, so immediate makes no difference.
+	// No colours are tweened here, so immediate makes no difference.
 	public void SetState(State state, bool immediate)
 	{
 		mState = state;
-		UIWidget w = (tweenTarget != null ? tweenTarget : gameObject).GetComponent<UIWidget>();
-		if (w == null) return;
-		if (!mHasDefault) { mHasDefault = true; mDefaultColor = w.color; }
-		w.color = state == State.Disabled ? disabledColor : mDefaultColor;
 	}
 }
 

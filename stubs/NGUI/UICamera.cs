@@ -22,7 +22,7 @@ public class UICamera : MonoBehaviour
 	// The object under the touch while its messages are sent.
 	public static GameObject hoveredObject;
 	// The object of the last press; it gets OnSelect(true), the one before OnSelect(false).
-	public static GameObject selectedObject;
+	static GameObject selectedObject;
 
 	// The camera of the first enabled UICamera.
 	public static Camera mainCamera
@@ -39,7 +39,7 @@ public class UICamera : MonoBehaviour
 	void OnDisable() { mList.Remove(this); }
 
 	// Sends the message to go if it is active, and to genericEventHandler.
-	public static void Notify(GameObject go, string funcName, object obj)
+	static void Notify(GameObject go, string funcName, object obj)
 	{
 		if (go == null || !go.activeInHierarchy) return;
 		go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);

@@ -1,4 +1,4 @@
-// Stand-ins for NGUI's UIInput, UIProgressBar, UIPopupList and UITextList: the values they hold and the label / foreground they show them on.
+// Stand-ins for NGUI's UIInput, UIProgressBar, UIPopupList and UITextList: the values they hold, and the label the input shows.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,19 +20,12 @@ public class UIInput : MonoBehaviour
 
 public class UIProgressBar : MonoBehaviour
 {
-	// A sprite foreground is filled to the value.
-	public UIWidget foregroundWidget;
 	float mValue = 1f;
 
 	public float value
 	{
 		get { return mValue; }
-		set
-		{
-			mValue = Mathf.Clamp01(value);
-			UIBasicSprite s = foregroundWidget as UIBasicSprite;
-			if (s != null) s.fillAmount = mValue;
-		}
+		set { mValue = Mathf.Clamp01(value); }
 	}
 }
 
@@ -57,8 +50,6 @@ public class UIPopupList : MonoBehaviour
 
 public class UITextList : MonoBehaviour
 {
-	public UILabel textLabel;
-	public int paragraphHistory = 100;
 	[System.NonSerialized] List<string> mLines = new List<string>();
 
 	// The lines shown, oldest first.
@@ -67,15 +58,10 @@ public class UITextList : MonoBehaviour
 	public void Add(string text)
 	{
 		mLines.Add(text);
-		if (mLines.Count > paragraphHistory) mLines.RemoveAt(0);
-		Show();
 	}
 
 	public void Clear()
 	{
 		mLines.Clear();
-		Show();
 	}
-
-	void Show() { if (textLabel != null) textLabel.text = string.Join("\n", mLines.ToArray()); }
 }

@@ -1,4 +1,4 @@
-// Stand-ins for NGUI's layout parts: UIGrid and UITable (children placed in cells, sorted by name), UIScrollView and UIDragScrollView (the scrolled content's offset), UIAnchor and UIStretch (placed and sized from the UI camera).
+// Stand-ins for NGUI's layout parts: UIGrid and UITable (children placed in cells, sorted by name), UIScrollView and UIDragScrollView (the scrolled content's offset), UIAnchor (centred in the UI camera's view) and UIStretch (the UI camera it is set to).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -101,24 +101,17 @@ public class UIDragScrollView : MonoBehaviour
 
 public class UIAnchor : MonoBehaviour
 {
-	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
-
-	static readonly float[] mX = { 0f, 0f, 0f, 0.5f, 1f, 1f, 1f, 0.5f, 0.5f };
-	static readonly float[] mY = { 0f, 0.5f, 1f, 1f, 1f, 0.5f, 0f, 0f, 0.5f };
-
 	public Camera uiCamera;
-	public Side side = Side.Center;
-	public Vector2 relativeOffset;
 	public bool runOnlyOnce = true;
 
-	// Puts the object at its side of uiCamera's view (plus relativeOffset, in view units), keeping its
-	// distance in front of the camera; stops after once when runOnlyOnce.
+	// Puts the object at the centre of uiCamera's view, keeping its distance in front of the camera;
+	// stops after once when runOnlyOnce.
 	void Update()
 	{
 		if (uiCamera != null)
 		{
 			float z = uiCamera.WorldToViewportPoint(transform.position).z;
-			if (z > 0f) transform.position = uiCamera.ViewportToWorldPoint(new Vector3(mX[(int)side] + relativeOffset.x, mY[(int)side] + relativeOffset.y, z));
+			if (z > 0f) transform.position = uiCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, z));
 		}
 		if (runOnlyOnce) enabled = false;
 	}
@@ -126,23 +119,5 @@ public class UIAnchor : MonoBehaviour
 
 public class UIStretch : MonoBehaviour
 {
-	public enum Style { None, Horizontal, Vertical, Both }
-
 	public Camera uiCamera;
-	public Style style = Style.None;
-	public Vector2 relativeSize = Vector2.one;
-	public bool runOnlyOnce = true;
-
-	// Sizes the widget on this object to relativeSize of uiCamera's pixel size; stops after once when
-	// runOnlyOnce.
-	void Update()
-	{
-		UIWidget w = GetComponent<UIWidget>();
-		if (uiCamera != null && w != null)
-		{
-			if (style == Style.Horizontal || style == Style.Both) w.width = (int)System.Math.Round(uiCamera.pixelWidth * relativeSize.x);
-			if (style == Style.Vertical || style == Style.Both) w.height = (int)System.Math.Round(uiCamera.pixelHeight * relativeSize.y);
-		}
-		if (runOnlyOnce) enabled = false;
-	}
 }

@@ -9,20 +9,19 @@ public class UIToggle : MonoBehaviour
 	// Toggles of the same non-zero group are exclusive: turning one on turns the others off.
 	public int group;
 	public bool startsActive;
-	public bool optionCanBeNone;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[System.NonSerialized] bool mStarted;
 	[System.NonSerialized] bool mIsActive;
 
 	// Before Start this is startsActive; a grouped toggle can only be turned off by another one turning
-	// on, unless optionCanBeNone.
+	// on.
 	public bool value
 	{
 		get { return mStarted ? mIsActive : startsActive; }
 		set
 		{
 			if (!mStarted) startsActive = value;
-			else if (group == 0 || value || optionCanBeNone) Set(value);
+			else if (group == 0 || value) Set(value);
 		}
 	}
 
