@@ -561,7 +561,9 @@ public class StageTests : StageTest
         SignIn(new[] { 1 });
         GameScene game = Fight(LoadMap(), 2, "normal");
         Func<Character> boss = delegate() { return Global.m_Enemies.Find(e => e is Boss); };
-        Assert.True(Battle.Fight(delegate() { return boss() != null && Global.m_Enemies.Exists(e => e is Mob && e.CState != CharState.Dead); }), Battle.Dump());
+        // No mob is still rising (counted, not yet in Global.m_Enemies): the boss's kill-all cannot reach one.
+        Assert.True(Battle.Fight(delegate() { return boss() != null && Global.m_Enemies.Exists(e => e is Mob && e.CState != CharState.Dead)
+            && game.m_CurNumberEnemy == Global.m_Enemies.FindAll(e => e.CState != CharState.Dead).Count; }), Battle.Dump());
         Global.m_Enemies.Find(e => e is Mob && e.CState != CharState.Dead).ApplyDamage(100000);
         boss().ApplyDamage(100000);
         Assert.True(Run(delegate() { return game.m_RunActionOneTime; }), "enemies " + game.m_CurNumberEnemy);
