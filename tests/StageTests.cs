@@ -561,11 +561,14 @@ public class StageTests : StageTest
         SignIn(new[] { 1 });
         GameScene game = Fight(LoadMap(), 2, "normal");
         Func<Character> boss = delegate() { return Global.m_Enemies.Find(e => e is Boss); };
+        Func<Character> mob = delegate() { return Global.m_Enemies.Find(e => e is Mob && !e.isInvulnerable); };
         // No mob is still rising (counted, not yet in Global.m_Enemies): the boss's kill-all cannot reach one.
-        Assert.True(Battle.Fight(delegate() { return boss() != null && Global.m_Enemies.Exists(e => e is Mob && e.CState != CharState.Dead)
+        Assert.True(Battle.Fight(delegate() { return boss() != null && !boss().isInvulnerable && mob() != null
             && game.m_CurNumberEnemy == Global.m_Enemies.FindAll(e => e.CState != CharState.Dead).Count; }), Battle.Dump());
-        Global.m_Enemies.Find(e => e is Mob && e.CState != CharState.Dead).ApplyDamage(100000);
-        boss().ApplyDamage(100000);
+        // A hit may be dodged; no frame runs between the two kills.
+        Character first = mob();
+        while (first.CurrentHP > 0) first.ApplyDamage(100000);
+        while (boss().CurrentHP > 0) boss().ApplyDamage(100000);
         Assert.True(Run(delegate() { return game.m_RunActionOneTime; }), "enemies " + game.m_CurNumberEnemy);
     }
 
