@@ -62,7 +62,7 @@ public class BSCWorldBreaker : BossSkillComponent
 		initPosition = -m_Trans[index].right / 3f;
 		while (time > 0)
 		{
-			m_Trans[index].Translate(initPosition, Space.Self);
+			m_Trans[index].Translate(initPosition, Space.World);
 			time -= Time.fixedDeltaTime;
 			yield return new WaitForFixedUpdate();
 		}

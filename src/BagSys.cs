@@ -49,8 +49,7 @@ public class BagSys : MonoSingleton<BagSys> {
         }
 		
 		// Slots are built only on the first load; later calls only re-select the active slot and
-		// re-layout. numItem counts gear only, so a character with no gear rebuilds the material,
-		// soul stone and costume slots on each call.
+		// re-layout. numItem counts every slot built here.
 		if (numItem <= 0) 
 		{
 			AddMiscs (Account.Instance.CurrentCharacter.Misc.CharacterMaterials);
@@ -73,6 +72,7 @@ public class BagSys : MonoSingleton<BagSys> {
                     slot.GetComponent<ItemSlotView>().SetAvatarData(avatar);
                     slot.localPosition = Vector3.zero;
                     slot.localScale = Vector3.one;
+                    numItem++;
                 }
             }
 		}
@@ -555,6 +555,7 @@ public class BagSys : MonoSingleton<BagSys> {
                 slot.GetComponent<ItemSlotView>().SetMiscData(mid, ItemSlotStage.Bag);
                 slot.localPosition = Vector3.zero;
                 slot.localScale = Vector3.one;
+                numItem++;
             }
 		}
 	}
@@ -567,6 +568,7 @@ public class BagSys : MonoSingleton<BagSys> {
 			slot.GetComponent<ItemSlotView>().SetMiscData(misc, ItemSlotStage.Bag);
 			slot.localPosition = Vector3.zero;
 			slot.localScale = Vector3.one;
+			numItem++;
 		}
 	}
 

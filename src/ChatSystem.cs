@@ -18,11 +18,14 @@ public class ChatSystem : MonoSingleton<ChatSystem>
         if (!subscribedChannel)
             return;
         // Socket callbacks only queue lines; they are moved into the UI list here on the main
-        // thread.
-        while(queueChatLogs.Count > 0)
+        // thread, under the queue's lock.
+        lock(queueChatLogs)
         {
-            textList.Add(queueChatLogs[0]);
-            queueChatLogs.RemoveAt(0);
+            while(queueChatLogs.Count > 0)
+            {
+                textList.Add(queueChatLogs[0]);
+                queueChatLogs.RemoveAt(0);
+            }
         }
         if(activeExclamation)
         {
@@ -52,7 +55,8 @@ public class ChatSystem : MonoSingleton<ChatSystem>
             return;
         if(canChat)
         {
-            queueChatLogs.Add("[b][d45137]"+ e.Data["character_name"].str + "[-][/b]: " + e.Data["message"].str);
+            lock(queueChatLogs)
+                queueChatLogs.Add("[b][d45137]"+ e.Data["character_name"].str + "[-][/b]: " + e.Data["message"].str);
         }
         else
         {

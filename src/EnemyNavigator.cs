@@ -111,6 +111,7 @@ public class EnemyNavigator : MonoBehaviour
         if (m_Navigator != null)
         {
             PoolManager.Despawn(m_Navigator.gameObject);
+            m_Navigator = null;
         }
 
         if(!m_IsInvisible)

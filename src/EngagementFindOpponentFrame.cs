@@ -5,10 +5,10 @@ public class EngagementFindOpponentFrame : MonoBehaviour
 {
     public List<GameObject> m_OpponentRows;
 
-	void Start () 
+	void Awake () 
     {
-        // The listener is registered in Start, so rows update only after this frame has started
-        // once.
+        // The listener is registered in Awake, which runs as soon as the frame is first shown, so
+        // the search result broadcast right after showing it reaches the rows.
         Messenger.AddListener<JSONObject>(Constants.NOTIFICATION_ENGAGEMENT_POPULATE_OPPONENT_ROW, PopulateOpponentRows);
 	}
 

@@ -74,15 +74,19 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 
 	/// <summary>
 	/// The listener must be added only when the panel opens and removed when it closes; otherwise a
-	/// tribute pick from the bag would reach a hidden panel or be added twice.
+	/// tribute pick from the bag would reach a hidden panel or be added twice. Reopening the open
+	/// panel (a reset or another item) leaves it as it is.
 	/// </summary>
 	public void SetActive(bool active)
 	{
-		isActive = active;
-		if(isActive)
-			Messenger.AddListener<Item>(Constants.NOTIFICATION_SET_FUSION_TRIBUTE, SetTributeItem);
-		else
-			Messenger.RemoveListener<Item>(Constants.NOTIFICATION_SET_FUSION_TRIBUTE, SetTributeItem);
+		if(isActive != active)
+		{
+			isActive = active;
+			if(isActive)
+				Messenger.AddListener<Item>(Constants.NOTIFICATION_SET_FUSION_TRIBUTE, SetTributeItem);
+			else
+				Messenger.RemoveListener<Item>(Constants.NOTIFICATION_SET_FUSION_TRIBUTE, SetTributeItem);
+		}
 
 		foreach(Transform transform in this.transform)
 			transform.gameObject.SetActive(active);

@@ -512,7 +512,9 @@ public class GameScene : MonoSingleton<GameScene> {
     }
 
     void CharacterSpeaking() {
-        if (!isSpoke) {
+        // The speech is set up on its first frame only, so a pause or freeze set while it plays
+        // stays in force.
+        if (!isSpoke && m_MessageTime == 0f) {
             // The stage's script for this boss (none: an empty speech that ends at once).
             if (!ModelScene.Scene.BossScript.TryGetValue(m_BossAppearID, out m_messageStr)) {
                 m_messageStr = string.Empty;

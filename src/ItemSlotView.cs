@@ -488,9 +488,10 @@ public class ItemSlotView : MonoBehaviour {
 			SetAvatarData(avatarData);
 		} else if(miscItemData != null) {
 			
-			// A stack whose owned count has dropped to zero is returned to the pool, and the grid
-			// is told to close the gap.
-			if((miscItemData.MiscType == "box" && Account.Instance.CurrentCharacter.Misc.CharacterBoxes[miscItemData].Count > 0) ||
+			// A bag stack whose owned count has dropped to zero is returned to the pool, and the
+			// grid is told to close the gap; shop slots are for sale, whatever is owned.
+			if(pStage == ItemSlotStage.Shop ||
+			   (miscItemData.MiscType == "box" && Account.Instance.CurrentCharacter.Misc.CharacterBoxes[miscItemData].Count > 0) ||
 			   (miscItemData.MiscType == "material" && Account.Instance.CurrentCharacter.Misc.CharacterMaterials[miscItemData].Count > 0) ||
 			   (miscItemData.MiscType == "soulstone" && Account.Instance.CurrentCharacter.Misc.CharacterSoulStone.Count > 0 )) {
 				

@@ -21,8 +21,8 @@ public class ModelAlly
     public int BoostAttack;
 
     /// <summary>
-    /// This only updates entries already in Allies and never adds new ones, so Allies must not be
-    /// empty.
+    /// This only updates entries already in Allies and never adds new ones; an ally not in the
+    /// list is skipped.
     /// </summary>
     public void PopulateAllies(JSONObject alliesJSON)
     {
@@ -31,7 +31,7 @@ public class ModelAlly
             JSONObject allyJSON = alliesJSON[i];
 
             //find if the alllies already in your list
-            int index = 0;
+            int index = -1;
             for (int j = 0; j < Allies.Count; j++)
             {
                 if (Allies[j].CharacterID == allyJSON["id"].str)
@@ -40,6 +40,8 @@ public class ModelAlly
                     break;
                 }
             }
+            if (index < 0)
+                continue;
 
             Allies[index].Name = allyJSON["name"].str;
             Allies[index].EXP = (int)allyJSON["exp"].f;

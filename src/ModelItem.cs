@@ -132,8 +132,9 @@ public class ModelItem
 	{
 		Item item = GetItemByJSON(itemJSON, null);
 
-		// If several items of one slot are flagged as equipped, the last one read wins.
-		if(item.IsEquipped)
+		// If several items of one slot are flagged as equipped, the last one read wins; an item
+		// whose type is in no slot catalog fills no slot.
+		if(item.IsEquipped && item.data != null)
 		{
 			switch(item.data.Type)
 			{

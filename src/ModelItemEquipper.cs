@@ -13,6 +13,8 @@ public class ModelItemEquipper : MonoBehaviour {
 	
 	void OnDestroy(){
 		Messenger.RemoveListener<CharacterStruct>(Constants.NOTIFICATION_PLAYER_INFO, SetCharacter);
+		Messenger.RemoveListener<Item, AvatarItem>(Constants.NOTIFICATION_PLAYER_SLOT_ITEM, UpdateItem);
+		Messenger.RemoveListener(Constants.NOTIFICATION_PLAYER_SLOT_ITEM_RESET, Reset);
 	}
 	
 	void OnEnable(){

@@ -20,6 +20,7 @@ public class MoneyStatView : MonoSingleton<MoneyStatView> {
 	}
 
 	void OnDestroy() {
+		Messenger.RemoveListener(Constants.NOTIFICATION_REFRESH_MONEY_STAT, RefreshMoneyStat);
 	}
 
 	void RefreshMoneyStat() {

@@ -15,14 +15,11 @@ public class PlayModelIdleAnimations : MonoBehaviour
 	List<AnimationClip> mBreaks = new List<AnimationClip>();
 
 	/// <summary>
-	/// Break clips are gathered in animation order up to the idle clip, which ends the list.
+	/// Break clips are gathered in animation order up to the idle clip, which is put first.
 	/// </summary>
 	void Awake ()
 	{
 		mAnim = GetComponentInChildren<Animation>();
-		// This sets the wrap mode on the component attached to this object, not necessarily the
-		// one found in children.
-		animation.wrapMode = WrapMode.Loop;
 
 		if (mAnim == null)
 		{
@@ -31,6 +28,7 @@ public class PlayModelIdleAnimations : MonoBehaviour
 		}
 		else
 		{
+			mAnim.wrapMode = WrapMode.Loop;
 			// Grab the break animations up to and including the idle one
 			foreach (AnimationState state in mAnim)
 			{
@@ -41,7 +39,7 @@ public class PlayModelIdleAnimations : MonoBehaviour
 					state.layer = 0;
 					mIdle = state.clip;
 					mAnim.Play(mIdle.name);
-					mBreaks.Add(state.clip);
+					mBreaks.Insert(0, state.clip);
 					break;
 				}
 				else if (state.clip.name.StartsWith("shopping"))
@@ -57,7 +55,7 @@ public class PlayModelIdleAnimations : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Relies on the last collected clip being idle, though mBreaks[0] is the first one collected.
+	/// mBreaks[0] is the idle clip.
 	/// </summary>
 	void OnEnable() { mAnim.CrossFade(mBreaks[0].name); }
 

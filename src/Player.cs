@@ -575,10 +575,10 @@ public class Player : Character
 		}
 	}
 	
-	//Use when player plays skill
+	//Use when player plays skill; a negative cost refills
 	public override void ReduceMP(int mpCost)
 	{
-		CurrentMP 	+= mpCost;
+		CurrentMP 	-= mpCost;
 		
 		if(CurrentMP >= MaxMP)
 			CurrentMP = MaxMP;

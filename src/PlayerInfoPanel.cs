@@ -32,6 +32,9 @@ public class PlayerInfoPanel : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		Messenger.RemoveListener<CharacterStruct>(Constants.NOTIFICATION_PLAYER_INFO, new Callback<CharacterStruct>(this.SetCharacter));
+		Messenger.RemoveListener<Item, AvatarItem>(Constants.NOTIFICATION_UPDATE_PLAYER_STAT, new Callback<Item, AvatarItem>(this.UpdatePlayerStat));
+		Messenger.RemoveListener(Constants.NOTIFICATION_UPDATE_PLAYER_STAT_RESET, new Callback(this.Reset));
 	}
 
 	private void SetCharacter(CharacterStruct character)

@@ -46,6 +46,7 @@ public class PlayerSkillController : MonoSingleton<PlayerSkillController>
 				// The overlay fills in proportion to remaining cooldown. Example: 3 of 12 seconds
 				// left gives 0.25.
 				m_DisableBtns[i].fillAmount = (m_System.m_CdTime[i]) / Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[Account.Instance.CurrentCharacter.Skills.EquippedSkillOrder[i]].SkillCooldown;
+				m_DisableBtns[i].gameObject.SetActive(true);
 				// Recording a positive cooldown lets the button tween play once when the skill
 				// becomes ready again.
 				m_PreviousCD[i] = m_System.m_CdTime[i];

@@ -131,7 +131,7 @@ public class SCGhostSword : PlayerSkillComponent
 		int i = -1;
 		for (int j = 0; j < targets.Count; j++)
 		{
-			if (targets[j].CState == CharState.Dead) continue;
+			if (targets[j] == null || targets[j].CState == CharState.Dead) continue;
 			
 			float dis = (user.CurrentPosition - targets[j].CurrentPosition).sqrMagnitude;
 			

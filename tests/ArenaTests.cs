@@ -83,7 +83,7 @@ public class ArenaTests : GameTest
     }
 
     /// <summary>The Engagement scene: labels, leaderboard and report tables with their row prefabs, reward labels, fight
-    /// button and opponent frame (4 rows and a close button), buy-turn button.</summary>
+    /// button and opponent frame (4 rows and a close button, hidden until a search shows it), buy-turn button.</summary>
     void BuildEngagement()
     {
         GameObject root = lobby = SceneObjects.Object("Engagement", null, typeof(EngagementScene), typeof(EngagementReward));
@@ -115,6 +115,7 @@ public class ArenaTests : GameTest
             rows.m_OpponentRows.Add(row);
         }
         Child(frame.transform, "btn-close", "EngagementCloseBtn");
+        frame.SetActive(false);
         Child(t, "btn-fight", "EngagementFightBtn").GetComponent<EngagementFightBtn>().m_FindOpponentFrame = frame;
         Child(t, "btn-buy-turn", "EngagementBuyAttackTurnBtn");
         root.SetActive(true);

@@ -40,6 +40,25 @@ public class LoginTests : GameTest
     }
 
     [Fact]
+    public void AnEquippedItemOfATypeInNoCatalogFillsNoSlot_AndTheSignInGoesOn()
+    {
+        GameServer.AccountRecord a;
+        GameServer.CharacterRecord c;
+        lock (Server.State)
+        {
+            a = Server.State.NewAccount("player" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@mail.test", "secret123");
+            c = Server.State.NewCharacter(a, "Hero", "warrior");
+            c.Items.Add(new GameServer.ItemRecord { Id = Server.State.NewId("item"), TypeId = "it-retired", IsEquipped = true });
+        }
+        PlayerPrefsX.SetString("email", a.Email);
+        PlayerPrefsX.SetString("token", a.Token);
+        StartGame();
+        ModelItem items = Account.Instance.AllCharactersInfo[0].Items;
+        Assert.Equal(c.Items.Count, items.CharacterItems.Count);
+        Assert.Equal("weapon", items.CharacterWeaponEquipped.data.Type);
+    }
+
+    [Fact]
     public void J3_WithoutASavedTokenAGuestAccountIsMadeAndSaved()
     {
         StartGame();

@@ -490,11 +490,29 @@ public class StageTests : StageTest
         Assert.Equal(1f, Time.timeScale);
 
         int most = 0, skillHits = 0;
+        float mpInSkill = hero.MaxMP, maxInSkill = 0;
         string speech = null;
+        bool pausedInSpeech = false, speechKeptPause = false;
         UILabel speechLabel = game.CharSpeakingParent.transform.FindChild("messageText").GetComponent<UILabel>();
         Assert.True(Battle.Fight(delegate() {
             most = Math.Max(most, game.m_CurNumberEnemy);
             if (speechLabel.gameObject.activeSelf && speechLabel.text.Length > 0) speech = speechLabel.text;
+            // A pause during the boss's speech (which plays at half speed) holds until the player resumes.
+            if (game.m_PauseLb.activeSelf)
+            {
+                speechKeptPause = Time.timeScale == 0f;
+                game.m_PauseLb.transform.FindChild("resume").SendMessage("OnClick");
+            }
+            else if (Time.timeScale == 0.5f && !pausedInSpeech)
+            {
+                UnityEngine.Object.FindObjectOfType<PauseButton>().SendMessage("OnClick");
+                pausedInSpeech = true;
+            }
+            if (hero.CState == CharState.Skill)
+            {
+                mpInSkill = Math.Min(mpInSkill, hero.CurrentMP);
+                maxInSkill = hero.MaxMP;
+            }
             foreach (Character e in Global.m_Enemies)
                 if (e is Boss && game.m_BossAppearID == null) e.CurrentPosition = Vector3.zero; // as it walks into the arena
             Character foe = Battle.NearestFoe(hero.CurrentPosition);
@@ -512,7 +530,9 @@ public class StageTests : StageTest
         }, 120f), Battle.Dump());
         Assert.InRange(most, 1, 5);
         Assert.True(speech != null && "Again you come.".StartsWith(speech), speech);
+        Assert.True(pausedInSpeech && speechKeptPause);
         Assert.Equal(1, skillHits);
+        Assert.Equal(maxInSkill - hero.GetComponent<PlayerSkillSystem>().GetEquippedSkillSetting(0).MPCost, mpInSkill);
         Assert.Contains(Host.Log, l => l.Contains("action=Skill Use label=Fast Sword"));
         Assert.True(int.Parse(UnityEngine.Object.FindObjectOfType<PlayerExpBar>().m_Level.text) >= 2);
         Assert.True(PlayerPrefsX.GetBool("hasNewSkill-" + Account.Instance.CurrentCharacter.CharacterID, false));
@@ -547,6 +567,7 @@ public class StageTests : StageTest
         PressAlert("Yes");
         Assert.True(Run(delegate() { return game.State == GameState.Running; }));
         Assert.Equal(game.getPlayer.MaxHP, game.getPlayer.CurrentHP);
+        Assert.Equal(game.getPlayer.MaxMP, game.getPlayer.CurrentMP);
         Assert.False(Panel.m_MainLb.gameObject.activeSelf);
         Assert.Equal(40, Account.Instance.Gem);
         lock (Server.State) Assert.Equal(40, account.Gem);
