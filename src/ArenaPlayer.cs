@@ -51,7 +51,7 @@ public class ArenaPlayer : MonoBehaviour {
 					// the stun length and a name without it throws.
 					string[] strArray = pWeapon.name.Split(new char[] { ' ' });
 					
-					StartCoroutine(MonoSingleton<StatusManagerSystem>.Instance.Stun(m_Player, float.Parse(strArray[1])));
+					StartCoroutine(MonoSingleton<StatusManagerSystem>.Instance.Stun(m_Player, float.Parse(strArray[1], System.Globalization.CultureInfo.InvariantCulture)));
 				}
 			}
 		}

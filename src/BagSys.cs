@@ -634,9 +634,7 @@ public class BagSys : MonoSingleton<BagSys> {
                         Account.Instance.CurrentCharacter.Items.CharacterAvatar.Remove(currentSlot.avatarData);
                         Account.Instance.Gold += currentSlot.avatarData.SellPrice;
                     }
-					// The active toggle is read again when the reply arrives. If the selection
-					// changed while waiting, a different slot is destroyed than the one sold.
-					GameObject refreshSlot = UIToggle.GetActiveToggle(Constants.GROUP_ITEM_SLOT).gameObject;
+					GameObject refreshSlot = currentSlot.gameObject;
 					// The slot is deactivated before Destroy, which only takes effect at the end
 					// of the frame; this keeps the grid reposition from laying it out.
 					refreshSlot.SetActive(false);
@@ -692,7 +690,7 @@ public class BagSys : MonoSingleton<BagSys> {
 						Account.Instance.Gold += currentSlot.miscItemData.SellPrice;
 						Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 						
-						GameObject refreshSlot = UIToggle.GetActiveToggle(Constants.GROUP_ITEM_SLOT).gameObject;
+						GameObject refreshSlot = currentSlot.gameObject;
 
 						// One unit is removed from the front of the stack. The slot is refreshed
 						// while units remain; when the stack is empty, the dictionary key is
@@ -745,7 +743,7 @@ public class BagSys : MonoSingleton<BagSys> {
 						Account.Instance.Gold += currentSlot.miscItemData.SellPrice;
 						Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 						
-						GameObject refreshSlot = UIToggle.GetActiveToggle(Constants.GROUP_ITEM_SLOT).gameObject;
+						GameObject refreshSlot = currentSlot.gameObject;
 						
 						// The soul stone list stays empty rather than being removed, so the
 						// count>0 test in UpdateItemSlotCap frees its slot.

@@ -77,6 +77,8 @@ public class Carriage : MonoBehaviour
 	}
 
 	public void Revive() {
+		m_IsDie = false;
+		m_Rigidbody.isKinematic = false;
 		Messenger.Broadcast("carriage state changer", CarriageState.Walk);
 		m_CurrentHP = ModelScene.Scene.CarriageHP;
 	}
@@ -100,7 +102,7 @@ public class Carriage : MonoBehaviour
 	}
 
 	void OnStateChanged(CarriageState pState) {
-		// Once dead or won, further state broadcasts, including Revive's Walk, are ignored.
+		// Once dead (until Revive) or won, further state broadcasts are ignored.
 		if(m_IsDie || m_IsWon) {
 			return;
 		}

@@ -52,7 +52,8 @@ public class ChaosSystem : MonoSingleton<ChaosSystem>
 				m_ChaosPoint = 100f;
 			}
 			
-			if (m_ChaosPoint != m_PreviousChaosPts)
+			// Full points try again each frame, as activation waits for the game to run.
+			if (m_ChaosPoint != m_PreviousChaosPts || m_ChaosPoint == 100f)
             {
 				if (m_ChaosPoint == 100f)
                 {

@@ -41,13 +41,13 @@ public class CoopEnemyTrigger : MonoBehaviour
             {
                 // The collider name is "Slow <amount>", and the second token is parsed as a float.
                 string[] SlowInfo = obj.name.Split(' ');
-                StartCoroutine(MonoSingleton<StatusManagerSystem>.Instance.Slow(user, float.Parse(SlowInfo[1]), 0.2f));
+                StartCoroutine(MonoSingleton<StatusManagerSystem>.Instance.Slow(user, float.Parse(SlowInfo[1], System.Globalization.CultureInfo.InvariantCulture), 0.2f));
             }
             //when hitting by "Stun" effect
             if (obj.name.StartsWith("Stun") && obj.CompareTag("PlayerSkill"))
             {
                 string[] StunInfo = obj.name.Split(' ');
-                StartCoroutine(MonoSingleton<StatusManagerSystem>.Instance.Stun(user,float.Parse(StunInfo[1])));
+                StartCoroutine(MonoSingleton<StatusManagerSystem>.Instance.Stun(user,float.Parse(StunInfo[1], System.Globalization.CultureInfo.InvariantCulture)));
             }
             if (obj.CompareTag("Weapon") && obj.name.StartsWith("SummonPlayer"))
             {

@@ -136,9 +136,13 @@ public class EnemyNavigator : MonoBehaviour
         }
         else
         {
-            // Hiding after 0.75 s does not check the count again.
+            // The count is checked again after 0.75 s, because the enemy may have left the screen
+            // meanwhile.
             yield return new WaitForSeconds(0.75f);
-            m_Parent.gameObject.SetActive(false);
+            if(m_VisibleEnemies > 0)
+            {
+                m_Parent.gameObject.SetActive(false);
+            }
         }
     }
 }

@@ -6,7 +6,8 @@ public class EnemyTrigger : MonoBehaviour
     public Character user;
     
     /// <summary>
-    /// Collider names encode effects as "Kind value", with the number after the first space.
+    /// Collider names encode effects as "Kind value", with the number after the first space,
+    /// written with a point whatever the device's language.
     /// </summary>
     void OnTriggerEnter(Collider obj)
     {
@@ -25,7 +26,7 @@ public class EnemyTrigger : MonoBehaviour
                 {
                     string[] info = obj.name.Split(' ');
                     // The 0.2 passed here is the second Slow argument for every slow hit.
-                    StartCoroutine(StatusManagerSystem.Instance.Slow(user, float.Parse(info[1]), 0.2f));
+                    StartCoroutine(StatusManagerSystem.Instance.Slow(user, float.Parse(info[1], System.Globalization.CultureInfo.InvariantCulture), 0.2f));
                 }
             }
 
@@ -34,7 +35,7 @@ public class EnemyTrigger : MonoBehaviour
                 if (obj.CompareTag("PlayerWeapon") || obj.CompareTag("PlayerSkill"))
                 {
                     string[] info = obj.name.Split(' ');
-                    StartCoroutine(StatusManagerSystem.Instance.Stun(user, float.Parse(info[1])));
+                    StartCoroutine(StatusManagerSystem.Instance.Stun(user, float.Parse(info[1], System.Globalization.CultureInfo.InvariantCulture)));
                 }
             }
 

@@ -157,7 +157,9 @@ public class MapChooser : MonoBehaviour {
 				m_Flag.transform.localPosition = villageGameObjects[villageGameObjects.Count].transform.localPosition;
 				villageGameObjects[villageGameObjects.Count].GetComponent<MapVillageButton>().Enable(false);
 				
-				activeVillages.Add(villageGameObjects.Count);
+				// Counted once: with every child unlocked it is active already.
+				if(!activeVillages.Contains(villageGameObjects.Count))
+					activeVillages.Add(villageGameObjects.Count);
 			}
 		}
 

@@ -649,7 +649,7 @@ public class Player : Character
 		// Enemies that are still alive stop their pending attacks once the game is lost.
 		for(int i = 0; i < Global.m_Enemies.Count; i++)
 		{
-			if(Global.m_Enemies[i].CState != CharState.Dead)
+			if(Global.m_Enemies[i] != null && Global.m_Enemies[i].CState != CharState.Dead)
 			{
 				Global.m_Enemies[i].CancelAttack();
 			}

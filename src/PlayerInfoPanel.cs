@@ -81,9 +81,11 @@ public class PlayerInfoPanel : MonoBehaviour
 		}
 		else
 		{
-			// A fresh PlayerStats begins from the current gear; SetItem then swaps in the
-			// candidate in that item's slot.
+			// A fresh PlayerStats begins from the shown character's gear; SetItem then swaps in
+			// the candidate in that item's slot.
 			PlayerInfoPanel.PlayerStats playerStats = new PlayerInfoPanel.PlayerStats();
+			playerStats.CharacterData = this.m_Stats.CharacterData;
+			playerStats.LoadData();
 			if (ipd != null)
 			{
 				playerStats.SetItem(ipd);

@@ -26,6 +26,7 @@ public class PlayerLevelLabel : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		Messenger.RemoveListener<CharacterStruct>(Constants.NOTIFICATION_PLAYER_INFO, new Callback<CharacterStruct>(this.SetCharacter));
 		PlayerLevelLabel.m_Character = null;
 	}
 

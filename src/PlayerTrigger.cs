@@ -16,7 +16,7 @@ public class PlayerTrigger : MonoBehaviour
                 if (pWeapon.CompareTag("EnemyWeapon") || pWeapon.CompareTag("EnemySkill"))
                 {
                     string[] info = pWeapon.name.Split(' ');
-                    StartCoroutine(StatusManagerSystem.Instance.Slow(m_Player, float.Parse(info[1]), 0.2f));
+                    StartCoroutine(StatusManagerSystem.Instance.Slow(m_Player, float.Parse(info[1], System.Globalization.CultureInfo.InvariantCulture), 0.2f));
                 }
             }
 

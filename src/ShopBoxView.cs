@@ -30,6 +30,11 @@ public class ShopBoxView : MonoBehaviour
         Messenger.AddListener<string, int>(Constants.NOTIFICATION_BOX_RESET_TIME_LABEL, ResetLabel);
     }
 
+    void OnDestroy()
+    {
+        Messenger.RemoveListener<string, int>(Constants.NOTIFICATION_BOX_RESET_TIME_LABEL, ResetLabel);
+    }
+
     /// <summary>
     /// A negative index marks a display-only tile: it gets no click collider and no countdown
     /// button.

@@ -391,27 +391,33 @@ public class PersonalTests : GameTest
         UICamera.Touch(Slot(oldSword.Id).gameObject);
         ui["btn-info"].SendMessage("OnClick");
         Assert.Equal("[808080]Old Sword[-]", ui["info"].GetComponentInChildren<UILabel>().text);
+        // The slot sold goes, whichever slot the player picks while the sale is on its way.
         ui["btn-sell"].SendMessage("OnClick");
+        UICamera.Touch(Slot(better.Id).gameObject);
         Answered();
         Assert.Null(Slot(oldSword.Id));
+        Assert.NotNull(Slot(better.Id));
         Assert.False(Enabled(ui["btn-sell"]) || Enabled(ui["btn-info"]));
-        // A material sells one unit of its stack, the soul stone its slot; each for its sell price.
-        foreach (string prefix in new[] { Constants.ITEM_PREFIX_MATERIAL, Constants.ITEM_PREFIX_SOUL_STONE })
+        // A material sells one unit of its stack (its slot goes with the last), the soul stone its slot; each for its
+        // sell price.
+        foreach (string prefix in new[] { Constants.ITEM_PREFIX_MATERIAL, Constants.ITEM_PREFIX_MATERIAL, Constants.ITEM_PREFIX_SOUL_STONE })
         {
             foreach (Transform t in ui["bag-grid"].transform) if (t.name.StartsWith(prefix)) UICamera.Touch(t.gameObject);
             Assert.False(Enabled(ui["btn-equip"]));
             ui["btn-sell"].SendMessage("OnClick");
+            UICamera.Touch(Slot(better.Id).gameObject);
             Answered();
+            Assert.NotNull(Slot(better.Id));
         }
-        lock (Server.State) Assert.Equal(5000 + 50 + 50 + 30, account.Gold);
+        lock (Server.State) Assert.Equal(5000 + 50 + 50 + 50 + 30, account.Gold);
         BagMatchesServer();
-        Assert.Equal("[11e824]8/20", ui["bag"].GetComponentInChildren<UILabel>().text);
+        Assert.Equal("[11e824]7/20", ui["bag"].GetComponentInChildren<UILabel>().text);
 
         ui["btn-buy-slot"].SendMessage("OnClick");
         Confirm("Buy Item Slot");
         lock (Server.State) Assert.Equal(22, hero.ItemSlots);
-        Assert.Equal(3130, Account.Instance.Gold);
-        Assert.Equal("[11e824]8/22", ui["bag"].GetComponentInChildren<UILabel>().text);
+        Assert.Equal(3180, Account.Instance.Gold);
+        Assert.Equal("[11e824]7/22", ui["bag"].GetComponentInChildren<UILabel>().text);
     }
 
     [Fact]

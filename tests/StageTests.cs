@@ -2,6 +2,7 @@
 // reward; Battle builds the battle's engine assets and stage scenes for every battle test.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -591,6 +592,66 @@ public class StageTests : StageTest
         while (first.CurrentHP > 0) first.ApplyDamage(100000);
         while (boss().CurrentHP > 0) boss().ApplyDamage(100000);
         Assert.True(Run(delegate() { return game.m_RunActionOneTime; }), "enemies " + game.m_CurNumberEnemy);
+    }
+
+    [Fact]
+    public void AFoeBackFromThePoolGetsItsOwnArrow_AndTheArrowsStayWhenAFoeOnlyCrossesTheScreen()
+    {
+        SignIn(new[] { 1 });
+        GameScene game = Fight(LoadMap(), 2, "normal");
+        BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        FieldInfo arrowOf = typeof(EnemyNavigator).GetField("m_Navigator", hidden);
+        HashSet<Character> fallen = new HashSet<Character>();
+        Enemy back = null;
+        Assert.True(Battle.Fight(delegate() {
+            foreach (Character e in Global.m_Enemies)
+                if (e.CState == CharState.Dead) fallen.Add(e);
+                else if (fallen.Contains(e) && e is Mob) back = (Enemy)e;
+            return back != null;
+        }, 90f), Battle.Dump());
+        Transform arrow = (Transform)arrowOf.GetValue(back.Navigator);
+        Assert.True(arrow.gameObject.activeSelf);
+        foreach (Character e in Global.m_Enemies)
+            if (e != back && e.CState != CharState.Dead) Assert.NotSame(arrow, arrowOf.GetValue(((Enemy)e).Navigator));
+
+        // The renderer tells a foe it came on screen, then off it again before the arrows were hidden.
+        GameObject arrows = arrow.parent.gameObject;
+        back.SendMessage("OnBecameVisible");
+        RunFrames(10);
+        back.SendMessage("OnBecameInvisible");
+        RunFrames(75);
+        Assert.True(arrows.activeSelf);
+    }
+
+    [Fact]
+    public void AMapWithEveryVillageUnlockedFlagsTheLastAndShowsItsChapter()
+    {
+        SignIn(new[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
+        MapChooser map = LoadMap();
+        Assert.Equal(map.m_VillageContainer.FindChild("12").localPosition, map.m_Flag.transform.localPosition);
+        Assert.EndsWith(" 2", map.m_TitleLb.text);
+    }
+
+    [Fact]
+    public void AStunHitReadsItsSecondsWithAPointOnADeviceInGerman()
+    {
+        SignIn(new[] { 1 });
+        GameScene game = Fight(LoadMap(), 2, "normal");
+        Character foe = null;
+        Assert.True(Run(delegate() { foe = Battle.NearestFoe(game.getPlayer.CurrentPosition); return foe != null; }), Battle.Dump());
+        GameObject stun = Battle.Node(game.getPlayer.transform, "Stun 0.5", typeof(BoxCollider));
+        stun.tag = "PlayerWeapon";
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Battle.Touch(stun.GetComponent<Collider>(), foe);
+            RunFrames(2);
+            Assert.Equal(StatusEffect.Stun, foe.Status & StatusEffect.Stun);
+            RunFrames(50);
+            Assert.Equal((StatusEffect)0, foe.Status & StatusEffect.Stun);
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

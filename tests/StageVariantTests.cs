@@ -96,6 +96,24 @@ public class StageVariantTests : StageTest
     }
 
     [Fact]
+    public void ChaosFilledWhileTheStageIsLostStartsOnceTheRevivedHeroFightsOn()
+    {
+        SignIn(new[] { 1 });
+        GameScene game = Fight(LoadMap(), 2, "normal");
+        Player hero = game.getPlayer;
+        Assert.True(Battle.Besiege(hero.transform, 1f, delegate() { return Battle.Reported("lose"); }));
+        // A foe's death fills the bar after the loss (Mob.Die gives its chaos points).
+        ChaosSystem.Instance.AbsorbChaosPower(100);
+        RunFrames(5);
+        Assert.Equal(1f, hero.SpeedFactor);
+        Panel.m_ReviveBtn.SendMessage("OnSelect");
+        PressAlert("Yes");
+        Assert.True(Run(delegate() { return game.State == GameState.Running; }));
+        RunFrames(2);
+        Assert.Equal(ModelChaos.SpeedMovementMult, hero.SpeedFactor);
+    }
+
+    [Fact]
     public void J18a_TheFirstStageTeachesInFiveStepsWhileTimeStands_ThenPointsAtTheSkill()
     {
         SignIn(new int[0]);
