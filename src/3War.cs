@@ -485,6 +485,8 @@ public class Quad2D : MonoBehaviour{
 	public void Play()
 	{
 		Playing=true;
+		// One run at a time, so frames never advance twice per step.
+		StopCoroutine("DoAnim");
 		StartCoroutine("DoAnim");
 	}
 	

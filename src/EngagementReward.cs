@@ -76,7 +76,8 @@ public class EngagementReward : MonoBehaviour
             if (requestJSON["status"].str != "success")
             {
                 MonoSingleton<ServerHelper>.Instance.ForceStopRequesting = true;
-                Messenger.Broadcast<string, Action>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK, requestJSON["status"].str, () => { Application.LoadLevel("MainMenu"); });
+                Messenger.Broadcast<string, Action>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK, requestJSON["errors"].str, () => { Application.LoadLevel("MainMenu"); });
+                return;
             }
             //refresh
             Messenger.Broadcast<JSONObject>(Constants.NOTIFICATION_ENGAGEMENT_UPDATE_REWARD_LABEL, requestJSON["rewards"]);

@@ -526,10 +526,8 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 
 	public bool CheckEnoughMoney()
 	{
-		// Reads the currency from whichever slot is active in the item-slot toggle group, not from
-		// m_Item.
-		ItemSlotView activeItem = UIToggle.GetActiveToggle(Constants.GROUP_ITEM_SLOT).GetComponent<ItemSlotView>();
-		if(activeItem.itemData.data.CurrencyType == "gold")
+		// The cost is paid in the item's own currency.
+		if(m_Item.data.CurrencyType == "gold")
 			return Account.Instance.Gold >= m_Cost;
 		else
 			return Account.Instance.Gem >= m_Cost;
@@ -674,9 +672,8 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 
 				if(!Global.tutorialIsDisplayed)
 				{
-					// The cost is shown in red when it exceeds gold, even for gem-priced items;
-					// CheckEnoughMoney uses the item's currency.
-					if(m_Cost <= Account.Instance.Gold)
+					// The cost is shown in red when it exceeds the balance of the item's currency.
+					if(CheckEnoughMoney())
 						m_LbCost.text = m_Cost.ToString();
 					else
 						m_LbCost.text = "[ff0000]" + m_Cost + "[-]";
@@ -716,7 +713,7 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 				m_Cost = Constants.RANKUP_ITEM_COST(tempItem.data.LevelRequired, tempItem.Star);
 				m_LbAmountSoulStone.text = Account.Instance.CurrentCharacter.Misc.CharacterSoulStone.Count + "/" + Constants.RANKUP_SOUL_STONE_AMOUNT(m_Item.data.LevelRequired, m_Item.Star);
 
-				if(m_Cost <= Account.Instance.Gold)
+				if(CheckEnoughMoney())
 					m_LbCost.text = m_Cost.ToString();
 				else
 					m_LbCost.text = "[ff0000]" + m_Cost + "[-]";

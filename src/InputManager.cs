@@ -100,11 +100,13 @@ public class InputManager : MonoSingleton<InputManager>
     }
     private void OnTouchesMoved(object sender, TouchScript.Events.TouchEventArgs e) { }
     /// <summary>
-    /// Ended resets to Idle first; a later check may still upgrade it to Slide or Double, and
-    /// Double wins when both hold.
+    /// A touch that began over a widget (still Idle) ends as it began. Ended resets to Idle first;
+    /// a later check may still upgrade it to Slide or Double, and Double wins when both hold.
     /// </summary>
     private void OnTouchesEnded(object sender, TouchScript.Events.TouchEventArgs e)
     {
+        if (m_clickState == InputState.Idle)
+            return;
         m_clickState = InputState.Idle;
 
         Vector3 offset = Input.mousePosition - m_BeganClickPosition;
@@ -131,8 +133,8 @@ public class InputManager : MonoSingleton<InputManager>
     }
 
     /// <summary>
-    /// Takes the first Ground hit in array order; a Player hit met before it stops the search and
-    /// keeps the old position.
+    /// Takes the nearest Ground hit; a Player hit in front of it stops the search and keeps the old
+    /// position.
     /// </summary>
     private void UpdateClickPosition()
     {
@@ -140,6 +142,8 @@ public class InputManager : MonoSingleton<InputManager>
         RaycastHit[] hits;
         // Rays are cast 100 units only; ground beyond that leaves LastClickPosition unchanged.
         hits = Physics.RaycastAll(ray, 100);
+        // RaycastAll returns its hits in no set order.
+        System.Array.Sort(hits, delegate(RaycastHit a, RaycastHit b) { return a.distance.CompareTo(b.distance); });
 
         foreach (RaycastHit hit in hits)
         {

@@ -95,13 +95,14 @@ public class LoginLogic : MonoBehaviour {
     }
     
     public void SkipLogin() {
-        // Null email and password ask the server for a guest account; its response status is not
-        // checked.
+        // Null email and password ask the server for a guest account; a refusal shows its errors.
         MonoSingleton<ServerHelper>.Instance.SignUp(null, null, null, delegate(JSONObject requestJSON, string error) {
             if (error != null) {
                 Messenger.Broadcast<string, System.Action>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE_CALLBACK, Localization.Get("Connection to server failed"), delegate () {
                     SkipLogin();
                 });
+            } else if (requestJSON["status"].str != "success") {
+                Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, requestJSON["errors"].str);
             } else {
                 Account.Instance.ID = requestJSON["user"]["id"].str;
                 Account.Instance.email = requestJSON["user"]["email"].str;

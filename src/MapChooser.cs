@@ -165,7 +165,8 @@ public class MapChooser : MonoBehaviour {
 
 		// By this point the count includes the flagged stage, so the map centres on it.
 		CenterMap(villageGameObjects[activeVillages.Count]);
-		if(CharacterSceneData[1]["mode_played"].f == 0 && activeVillages.Count == 0) {
+		// A new player, with only the unplayed first stage, sees no top buttons.
+		if(CharacterSceneData[1]["mode_played"].f == 0 && activeVillages.Count == 1) {
 			m_TopBtns.SetActive(false);
 		}
 		else {

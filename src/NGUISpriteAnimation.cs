@@ -31,7 +31,6 @@ public class NGUISpriteAnimation : MonoBehaviour {
 		currentFrame = StartFrame;
 		Sprite.enabled = true;
 		Sprite.spriteName = Prefix + currentFrame;
-		currentFrame++;
 		StartCoroutine("Animate");
 	}
 	

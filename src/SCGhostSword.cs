@@ -98,6 +98,7 @@ public class SCGhostSword : PlayerSkillComponent
 					ComeBack();
 					if (!TakeTheNextSword()) break;
 				}
+				else delayActive -= Time.deltaTime;
 			}
 			else
 			{

@@ -19,6 +19,11 @@ public class ShopBoxInfo : MonoBehaviour {
 	{
 		Messenger.AddListener<string, int>(Constants.NOTIFICATION_BOX_RESET_TIME_LABEL, ResetLabel);
 	}
+
+	private void OnDestroy()
+	{
+		Messenger.RemoveListener<string, int>(Constants.NOTIFICATION_BOX_RESET_TIME_LABEL, ResetLabel);
+	}
 	
 	private void OnEnable()
 	{

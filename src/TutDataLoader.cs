@@ -117,7 +117,7 @@ public class TutDataLoader : MonoBehaviour {
 			if (UICamera.hoveredObject != null && UICamera.hoveredObject.name == "Outter") {
 				return;
 			}
-			if (m_clickedObjName != null && m_clickedObjName != UICamera.hoveredObject.name) {
+			if (m_clickedObjName != null && (UICamera.hoveredObject == null || m_clickedObjName != UICamera.hoveredObject.name)) {
 				return;
 			}
 			m_clickedObjName = null;

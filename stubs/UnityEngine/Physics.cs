@@ -51,6 +51,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
+        public float distance;
         public Transform transform;
     }
 
