@@ -1,4 +1,4 @@
-// J4–J12: email login, sign-up, Google link, the main menu, create and delete character, mail, settings and the intro.
+// Email login, sign-up, Google link, the main menu, create and delete character, mail, settings and the intro.
 using System;
 using System.Reflection;
 using GameServer;
@@ -18,7 +18,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J4_EmailLoginOpensTheMainMenu_OrCreateCharacterWithoutCharacters()
+    public void EmailLoginOpensTheMainMenu_OrCreateCharacterWithoutCharacters()
     {
         EnterMainMenu(MakeAccount(true, "warrior"));
         AccountRecord b = MakeAccount(false, "witch"), c = MakeAccount(false);
@@ -33,7 +33,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J5_AGuestSignsUp_ThenLogsInWithTheNewEmailAndPassword()
+    public void AGuestSignsUp_ThenLogsInWithTheNewEmailAndPassword()
     {
         AccountRecord a = MakeAccount(true, "taoist");
         EnterMainMenu(a);
@@ -49,7 +49,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J6_AGoogleAccountHeldByAnotherAccountOffersTheChoice_ServerDataSwitchesToIt_ThenUnlink()
+    public void AGoogleAccountHeldByAnotherAccountOffersTheChoice_ServerDataSwitchesToIt_ThenUnlink()
     {
         string google = "g" + Guid.NewGuid().ToString("N").Substring(0, 8);
         AccountRecord old = MakeAccount(false, "witch");
@@ -80,7 +80,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J7_TheMainMenuShowsSlotsAndTheMailBadge_SwitchesCharacter_AndStoryOpensTheMap()
+    public void TheMainMenuShowsSlotsAndTheMailBadge_SwitchesCharacter_AndStoryOpensTheMap()
     {
         AccountRecord a = MakeAccount(false, "warrior", "witch");
         lock (Server.State) { a.UnreadMail = 2; a.Characters[1].SceneModes[1] = 1; }
@@ -98,7 +98,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J8_AnEmptySlotOpensCreateCharacter_TheClassSwitchShowsItsStats_AndANameCreatesIt()
+    public void AnEmptySlotOpensCreateCharacter_TheClassSwitchShowsItsStats_AndANameCreatesIt()
     {
         CreateCharacterLogic.CurrentCharacterType = CharacterClassType.ASSASSIN;
         AccountRecord a = MakeAccount(false, "warrior");
@@ -117,7 +117,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J9_TheSelectedCharacterIsDeletedWithThePassword_AndDeletingTheLastOpensCreateCharacter()
+    public void TheSelectedCharacterIsDeletedWithThePassword_AndDeletingTheLastOpensCreateCharacter()
     {
         AccountRecord a = MakeAccount(false, "warrior", "witch");
         EnterMainMenu(a);
@@ -139,7 +139,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J10_TheMailButtonOpensTheNoticeSceneThroughLoading()
+    public void TheMailButtonOpensTheNoticeSceneThroughLoading()
     {
         EnterMainMenu(MakeAccount(false, "warrior"));
         Find("Mail").SendMessage("OnClick");
@@ -152,7 +152,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J11_TheSettingsFormOpensAndCloses_AndChoosingALanguageRestartsAtLevel0()
+    public void TheSettingsFormOpensAndCloses_AndChoosingALanguageRestartsAtLevel0()
     {
         EnterMainMenu(MakeAccount(false, "warrior"));
         Find("Settings").SendMessage("OnClick");
@@ -168,7 +168,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void J12_TheStoryButtonOfANewCharacterPlaysTheIntro_WhoseSkipLoadsTheFirstStage()
+    public void TheStoryButtonOfANewCharacterPlaysTheIntro_WhoseSkipLoadsTheFirstStage()
     {
         EnterMainMenu(MakeAccount(false, "witch"));
         Reach("Intro", menu.OnClickBtnStory);

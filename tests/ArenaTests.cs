@@ -1,4 +1,4 @@
-// J31–J34: the arena lobby, the fight, buying attack turns and other players' info, against the server stand-in.
+// The arena lobby, the fight, buying attack turns and other players' info, against the server stand-in.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -146,7 +146,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J31_TheLobbyShowsLeaderboardReportsAndRewardsAndTheSeasonEndPaysTheRewards()
+    public void TheLobbyShowsLeaderboardReportsAndRewardsAndTheSeasonEndPaysTheRewards()
     {
         CharacterRecord bot = null;
         int count = 0;
@@ -200,7 +200,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J33_BuyingAnAttackTurnSpendsTwoGems_AndIsRefusedWithoutThem()
+    public void BuyingAnAttackTurnSpendsTwoGems_AndIsRefusedWithoutThem()
     {
         SignIn(1000);
         OpenLobby();
@@ -223,7 +223,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J34_ALeaderboardRowOrAReportShowsThatPlayersInfo()
+    public void ALeaderboardRowOrAReportShowsThatPlayersInfo()
     {
         SignIn(1000);
         CharacterRecord bot = BotBeatMe(), top;
@@ -336,7 +336,7 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void J32_AFoundOpponentIsFoughtAndItsDeathIsAWinThatSwapsTheRanks()
+    public void AFoundOpponentIsFoughtAndItsDeathIsAWinThatSwapsTheRanks()
     {
         CharacterRecord bot = SignInBelow("Bot 4", 21000);
         int botRank = bot.Rank, myRank = me.Rank;

@@ -1,4 +1,4 @@
-// J35–J40: the boss cave lobby, boosts, turns, boss point exchange, the party and the co-op boss stage.
+// The boss cave lobby, boosts, turns, boss point exchange, the party and the co-op boss stage.
 using System;
 using GameServer;
 using UnityEngine;
@@ -244,7 +244,7 @@ public class BossCaveTests : GameTest
     }
 
     [Fact]
-    public void J35_TheLobbyShowsTheLeaderboardRankBossPointsGamesAndBoosts()
+    public void TheLobbyShowsTheLeaderboardRankBossPointsGamesAndBoosts()
     {
         CharacterRecord rival = Other("Rival");
         lock (Server.State) { rival.MaxBossStageId = "bs-2"; rival.BossPoint = 600000; }
@@ -272,7 +272,7 @@ public class BossCaveTests : GameTest
     }
 
     [Fact]
-    public void J36_BoostsAreBoughtForGemsUpToTheCap()
+    public void BoostsAreBoughtForGemsUpToTheCap()
     {
         EnterCave(c => c.BoostAttack = 5);
         Yes(boost.BuyHealthBoost);
@@ -287,7 +287,7 @@ public class BossCaveTests : GameTest
     }
 
     [Fact]
-    public void J37_WithNoGamesLeftTheFightIsRefusedUntilATurnIsBought()
+    public void WithNoGamesLeftTheFightIsRefusedUntilATurnIsBought()
     {
         EnterCave(c => c.BossGameAvailable = 0);
         cave.OnFightBtnClicked();
@@ -301,7 +301,7 @@ public class BossCaveTests : GameTest
     }
 
     [Fact]
-    public void J38_BossPointsAreExchangedForHonor()
+    public void BossPointsAreExchangedForHonor()
     {
         EnterCave(c => c.BossPoint = 15);
         exchange.Exchange();
@@ -313,7 +313,7 @@ public class BossCaveTests : GameTest
     }
 
     [Fact]
-    public void J39_FriendsAndWorldAlliesFillTheParty_AFullPartyTakesNoMore()
+    public void FriendsAndWorldAlliesFillTheParty_AFullPartyTakesNoMore()
     {
         CharacterRecord friend = Other("Friend", "taoist");
         for (int i = 0; i < 3; i++) Other("Stranger" + i);
@@ -353,7 +353,7 @@ public class BossCaveTests : GameTest
     }
 
     [Fact]
-    public void J40_APartyFightsTheBossStage_IsRewarded_AddsAFriendAndGoesOn()
+    public void APartyFightsTheBossStage_IsRewarded_AddsAFriendAndGoesOn()
     {
         CharacterRecord witch = Other("Wanda"), taoist = Other("Tao", "taoist");
         EnterCave(c => { c.FriendRequests.Add(witch.Id); c.SearchedAllies.Add(taoist.Id); c.BoostAttack = 2; });

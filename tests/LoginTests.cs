@@ -1,4 +1,4 @@
-// J1–J3 and J42: config loading, auto-login, guest login and error reporting, as the start runs them.
+// Config loading, auto-login, guest login and error reporting, as the start runs them.
 using System;
 using System.IO;
 using System.Net;
@@ -10,7 +10,7 @@ using Xunit;
 public class LoginTests : GameTest
 {
     [Fact]
-    public void J1_ConfigFilesAreDownloadedSavedAndParsed_ThenReadFromDiskWhenTheMd5Matches()
+    public void ConfigFilesAreDownloadedSavedAndParsed_ThenReadFromDiskWhenTheMd5Matches()
     {
         StartGame();
         string scene = Path.Combine(DataPath, "scene.bin");
@@ -30,7 +30,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void J2_SavedEmailAndTokenSignInThroughGetUserProfile()
+    public void SavedEmailAndTokenSignInThroughGetUserProfile()
     {
         GameServer.AccountRecord a = SignInWithCharacter("witch");
         Assert.Equal(a.Id, Account.Instance.ID);
@@ -59,7 +59,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void J3_WithoutASavedTokenAGuestAccountIsMadeAndSaved()
+    public void WithoutASavedTokenAGuestAccountIsMadeAndSaved()
     {
         StartGame();
         string email = PlayerPrefsX.GetString("email", null);
@@ -72,7 +72,7 @@ public class LoginTests : GameTest
     }
 
     [Fact]
-    public void J42_ALoggedErrorReachesErrorReportOnce()
+    public void ALoggedErrorReachesErrorReportOnce()
     {
         StartGame();
         string condition = "broken " + Guid.NewGuid();

@@ -1,4 +1,4 @@
-// J19–J24: the personal screen (tabs and stats, bag, forge, evolution, skills, shop), entered from the map's top buttons.
+// The personal screen (tabs and stats, bag, forge, evolution, skills, shop), entered from the map's top buttons.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -326,7 +326,7 @@ public class PersonalTests : GameTest
     }
 
     [Fact]
-    public void J19_TheMapsBagButtonOpensThePersonalScreenWithStatsTabsAndBack()
+    public void TheMapsBagButtonOpensThePersonalScreenWithStatsTabsAndBack()
     {
         SignIn();
         PlayerPrefsX.SetBool("hasNewItem-" + hero.Id, true);
@@ -352,7 +352,7 @@ public class PersonalTests : GameTest
     }
 
     [Fact]
-    public void J20_TheBagEquipsGearAndAvatarsSellsAndBuysSlots()
+    public void TheBagEquipsGearAndAvatarsSellsAndBuysSlots()
     {
         ItemRecord better = null, oldSword = null;
         AvatarRecord robe = null;
@@ -421,7 +421,7 @@ public class PersonalTests : GameTest
     }
 
     [Fact]
-    public void J21_FusingAddsTheTributesExpForItsCostOrFailsAndLosesTheTribute()
+    public void FusingAddsTheTributesExpForItsCostOrFailsAndLosesTheTribute()
     {
         ItemRecord sword = null, tribute = null, sixStar = null, weak = null;
         SignIn(delegate() {
@@ -460,7 +460,7 @@ public class PersonalTests : GameTest
     }
 
     [Fact]
-    public void J21_RankUpTakesTheTwinAndSoulStonesWhichAreBoughtUpToTheNeed()
+    public void RankUpTakesTheTwinAndSoulStonesWhichAreBoughtUpToTheNeed()
     {
         ItemRecord target = null, twin = null;
         SignIn(delegate() {
@@ -498,7 +498,7 @@ public class PersonalTests : GameTest
     }
 
     [Fact]
-    public void J22_EvolvingTakesTheMaterialsWhichAreBoughtUpToTheNeed()
+    public void EvolvingTakesTheMaterialsWhichAreBoughtUpToTheNeed()
     {
         ItemRecord sword = null;
         SignIn(delegate() {
@@ -532,7 +532,7 @@ public class PersonalTests : GameTest
     }
 
     [Fact]
-    public void J23_SkillsAreUpgradedLearnedAndEquippedAndTheOrderIsSavedOnBack()
+    public void SkillsAreUpgradedLearnedAndEquippedAndTheOrderIsSavedOnBack()
     {
         SignIn(delegate() { account.Gem = 200; });
         OpenPersonal("skill");
@@ -566,7 +566,7 @@ public class PersonalTests : GameTest
     }
 
     [Fact]
-    public void J24_TheShopOpensABoxFreeThenTenForTheirPriceIntoTheBag()
+    public void TheShopOpensABoxFreeThenTenForTheirPriceIntoTheBag()
     {
         SignIn(delegate() { account.Gold = 10000; });
         OpenPersonal("shop");

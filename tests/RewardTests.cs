@@ -1,4 +1,4 @@
-// J25–J30: payment screen and exchange, login gift, quests, daily quests, gift code and chat.
+// Payment screen and exchange, login gift, quests, daily quests, gift code and chat.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -61,7 +61,7 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J25_MoneyHeaderOpensPaymentAnExchangeConvertsAndAPaidPackIsCredited()
+    public void MoneyHeaderOpensPaymentAnExchangeConvertsAndAPaidPackIsCredited()
     {
         GameServer.AccountRecord a = SignIn(null);
         SceneBuilders["Payment"] = BuildPayment;
@@ -94,7 +94,7 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J25_APurchaseTheBillingLeavesUnpaidCreditsNothing()
+    public void APurchaseTheBillingLeavesUnpaidCreditsNothing()
     {
         GameServer.AccountRecord a = SignIn(null);
         SceneBuilders["Payment"] = BuildPayment;
@@ -149,7 +149,7 @@ public class RewardTests : GameTest
     static LoginGiftItem Day(LoginGift gift, int day) { return gift.transform.FindChild("Grid/Gift Day " + day).GetComponent<LoginGiftItem>(); }
 
     [Fact]
-    public void J26_TodaysLoginGiftIsClaimedOnce()
+    public void TodaysLoginGiftIsClaimedOnce()
     {
         GameServer.AccountRecord a = SignIn(null);
         LoginGift gift = OpenLoginGift();
@@ -165,7 +165,7 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J26_ALoginGiftAlreadyClaimedTodayIsRefused()
+    public void ALoginGiftAlreadyClaimedTodayIsRefused()
     {
         GameServer.AccountRecord a = SignIn(delegate(GameServer.AccountRecord x) { x.LastLoginGift = DateTime.UtcNow; });
         LoginGift gift = OpenLoginGift();
@@ -212,7 +212,7 @@ public class RewardTests : GameTest
     static QuestItem CompletedRow(QuestPanel panel) { return Rows<QuestItem>(panel.m_Parent).Find(r => r.name == "Completed" && r.gameObject.activeSelf); }
 
     [Fact]
-    public void J27_AQuestCompletedByAnotherCallShowsTheBannerAndItsClaimPaysTheReward()
+    public void AQuestCompletedByAnotherCallShowsTheBannerAndItsClaimPaysTheReward()
     {
         GameServer.QuestRecord rich = null;
         GameServer.AccountRecord a = SignIn(delegate(GameServer.AccountRecord x) {
@@ -236,7 +236,7 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J27_AQuestNotCompletedIsNotPaid()
+    public void AQuestNotCompletedIsNotPaid()
     {
         GameServer.AccountRecord a = SignIn(delegate(GameServer.AccountRecord x) { x.Quests.Find(q => q.TypeId == "qt-1").State = "In progress"; });
         QuestItem row = Rows<QuestItem>(OpenQuestPanel().m_Parent).Find(r => r.gameObject.activeSelf);
@@ -248,7 +248,7 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J28_ACompletedDailyQuestIsClaimedFromTheDailyTab()
+    public void ACompletedDailyQuestIsClaimedFromTheDailyTab()
     {
         GameServer.DailyQuestRecord training = null;
         GameServer.AccountRecord a = SignIn(delegate(GameServer.AccountRecord x) {
@@ -286,7 +286,7 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J29_AGiftCodePaysItsGoods()
+    public void AGiftCodePaysItsGoods()
     {
         GameServer.AccountRecord a = SignIn(null);
         GiftCodeConfirmBtn confirm = OpenGiftCode();
@@ -306,7 +306,7 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J29_AnEmptyAndAnUnknownGiftCodeAreRefused()
+    public void AnEmptyAndAnUnknownGiftCodeAreRefused()
     {
         GameServer.AccountRecord a = SignIn(null);
         GiftCodeConfirmBtn confirm = OpenGiftCode();
@@ -323,7 +323,7 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void J30_AChatMessageReachesTheOtherPlayerStrippedAndTheLog()
+    public void AChatMessageReachesTheOtherPlayerStrippedAndTheLog()
     {
         SignIn(null);
         GameServer.CharacterRecord rival;

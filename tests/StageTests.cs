@@ -1,4 +1,4 @@
-// J13–J15 and J41: the map, a story stage played from GameScene.Awake to its reported result, revive and the rate
+// The map, a story stage played from GameScene.Awake to its reported result, revive and the rate
 // reward; Battle builds the battle's engine assets and stage scenes for every battle test.
 using System;
 using System.Collections.Generic;
@@ -443,7 +443,7 @@ public abstract class StageTest : GameTest
 public class StageTests : StageTest
 {
     [Fact]
-    public void J13_TheMapShowsUnlockedStagesAndBadges_AndFightSpendsStaminaAndLoadsTheStage()
+    public void TheMapShowsUnlockedStagesAndBadges_AndFightSpendsStaminaAndLoadsTheStage()
     {
         SignIn(new[] { 1 }, delegate(GameServer.AccountRecord a, GameServer.CharacterRecord c) { c.ArenaNotification = true; });
         MapChooser map = LoadMap();
@@ -477,7 +477,7 @@ public class StageTests : StageTest
     }
 
     [Fact]
-    public void J14_AStoryStagePlaysFromItsWavesToAReportedWin()
+    public void AStoryStagePlaysFromItsWavesToAReportedWin()
     {
         SignIn(new[] { 1 });
         GameScene game = Fight(LoadMap(), 2, "normal");
@@ -550,7 +550,7 @@ public class StageTests : StageTest
     }
 
     [Fact]
-    public void J15_AfterALossGemsReviveTheHeroAndTheStageGoesOnToItsNextReport()
+    public void AfterALossGemsReviveTheHeroAndTheStageGoesOnToItsNextReport()
     {
         SignIn(new[] { 1 });
         GameScene game = Fight(LoadMap(), 2, "normal");
@@ -747,7 +747,7 @@ public class StageTests : StageTest
     }
 
     [Fact]
-    public void J41_AfterALongSessionTheMapAsksForARatingAndRewardsIt()
+    public void AfterALongSessionTheMapAsksForARatingAndRewardsIt()
     {
         SignIn(new int[0]);
         Host.RealTimeOffset = 901;

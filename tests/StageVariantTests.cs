@@ -1,4 +1,4 @@
-// J16–J18: the carriage escort, chaos mode, and the battle and map tutorials.
+// The carriage escort, chaos mode, and the battle and map tutorials.
 using System;
 using UnityEngine;
 using Xunit;
@@ -43,7 +43,7 @@ public class StageVariantTests : StageTest
     }
 
     [Fact]
-    public void J16_TheCarriageWalksToItsFinishWhileEnemiesGoForIt_AndArrivingWins()
+    public void TheCarriageWalksToItsFinishWhileEnemiesGoForIt_AndArrivingWins()
     {
         Carriage carriage = EscortStage();
         Assert.Equal(new Vector3(-3, 0, -65), GameScene.Instance.getPlayer.CurrentPosition);
@@ -74,7 +74,7 @@ public class StageVariantTests : StageTest
     }
 
     [Fact]
-    public void J17_KillsFillTheChaosBarAndTheFormSpeedsAndStrengthensTheHero_KillsDuringItExtendIt()
+    public void KillsFillTheChaosBarAndTheFormSpeedsAndStrengthensTheHero_KillsDuringItExtendIt()
     {
         SignIn(new[] { 1 });
         GameScene game = Fight(LoadMap(), 2, "normal");
@@ -114,7 +114,7 @@ public class StageVariantTests : StageTest
     }
 
     [Fact]
-    public void J18a_TheFirstStageTeachesInFiveStepsWhileTimeStands_ThenPointsAtTheSkill()
+    public void TheFirstStageTeachesInFiveStepsWhileTimeStands_ThenPointsAtTheSkill()
     {
         SignIn(new int[0]);
         GameScene game = Fight(LoadMap(), 1, "normal");
@@ -147,7 +147,7 @@ public class StageVariantTests : StageTest
     }
 
     [Fact]
-    public void J18b_TheMapTutorialAdvancesOnlyOnItsNamedObjectAndSavesItsProgress()
+    public void TheMapTutorialAdvancesOnlyOnItsNamedObjectAndSavesItsProgress()
     {
         SignIn(new[] { 1 });
         PlayerPrefsX.SetBool(Account.Instance.ID + "story", true);
