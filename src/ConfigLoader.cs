@@ -7,7 +7,7 @@ using System;
 
 public class ConfigLoader : MonoBehaviour {
 	void Start() {
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Application.targetFrameRate = 60;
 		MonoSingleton<LoadingHUD>.Instance.showHUD();
 		// The callback gets either files or an error, never both. Retrying restarts this loader
@@ -20,22 +20,22 @@ public class ConfigLoader : MonoBehaviour {
 			}
 			// The file names used here must appear in the server's settings list, or the
 			// dictionary lookup throws.
-			ModelCharacter.AllCharacterConfigs = (BSONObject)bsonFiles["character_class_info.bin"];
-			ModelCharacter.CharacterExpArray = (BSONObject)bsonFiles["character_class_level.bin"];
+			ModelCharacter.AllCharacterConfigs = bsonFiles["character_class_info.bin"];
+			ModelCharacter.CharacterExpArray = bsonFiles["character_class_level.bin"];
 			ModelSkill.AllActiveSkillConfigs = (BSONArray)(bsonFiles["skills_info.bin"]["active_skills"]);
 			ModelSkill.AllPassiveSkillConfigs = (BSONArray)(bsonFiles["skills_info.bin"]["passive_skills"]);
-			ModelItem.AllItemConfigs = (BSONObject)bsonFiles["item_type.bin"];
+			ModelItem.AllItemConfigs = bsonFiles["item_type.bin"];
 			ModelItem.LoadItemData();
-			ModelEnemy.AllEnemyConfigs = (BSONObject)bsonFiles["enemy.bin"];
-			ModelEnemy.AllBossConfigs = (BSONObject)bsonFiles["boss.bin"];
-			ModelScene.AllSceneConfigs = (BSONObject)bsonFiles["scene.bin"];
-			ModelItemInGame.PopulateItemInGame((BSONObject)bsonFiles["item_ingame.bin"]);
+			ModelEnemy.AllEnemyConfigs = bsonFiles["enemy.bin"];
+			ModelEnemy.AllBossConfigs = bsonFiles["boss.bin"];
+			ModelScene.AllSceneConfigs = bsonFiles["scene.bin"];
+			ModelItemInGame.PopulateItemInGame(bsonFiles["item_ingame.bin"]);
 			ModelQuest.PopulateQuestTypes((BSONArray)bsonFiles["all_items.bin"]["quest"]);
 			ModelDailyQuest.PopulateDailyQuestTypes((BSONArray)bsonFiles["all_items.bin"]["daily_quest"]);
 			ModelLoginGift.PopulateLoginGift((BSONArray)bsonFiles["all_items.bin"]["login_gift"]);
 			ModelMiscItem.PopulateAllMaterial((BSONArray)bsonFiles["all_items.bin"]["material"]);
 			ModelMiscItem.PopulateSoulStone((BSONObject)bsonFiles["all_items.bin"]["soul_stone"][0]);
-			ModelBossStage.AllBossStageConfig = (BSONObject)bsonFiles["boss_stage.bin"];
+			ModelBossStage.AllBossStageConfig = bsonFiles["boss_stage.bin"];
 		}));
 	}
 	/// <summary>

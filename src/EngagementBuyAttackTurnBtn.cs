@@ -52,9 +52,9 @@ internal class EngagementBuyAttackTurnBtn : MonoBehaviour
             _characterData.ArenaGameAvailable++;
             Account.Instance.CurrentCharacter = _characterData;
             MonoSingleton<EngagementScene>.Instance.RefreshAttackTurnAndRank();
-            // The local gem balance drops by 2 only after the server confirms; the money display
-            // refreshes next.
-            Account.Instance.Gem -= 2;
+            // The local gem balance drops by the turn price only after the server confirms; the money
+            // display refreshes next.
+            Account.Instance.Gem -= Constants.PRICE_ENGAGEMENT_BUY_ATTACK_TURN;
             Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 
             foreach ( JSONObject quest in questJSON.list )

@@ -52,12 +52,12 @@ public class PlayerInfoPanel : MonoBehaviour
 
 	private void UpdatePlayerStat(Item ipd, AvatarItem avt)
 	{
-		UILabel component = base.gameObject.GetComponent<UILabel>();
+		UILabel label = base.gameObject.GetComponent<UILabel>();
 		// No candidate: plain baseline values in a fixed line order that the label layout relies
 		// on.
 		if (ipd == null && avt == null)
 		{
-			component.text = string.Concat(new object[]
+			label.text = string.Concat(new object[]
 			{
 				this.m_Stats.HP,
 				"\n",
@@ -97,30 +97,28 @@ public class PlayerInfoPanel : MonoBehaviour
 			string text = string.Empty;
 			// Positive difference is green with "+", negative is red and already carries its minus
 			// sign, zero is uncoloured. Example: HP 1200 against 1150 gives "1200 (+50)".
-			float num = (float)playerStats.HP - (float)this.m_Stats.HP;
-			if (num > 0f)
+			float diff = (float)playerStats.HP - (float)this.m_Stats.HP;
+			if (diff > 0f)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"[00ff00]",
 					playerStats.HP,
 					" (+",
-					(int)num,
+					(int)diff,
 					")[-]\n"
 				});
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"[ff0000]",
 					playerStats.HP,
 					" (",
-					(int)num,
+					(int)diff,
 					")[-]\n"
 				});
 			}
@@ -128,30 +126,28 @@ public class PlayerInfoPanel : MonoBehaviour
 			{
 				text = text + playerStats.HP + "\n";
 			}
-			num = (float)playerStats.MP - (float)this.m_Stats.MP;
-			if (num > 0f)
+			diff = (float)playerStats.MP - (float)this.m_Stats.MP;
+			if (diff > 0f)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"[00ff00]",
 					playerStats.MP,
 					" (+",
-					(int)num,
+					(int)diff,
 					")[-]\n"
 				});
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"[ff0000]",
 					playerStats.MP,
 					" (",
-					(int)num,
+					(int)diff,
 					")[-]\n"
 				});
 			}
@@ -159,30 +155,28 @@ public class PlayerInfoPanel : MonoBehaviour
 			{
 				text = text + playerStats.MP + "\n";
 			}
-			num = (float)playerStats.Attack - (float)this.m_Stats.Attack;
-			if (num > 0f)
+			diff = (float)playerStats.Attack - (float)this.m_Stats.Attack;
+			if (diff > 0f)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"[00ff00]",
 					playerStats.Attack,
 					" (+",
-					(int)num,
+					(int)diff,
 					")[-]\n"
 				});
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"[ff0000]",
 					playerStats.Attack,
 					" (",
-					(int)num,
+					(int)diff,
 					")[-]\n"
 				});
 			}
@@ -190,30 +184,28 @@ public class PlayerInfoPanel : MonoBehaviour
 			{
 				text = text + playerStats.Attack + "\n";
 			}
-			num = (float)playerStats.Defense - (float)this.m_Stats.Defense;
-			if (num > 0f)
+			diff = (float)playerStats.Defense - (float)this.m_Stats.Defense;
+			if (diff > 0f)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"[00ff00]",
 					playerStats.Defense,
 					" (+",
-					(int)num,
+					(int)diff,
 					")[-]\n"
 				});
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					"[ff0000]",
 					playerStats.Defense,
 					" (",
-					(int)num,
+					(int)diff,
 					")[-]\n"
 				});
 			}
@@ -224,85 +216,75 @@ public class PlayerInfoPanel : MonoBehaviour
 			// Percent stats show the new value to one decimal but the difference rounded to a
 			// whole number, e.g. 12.5% from 10.0% gives "12.5% (+3)"; a 0.3 gain still shows green
 			// with "(+0)".
-			num = playerStats.CritRate - this.m_Stats.CritRate;
-			if (num > 0f)
+			diff = playerStats.CritRate - this.m_Stats.CritRate;
+			if (diff > 0f)
 			{
-				string text2 = text;
-				text = text2 + "[00ff00]" + playerStats.CritRate.ToString("n1") + "% (+" + string.Format("{0:0}", num) + ")[-]\n";
+				text = text + "[00ff00]" + playerStats.CritRate.ToString("n1") + "% (+" + string.Format("{0:0}", diff) + ")[-]\n";
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
-				text = text2 + "[ff0000]" + playerStats.CritRate.ToString("n1") + "% (" + string.Format("{0:0}", num) + ")[-]\n";
+				text = text + "[ff0000]" + playerStats.CritRate.ToString("n1") + "% (" + string.Format("{0:0}", diff) + ")[-]\n";
 			}
 			else
 			{
 				text = text + playerStats.CritRate.ToString("n1") + "%\n";
 			}
-			num = playerStats.CritDam - this.m_Stats.CritDam;
-			if (num > 0f)
+			diff = playerStats.CritDam - this.m_Stats.CritDam;
+			if (diff > 0f)
 			{
-				string text2 = text;
 				// CritDam cuts its difference with (int) rather than rounding it, so +1.7 shows as
 				// "+1".
-				text = text2 + "[00ff00]" + playerStats.CritDam.ToString("n1") + "% (+" + (int)num + ")[-]\n";
+				text = text + "[00ff00]" + playerStats.CritDam.ToString("n1") + "% (+" + (int)diff + ")[-]\n";
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
-				text = text2 + "[ff0000]" + playerStats.CritDam.ToString("n1") + "% (" + (int)num + ")[-]\n";
+				text = text + "[ff0000]" + playerStats.CritDam.ToString("n1") + "% (" + (int)diff + ")[-]\n";
 			}
 			else
 			{
 				text = text + playerStats.CritDam.ToString("n1") + "%\n";
 			}
-			num = playerStats.Dodge - this.m_Stats.Dodge;
-			if (num > 0f)
+			diff = playerStats.Dodge - this.m_Stats.Dodge;
+			if (diff > 0f)
 			{
-				string text2 = text;
-				text = text2 + "[00ff00]" + playerStats.Dodge.ToString("n1") + "% (+" + string.Format("{0:0}", num) + ")[-]\n";
+				text = text + "[00ff00]" + playerStats.Dodge.ToString("n1") + "% (+" + string.Format("{0:0}", diff) + ")[-]\n";
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
-				text = text2 + "[ff0000]" + playerStats.Dodge.ToString("n1") + "% (" + string.Format("{0:0}", num) + ")[-]\n";
+				text = text + "[ff0000]" + playerStats.Dodge.ToString("n1") + "% (" + string.Format("{0:0}", diff) + ")[-]\n";
 			}
 			else
 			{
 				text = text + playerStats.Dodge.ToString("n1") + "%\n";
 			}
-			num = playerStats.Break - this.m_Stats.Break;
-			if (num > 0f)
+			diff = playerStats.Break - this.m_Stats.Break;
+			if (diff > 0f)
 			{
-				string text2 = text;
-				text = text2 + "[00ff00]" + playerStats.Break.ToString("n1") + "% (+" + string.Format("{0:0}", num) + ")[-]\n";
+				text = text + "[00ff00]" + playerStats.Break.ToString("n1") + "% (+" + string.Format("{0:0}", diff) + ")[-]\n";
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
-				text = text2 + "[ff0000]" + playerStats.Break.ToString("n1") + "% (" + string.Format("{0:0}", num) + ")[-]\n";
+				text = text + "[ff0000]" + playerStats.Break.ToString("n1") + "% (" + string.Format("{0:0}", diff) + ")[-]\n";
 			}
 			else
 			{
 				text = text + playerStats.Break.ToString("n1") + "%\n";
 			}
-			num = playerStats.Unbreak - this.m_Stats.Unbreak;
-			if (num > 0f)
+			diff = playerStats.Unbreak - this.m_Stats.Unbreak;
+			if (diff > 0f)
 			{
-				string text2 = text;
 				// The last line has no trailing newline, matching the baseline layout.
-				text = text2 + "[00ff00]" + playerStats.Unbreak.ToString("n1") + "% (+" + string.Format("{0:0}", num) + ")[-]";
+				text = text + "[00ff00]" + playerStats.Unbreak.ToString("n1") + "% (+" + string.Format("{0:0}", diff) + ")[-]";
 			}
-			else if (num < 0f)
+			else if (diff < 0f)
 			{
-				string text2 = text;
-				text = text2 + "[ff0000]" + playerStats.Unbreak.ToString("n1") + "% (" + string.Format("{0:0}", num) + ")[-]";
+				text = text + "[ff0000]" + playerStats.Unbreak.ToString("n1") + "% (" + string.Format("{0:0}", diff) + ")[-]";
 			}
 			else
 			{
 				text = text + playerStats.Unbreak.ToString("n1") + "%";
 			}
-			component.text = text;
+			label.text = text;
 		}
 	}
 

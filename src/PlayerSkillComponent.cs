@@ -43,10 +43,10 @@ public class PlayerSkillComponent : SkillComponent
 		m_SkillName = m_Data.SpriteName.Replace(" ", string.Empty);
 	}
 
-	protected void SetTag(GameObject obj)
+	protected void SetTag(GameObject effect)
 	{
 		// The tag is the owner's tag plus "Skill", so user must be set before Generate.
-		obj.tag = user.tag + "Skill";
+		effect.tag = user.tag + "Skill";
 	}
 
 	public override void AddTrigger()

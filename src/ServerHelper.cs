@@ -165,13 +165,13 @@ public class ServerHelper : MonoSingleton<ServerHelper> {
 		}
 		IEnumerable<string> strings = value as IEnumerable<string>;
 		if (strings != null) {
-			JSONObject array = JSONObject.arr;
+			JSONObject jsonArray = JSONObject.arr;
 			foreach (string s in strings) {
 				JSONObject item = new JSONObject(JSONObject.Type.STRING);
 				item.str = s;
-				array.Add(item);
+				jsonArray.Add(item);
 			}
-			return array.ToString();
+			return jsonArray.ToString();
 		}
 		return Convert.ToString(value, CultureInfo.InvariantCulture);
 	}
