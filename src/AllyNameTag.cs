@@ -43,12 +43,12 @@ public class AllyNameTag : MonoBehaviour
 
 	void Update ()
 	{
-		Vector2 temp = m_Cam.WorldToViewportPoint(m_HeadPos.position);
+		Vector2 viewportPos = m_Cam.WorldToViewportPoint(m_HeadPos.position);
 		// Maps the viewport x onto a 720-high reference layout, widening with the screen aspect.
 		// Example: 1920x1080 gives 1280.
-		temp.x *= (m_Width / (float)(1280)) / (m_Height / (float)(720)) * 1280;
+		viewportPos.x *= (m_Width / (float)(1280)) / (m_Height / (float)(720)) * 1280;
 		// Lifts the label 0.06 of the screen height above the head.
-		temp.y = ((temp.y) + 0.06f) * 720;
-		m_Trans.localPosition = temp;
+		viewportPos.y = ((viewportPos.y) + 0.06f) * 720;
+		m_Trans.localPosition = viewportPos;
 	}
 }

@@ -29,12 +29,12 @@ public class AllyPlayer : Player
     {
         base._Start();
         //Create avatar
-        GameObject temp = Resources.Load("Prefabs/UI/AllyAvatar") as GameObject;
-        m_HealthBar = NGUITools.AddChild(MonoSingleton<CoopManager>.Instance.m_CharAnchor, temp).GetComponent<AllyHpBar>();
+        GameObject avatarPrefab = Resources.Load("Prefabs/UI/AllyAvatar") as GameObject;
+        m_HealthBar = NGUITools.AddChild(MonoSingleton<CoopManager>.Instance.m_CharAnchor, avatarPrefab).GetComponent<AllyHpBar>();
         m_HealthBar.SetAvatar(CharClass);
         // Each ally's bar sits 100 units below the previous one, so index 2 is placed 200 lower
         // than the prefab position.
-        m_HealthBar.transform.localPosition = new Vector3(temp.transform.localPosition.x, temp.transform.localPosition.y - m_OrderIndex * 100, temp.transform.localPosition.z);
+        m_HealthBar.transform.localPosition = new Vector3(avatarPrefab.transform.localPosition.x, avatarPrefab.transform.localPosition.y - m_OrderIndex * 100, avatarPrefab.transform.localPosition.z);
         // The tween endpoints are taken after repositioning, so the bar bobs 3 units up from its
         // own slot.
         m_HealthBar.GetComponent<TweenPosition>().from = m_HealthBar.transform.localPosition;
@@ -47,10 +47,10 @@ public class AllyPlayer : Player
 
     public override int CalculateDamage()
     {
-        float temp = RawDamage;
+        float damage = RawDamage;
         if (CState == CharState.Skill || CState == CharState.AfterSkill)
         {
-            temp *= m_CurSkillData.DamageMult;
+            damage *= m_CurSkillData.DamageMult;
         }
 
         // The crit chance is the base rate plus the passive rate, e.g. 0.1 + 0.05 gives 15%. A sum
@@ -58,7 +58,7 @@ public class AllyPlayer : Player
         if (Random.Range(0f, 1f) < GetSetting().CritRate + m_Passive.CritRate)
         {
             // The multipliers add rather than multiply, e.g. 1.5 + 0.2 scales the hit by 1.7.
-            temp *= GetSetting().CritMult + m_Passive.CritDamage;
+            damage *= GetSetting().CritMult + m_Passive.CritDamage;
             m_IsCrit = true;
         }
         else
@@ -73,7 +73,7 @@ public class AllyPlayer : Player
 
         // Rounds half up for the non-negative values this produces, e.g. 12.5 becomes 13 and 12.4
         // becomes 12.
-        return (int)(temp + 0.5f);
+        return (int)(damage + 0.5f);
     }
 
     public override void HPChange(int factor)
@@ -192,40 +192,40 @@ public class AllyPlayer : Player
         m_Skin.GetComponent<PlayerAvatarLoader>().LoadAvatar(ModelAlly.Instance.Allies[m_OrderIndex].Items.CharacterAvatarEquipped);
     }
 
-    protected virtual void OnTriggerEnter(Collider obj)
+    protected virtual void OnTriggerEnter(Collider other)
     {
         // Dead allies do not pick up items.
-        if (obj != null && CState != CharState.Dead)
+        if (other != null && CState != CharState.Dead)
         {
-            if (obj.CompareTag("Item"))
+            if (other.CompareTag("Item"))
             {
                 // The item is taken out of the manager's list before it is despawned back to the
                 // pool.
-                MonoSingleton<ItemManager>.Instance.itemsList.Remove(obj.transform);
-                switch (obj.gameObject.name)
+                MonoSingleton<ItemManager>.Instance.itemsList.Remove(other.transform);
+                switch (other.gameObject.name)
                 {
                     case "HP":
                         {
                             // Heals a percentage of MaxHP by applying negative damage. Integer
                             // division truncates, e.g. 15 * 250 / 100 = 37.
-                            ApplyDamage(-(ModelItemInGame.ItemIndicator[obj.name] * MaxHP / 100));
+                            ApplyDamage(-(ModelItemInGame.ItemIndicator[other.name] * MaxHP / 100));
                             StartCoroutine(PlayHealEffect(2f));
                             break;
                         }
                     case "SP":
                         {
-                            ReduceMP(-(ModelItemInGame.ItemIndicator[obj.name] * MaxMP / 100));
+                            ReduceMP(-(ModelItemInGame.ItemIndicator[other.name] * MaxMP / 100));
                             Circle.SetColor(Color.yellow);
                             Circle.StartAnimation();
                             break;
                         }
                     case "ChaosStone":
                         {
-                            m_Chaos.AbsorbChaosPower(ModelItemInGame.ItemIndicator[obj.name]);
+                            m_Chaos.AbsorbChaosPower(ModelItemInGame.ItemIndicator[other.name]);
                             break;
                         } 
                 }
-                PoolManager.Despawn(obj.gameObject);
+                PoolManager.Despawn(other.gameObject);
             }
         }
 

@@ -54,7 +54,7 @@ class BossCaveBuyAttackTurnBtn : MonoBehaviour
             BossCaveScene.Instance.RefreshAttackTurnAndBP();
 
             // Gems are deducted locally here, then the money display is refreshed.
-            Account.Instance.Gem -= 2;
+            Account.Instance.Gem -= Constants.PRICE_ENGAGEMENT_BUY_ATTACK_TURN;
             Messenger.Broadcast(Constants.NOTIFICATION_REFRESH_MONEY_STAT);
 
             #region live update quest progress

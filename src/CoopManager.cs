@@ -62,9 +62,9 @@ public class CoopManager : MonoSingleton<CoopManager>
         for(int i = 0; i < ModelAlly.Instance.Allies.Count; i++)
         {
 			GameObject NewPlayerObject = Instantiate(Resources.Load(Constants.CHARACTER_PREFAS + ModelAlly.Instance.Allies[i].ClassType + "_Ally", typeof(GameObject))) as GameObject;
-            AllyPlayer tempPlayer = NewPlayerObject.GetComponent<AllyPlayer>();
-            tempPlayer.OrderIndex = i;
-			Global.m_Players.Add(tempPlayer);
+            AllyPlayer ally = NewPlayerObject.GetComponent<AllyPlayer>();
+            ally.OrderIndex = i;
+			Global.m_Players.Add(ally);
 			// Allies are spread along x at -5, 5, 15 and so on.
 			Global.m_Players[i + 1].m_Transform.localPosition = new Vector3(-5f + i * 10f, 0f, -10f);
 		}
@@ -205,8 +205,8 @@ public class CoopManager : MonoSingleton<CoopManager>
 	{
         for (int i = 0; i < Global.m_Players.Count; i++)
         {
-            Global.m_Players[i].m_AtkFactor = (1f + ((float)ModelAlly.Instance.BoostAttack) * 0.1f);
-            Global.m_Players[i].m_HPFactor = (1f + ((float)ModelAlly.Instance.BoostHealth) * 0.1f);
+            Global.m_Players[i].m_AtkFactor = (1f + ModelAlly.Instance.BoostAttack * 0.1f);
+            Global.m_Players[i].m_HPFactor = (1f + ModelAlly.Instance.BoostHealth * 0.1f);
         }
 		// Only the local player's HP is refilled here.
 		Global.m_Players[0].CurrentHP = Global.m_Players[0].MaxHP;
@@ -225,7 +225,7 @@ public class CoopManager : MonoSingleton<CoopManager>
             m_DamageDealt[i] = 0;
         }
 	}
-	IEnumerator RaiseFromTheDark(Enemy obj)
+	IEnumerator RaiseFromTheDark(Enemy boss)
 	{
 		float duration = 1f;
 		// Rises 7 units over 1 s. At a 0.02 s fixed step that is 0.14 per step over 50 steps,
@@ -234,7 +234,7 @@ public class CoopManager : MonoSingleton<CoopManager>
 		yield return new WaitForSeconds(0.5f);
 		while(duration > 0f)
         {
-			obj.m_Transform.Translate(0,raiseRate,0,Space.Self);
+			boss.m_Transform.Translate(0,raiseRate,0,Space.Self);
 			yield return new WaitForFixedUpdate();
 			duration -= Time.fixedDeltaTime;
 		}
@@ -319,14 +319,14 @@ public class CoopManager : MonoSingleton<CoopManager>
     }
     public JSONObject GetDamageDealed()
     {
-        JSONObject temp = new JSONObject();
+        JSONObject damageJSON = new JSONObject();
         // Keys follow the slot order: the local character first, then allies at i + 1.
-        temp.AddField(Account.Instance.CurrentCharacter.CharacterID, m_DamageDealt[0]);
+        damageJSON.AddField(Account.Instance.CurrentCharacter.CharacterID, m_DamageDealt[0]);
         for (int i = 0; i < ModelAlly.Instance.Allies.Count; i++)
         {
-            temp.AddField(ModelAlly.Instance.Allies[i].CharacterID, m_DamageDealt[i + 1]);
+            damageJSON.AddField(ModelAlly.Instance.Allies[i].CharacterID, m_DamageDealt[i + 1]);
         }
-        temp.AddField("total_blood", totalBossHP);
-        return temp;
+        damageJSON.AddField("total_blood", totalBossHP);
+        return damageJSON;
     }	
 }

@@ -19,7 +19,7 @@ public class DefaultCharacterStat : MonoBehaviour
         BSONValue characterConfig = ModelCharacter.AllCharacterConfigs[CreateCharacterLogic.CurrentCharacterType.ToString().ToLower()];
         // Only the first "info" entry is shown. Rates are fractions shown as percentages, e.g.
         // 0.15 becomes 15%.
-        string tmp = characterConfig["info"][0]["hp"].doubleValue + "\n" 
+        string statsText = characterConfig["info"][0]["hp"].doubleValue + "\n" 
                      + characterConfig["info"][0]["mana"].doubleValue + "\n" 
                      + characterConfig["info"][0]["attack_damage"].doubleValue + "\n" 
                      + characterConfig["info"][0]["defend"].doubleValue + "\n" 
@@ -28,7 +28,7 @@ public class DefaultCharacterStat : MonoBehaviour
                      + characterConfig["info"][0]["dodge"].doubleValue*100 + "%\n" 
                      + characterConfig["info"][0]["break"].doubleValue*100 + "%\n" 
                      + characterConfig["info"][0]["unbreak"].doubleValue*100 + "%";
-        m_StatLabel.text = tmp;
+        m_StatLabel.text = statsText;
         // The description is chosen by the localized "lang" value.
         m_DescriptionLabel.text = characterConfig["description"][Localization.Get("lang")].stringValue;
     }

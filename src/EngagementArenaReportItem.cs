@@ -11,23 +11,23 @@ public class EngagementArenaReportItem : MonoBehaviour
     {
         m_ID = ars.OpponentID;
 
-        UILabel tmpLabel = transform.FindChild("lb").GetComponent<UILabel>();
+        UILabel messageLabel = transform.FindChild("lb").GetComponent<UILabel>();
 
         // Exactly one of the four isAttacked/isWon cases sets the label text.
         if ( ars.isAttacked == false && ars.isWon == true )
         {
             // Win messages take the player's rank as the second format argument.
-            tmpLabel.text = string.Format(Localization.Get("Attack Win"), ars.OpponentName, ars.PlayerRank);
+            messageLabel.text = string.Format(Localization.Get("Attack Win"), ars.OpponentName, ars.PlayerRank);
         }
 
         if ( ars.isAttacked == false && ars.isWon == false )
         {
-            tmpLabel.text = string.Format(Localization.Get("Attack Lose"), ars.OpponentName);
+            messageLabel.text = string.Format(Localization.Get("Attack Lose"), ars.OpponentName);
         }
 
         if ( ars.isAttacked == true && ars.isWon == true )
         {
-            tmpLabel.text = string.Format(Localization.Get("Defend Win"), ars.OpponentName);
+            messageLabel.text = string.Format(Localization.Get("Defend Win"), ars.OpponentName);
         }
 
         if ( ars.isAttacked == true && ars.isWon == false )
@@ -44,7 +44,7 @@ public class EngagementArenaReportItem : MonoBehaviour
                 revengeButton.GetComponent<EngagementRevengeBtn>().OpponentRank = ars.OpponentRank;
             }
 
-            tmpLabel.text = string.Format(Localization.Get("Defend Lose"), ars.OpponentName, ars.PlayerRank);
+            messageLabel.text = string.Format(Localization.Get("Defend Lose"), ars.OpponentName, ars.PlayerRank);
         }
     }
 
@@ -78,7 +78,7 @@ public class EngagementArenaReportItem : MonoBehaviour
             // before Enable so the view opens on the new data.
             if ( PlayerCheckInfoRoot.isInstanced == false )
             {
-                GameObject tmp = Instantiate(Resources.Load("Prefabs/UI/RootInfoView", typeof(GameObject))) as GameObject;
+                GameObject infoView = Instantiate(Resources.Load("Prefabs/UI/RootInfoView", typeof(GameObject))) as GameObject;
             }
             ModelOpponent.Instance.PopulateOpponent(requestJSON["character"]);
             PlayerCheckInfoRoot.Instance.Enable();

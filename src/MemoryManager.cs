@@ -16,8 +16,8 @@ public class MemoryManager : MonoSingleton<MemoryManager>
     void Start()
     {
         // The first instance survives; any later copy arriving with a new scene destroys itself.
-        MemoryManager[] go = GameObject.FindObjectsOfType<MemoryManager>();
-        if (go.Length > 1)
+        MemoryManager[] instances = GameObject.FindObjectsOfType<MemoryManager>();
+        if (instances.Length > 1)
         {
             Destroy(this.gameObject);
             return;

@@ -16,7 +16,7 @@ public class Mob : Enemy
 	{
 		get
 		{
-			var gameScene = (GameScene)MonoSingleton<GameScene>.Instance;
+			var gameScene = MonoSingleton<GameScene>.Instance;
 			// Dead mobs and any scene state other than running or tutorial running ignore hits.
 			return m_Invulnerable > 0 ||
 					CState == CharState.Dead ||
@@ -212,7 +212,7 @@ public class Mob : Enemy
 	
 	public void DetectTarget()
 	{
-		var gameScene = (GameScene)MonoSingleton<GameScene>.Instance;
+		var gameScene = MonoSingleton<GameScene>.Instance;
 		switch (gameScene.EnemyTargetType)
 		{
 			case EnemyTarget.Player:

@@ -39,10 +39,10 @@ public class ModelEvent
 	
 		foreach (JSONObject eventitem in eventJSON["event_shop"].list)
 		{
-			SaleOffValue item = new SaleOffValue(eventitem["x1_factor"].f, eventitem["x10_factor"].f);
+			SaleOffValue saleOff = new SaleOffValue(eventitem["x1_factor"].f, eventitem["x10_factor"].f);
 
 			// A duplicate id throws, because Dictionary.Add rejects an existing key.
-			EventShop.Add(eventitem["id"].str, item);
+			EventShop.Add(eventitem["id"].str, saleOff);
 		}
 	}
 }

@@ -38,18 +38,17 @@ public class PlayerLevelLabel : MonoBehaviour
 
 	private void Reset()
 	{
-		UILabel component = base.GetComponent<UILabel>();
-		string mLevelName = this.m_levelName;
-		if (mLevelName != null)
+		UILabel label = base.GetComponent<UILabel>();
+		if (this.m_levelName != null)
 		{
-			if (mLevelName == "Name")
+			if (this.m_levelName == "Name")
 			{
-				component.text = PlayerLevelLabel.m_Character.Name;
+				label.text = PlayerLevelLabel.m_Character.Name;
 				return;
 			}
-			if (mLevelName == "Level")
+			if (this.m_levelName == "Level")
 			{
-				component.text = "Lv" + PlayerLevelLabel.m_Character.Character.CurrentConfig.Level;
+				label.text = "Lv" + PlayerLevelLabel.m_Character.Character.CurrentConfig.Level;
 				return;
 			}
 		}

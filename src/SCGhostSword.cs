@@ -129,7 +129,7 @@ public class SCGhostSword : PlayerSkillComponent
 		if (user.CState == CharState.Dead) return null;
 		// Targets farther than about 88 units (squared 7777) are never chosen.
 		float closest = 7777;
-		int i = -1;
+		int closestIndex = -1;
 		for (int j = 0; j < targets.Count; j++)
 		{
 			if (targets[j] == null || targets[j].CState == CharState.Dead) continue;
@@ -139,12 +139,12 @@ public class SCGhostSword : PlayerSkillComponent
 			if (dis < closest)
 			{
 				closest = dis;
-				i = j;
+				closestIndex = j;
 			}
 		}
 		
-		if (targets.Count == 0 || i < 0) return null;
-		return targets[i];
+		if (targets.Count == 0 || closestIndex < 0) return null;
+		return targets[closestIndex];
 	}
 	
 	bool Slay()

@@ -88,9 +88,9 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 		isActiveTab = pIsActiveTab;
 		// Plates are hidden, not destroyed, because each tab button keeps its own list of plates
 		// and reuses them on later clicks.
-		for (int num = m_ScrollParent.transform.childCount - 1; num >= 0; num--)
+		for (int childIndex = m_ScrollParent.transform.childCount - 1; childIndex >= 0; childIndex--)
 		{
-			m_ScrollParent.transform.GetChild(num).gameObject.SetActive(false);
+			m_ScrollParent.transform.GetChild(childIndex).gameObject.SetActive(false);
 		}
 		if (isActiveTab)
 		{
@@ -100,16 +100,16 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 			{
 				for (int i = 0; i < Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills.Count; i++)
 				{
-					GameObject gameObject = NGUITools.AddChild(m_ScrollParent, m_SkillPlatePrefab);
-					gameObject.GetComponent<SkillInfoView>().SetSkillInfo(i, Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[i]);
-					gameObject.transform.localPosition = Vector3.zero;
-					gameObject.transform.localScale = Vector3.one;
-                    tabSkills.Add(gameObject);
+					GameObject plate = NGUITools.AddChild(m_ScrollParent, m_SkillPlatePrefab);
+					plate.GetComponent<SkillInfoView>().SetSkillInfo(i, Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[i]);
+					plate.transform.localPosition = Vector3.zero;
+					plate.transform.localScale = Vector3.one;
+                    tabSkills.Add(plate);
 					if (i == 0)
 					{
 						// The first plate becomes the selection and is clicked after a fixed
 						// update, so its details show without the player clicking.
-						m_SIV = gameObject.GetComponent<SkillInfoView>();
+						m_SIV = plate.GetComponent<SkillInfoView>();
 						StartCoroutine(skillPlateClick());
 					}
 				}
@@ -135,14 +135,14 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 			{
 				for (int k = 0; k < Account.Instance.CurrentCharacter.Skills.CharacterPassiveSkills.Count; k++)
 				{
-					GameObject gameObject2 = NGUITools.AddChild(m_ScrollParent, m_SkillPlatePrefab);
-					gameObject2.GetComponent<SkillInfoView>().SetPassiveInfo(k, Account.Instance.CurrentCharacter.Skills.CharacterPassiveSkills[k]);
-					gameObject2.transform.localPosition = Vector3.zero;
-					gameObject2.transform.localScale = Vector3.one;
-                    tabSkills.Add(gameObject2);
+					GameObject plate = NGUITools.AddChild(m_ScrollParent, m_SkillPlatePrefab);
+					plate.GetComponent<SkillInfoView>().SetPassiveInfo(k, Account.Instance.CurrentCharacter.Skills.CharacterPassiveSkills[k]);
+					plate.transform.localPosition = Vector3.zero;
+					plate.transform.localScale = Vector3.one;
+                    tabSkills.Add(plate);
 					if (k == 0)
 					{
-						m_SIV = gameObject2.GetComponent<SkillInfoView>();
+						m_SIV = plate.GetComponent<SkillInfoView>();
 						StartCoroutine(skillPlateClick());
 					}
 				}
@@ -164,8 +164,8 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 		}
 		// The grid and scroll view are reset after plates change so the reused or newly added
 		// plates are laid out and scrolled to the top.
-		UIGrid component = m_ScrollParent.GetComponent<UIGrid>();
-		component.repositionNow = true;
+		UIGrid grid = m_ScrollParent.GetComponent<UIGrid>();
+		grid.repositionNow = true;
 		m_ScrollParent.transform.parent.GetComponent<UIScrollView>().ResetPosition();
 	}
 
@@ -179,21 +179,21 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 		if (isActiveTab)
 		{
 			PlayerSkillData playerSkillData = Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[m_CurSkillIndex];
-			string text = Localization.Get("Damage");
-			string text2 = playerSkillData.DamageMult * 100f + "%";
-			string text3 = playerSkillData.NextDamageMult * 100f + "%";
+			string statName = Localization.Get("Damage");
+			string statValue = playerSkillData.DamageMult * 100f + "%";
+			string nextStatValue = playerSkillData.NextDamageMult * 100f + "%";
 			// These two skills show a different stat: one shows defense, the other a flat value of
 			// 50 per level, e.g. level 3 shows 150 now and 200 next.
 			if (playerSkillData.SpriteName == "Stone Armor")
 			{
-				text = Localization.Get("Defense");
-				text2 = playerSkillData.DefMult * 100f + "%";
-				text3 = playerSkillData.NextDefMult * 100f + "%";
+				statName = Localization.Get("Defense");
+				statValue = playerSkillData.DefMult * 100f + "%";
+				nextStatValue = playerSkillData.NextDefMult * 100f + "%";
 			}
 			else if (playerSkillData.SpriteName == "Diablo")
 			{
-				text2 = (50 + 50 * (playerSkillData.Level - 1)) + "";
-				text3 = (50 + 50 * playerSkillData.Level) + "";
+				statValue = (50 + 50 * (playerSkillData.Level - 1)) + "";
+				nextStatValue = (50 + 50 * playerSkillData.Level) + "";
 			}
 			// The equip button is re-enabled first, then disabled again below only for a skill
 			// that has not been learned yet.
@@ -203,19 +203,19 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 			// red when the character is still below it.
 			if (playerSkillData.IsLevelMin)
 			{
-				m_CurrentLv.text = string.Concat("[00ffff]Lv", playerSkillData.Level + 1, "[-] - ", text, ": [ff6600]", text3, "[-], ", Localization.Get("Cooldown"), ": [0099ff]", playerSkillData.NextSkillColldown, "[-] s, ", Localization.Get("Mana"), ": [ffcc00]", playerSkillData.NextMPCost, "[-]   ", (Account.Instance.CurrentCharacter.Character.CurrentConfig.Level < playerSkillData.NextUnlockLevel) ? "[ff0000]" : "[00ffff]", Localization.Get("Req") + " Lv: ", playerSkillData.NextUnlockLevel, "[-]");
+				m_CurrentLv.text = string.Concat("[00ffff]Lv", playerSkillData.Level + 1, "[-] - ", statName, ": [ff6600]", nextStatValue, "[-], ", Localization.Get("Cooldown"), ": [0099ff]", playerSkillData.NextSkillColldown, "[-] s, ", Localization.Get("Mana"), ": [ffcc00]", playerSkillData.NextMPCost, "[-]   ", (Account.Instance.CurrentCharacter.Character.CurrentConfig.Level < playerSkillData.NextUnlockLevel) ? "[ff0000]" : "[00ffff]", Localization.Get("Req") + " Lv: ", playerSkillData.NextUnlockLevel, "[-]");
 				m_UpgradeBtn.text = Localization.Get("Learn");
 				m_EquipBtn.GetComponent<UIButton>().SetState(UIButtonColor.State.Disabled, immediate: true);
 				m_EquipBtn.collider.enabled = false;
 			}
 			else
 			{
-				m_CurrentLv.text = string.Concat("[00ffff]Lv", playerSkillData.Level, "[-] - ", text, ": [ff6600]", text2, "[-], ", Localization.Get("Cooldown"), ": [0099ff]", playerSkillData.SkillCooldown, "[-] s, ", Localization.Get("Mana"), ": [ffcc00]", playerSkillData.MPCost, "[-]");
+				m_CurrentLv.text = string.Concat("[00ffff]Lv", playerSkillData.Level, "[-] - ", statName, ": [ff6600]", statValue, "[-], ", Localization.Get("Cooldown"), ": [0099ff]", playerSkillData.SkillCooldown, "[-] s, ", Localization.Get("Mana"), ": [ffcc00]", playerSkillData.MPCost, "[-]");
 				m_UpgradeBtn.text = Localization.Get("Upgrade");
 			}
 			if (!playerSkillData.IsLevelMax && !playerSkillData.IsLevelMin)
 			{
-				m_NextLv.text = string.Concat("[00ffff]", Localization.Get("Next Lv"), "[-] - ", text, ": [ff6600]", text3, "[-], ", Localization.Get("Cooldown"), ": [0099ff]", playerSkillData.NextSkillColldown, "[-] s, ", Localization.Get("Mana"), ": [ffcc00]", playerSkillData.NextMPCost, "[-]   ", (Account.Instance.CurrentCharacter.Character.CurrentConfig.Level < playerSkillData.NextUnlockLevel) ? "[ff0000]" : "[00ffff]", Localization.Get("Req") + " Lv: ", playerSkillData.NextUnlockLevel, "[-]");
+				m_NextLv.text = string.Concat("[00ffff]", Localization.Get("Next Lv"), "[-] - ", statName, ": [ff6600]", nextStatValue, "[-], ", Localization.Get("Cooldown"), ": [0099ff]", playerSkillData.NextSkillColldown, "[-] s, ", Localization.Get("Mana"), ": [ffcc00]", playerSkillData.NextMPCost, "[-]   ", (Account.Instance.CurrentCharacter.Character.CurrentConfig.Level < playerSkillData.NextUnlockLevel) ? "[ff0000]" : "[00ffff]", Localization.Get("Req") + " Lv: ", playerSkillData.NextUnlockLevel, "[-]");
 			}
 			else
 			{
@@ -232,18 +232,18 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 			}
 			else if (playerSkillData.NextUnlockLevel > Account.Instance.CurrentCharacter.Character.CurrentConfig.Level)
 			{
-				int num = (playerSkillData.NextUnlockLevel - Account.Instance.CurrentCharacter.Character.CurrentConfig.Level) * 15;
+				int gemCost = (playerSkillData.NextUnlockLevel - Account.Instance.CurrentCharacter.Character.CurrentConfig.Level) * 15;
 				// While the tutorial is showing, the price reads Free and the affordability check
 				// is skipped.
 				if (!Global.tutorialIsDisplayed)
 				{
-					if (CheckUpgradeGem(num))
+					if (CheckUpgradeGem(gemCost))
 					{
-						m_Price.text = "[66f7e3]" + num + "[-]";
+						m_Price.text = "[66f7e3]" + gemCost + "[-]";
 					}
 					else
 					{
-						m_Price.text = "[ff0000]" + num + "[-]";
+						m_Price.text = "[ff0000]" + gemCost + "[-]";
 					}
 				}
 				else
@@ -322,16 +322,16 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 				}
 				if (passiveData.NextUnlockLevel > Account.Instance.CurrentCharacter.Character.CurrentConfig.Level)
 				{
-					int num2 = (passiveData.NextUnlockLevel - Account.Instance.CurrentCharacter.Character.CurrentConfig.Level) * 15;
+					int gemCost = (passiveData.NextUnlockLevel - Account.Instance.CurrentCharacter.Character.CurrentConfig.Level) * 15;
 					if (!Global.tutorialIsDisplayed)
 					{
-						if (CheckUpgradeGem(num2))
+						if (CheckUpgradeGem(gemCost))
 						{
-							m_Price.text = "[66f7e3]" + num2 + "[-]";
+							m_Price.text = "[66f7e3]" + gemCost + "[-]";
 						}
 						else
 						{
-							m_Price.text = "[ff0000]" + num2 + "[-]";
+							m_Price.text = "[ff0000]" + gemCost + "[-]";
 						}
 					}
 					else
@@ -424,33 +424,33 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 		JSONObject questJSON = JSONObject.arr;
 		// Quests get the level after this upgrade as progress, but only those whose stored
 		// progress is not above the current level.
-		foreach (Quest item in questGame)
+		foreach (Quest quest in questGame)
 		{
-			if (skillLV >= item.Progress)
+			if (skillLV >= quest.Progress)
 			{
-				JSONObject jSONObject = new JSONObject();
-				jSONObject.AddField("quest_id", item.ID);
-                jSONObject.AddField("quest_progress", skillLV + 1);
-				questJSON.Add(jSONObject);
+				JSONObject questEntry = new JSONObject();
+				questEntry.AddField("quest_id", quest.ID);
+                questEntry.AddField("quest_progress", skillLV + 1);
+				questJSON.Add(questEntry);
 			}
 		}
         // These quests are sent with only their ID and get 0 progress when updated locally after
         // success.
         var questGem = MonoSingleton<QuestSystem>.Instance.GameStatistic(QuestType.HAS_GOLD, string.Empty);
-		foreach (Quest item2 in questGem)
+		foreach (Quest quest in questGem)
 		{
-			JSONObject jSONObject2 = new JSONObject();
-			jSONObject2.AddField("quest_id", item2.ID);
-			questJSON.Add(jSONObject2);
+			JSONObject questEntry = new JSONObject();
+			questEntry.AddField("quest_id", quest.ID);
+			questJSON.Add(questEntry);
 		}
         var dailyQuestGame = ModelDailyQuest.GameStatistic("skill");
 		JSONObject dailyQuestJSON = JSONObject.arr;
-		foreach (DailyQuest item3 in dailyQuestGame)
+		foreach (DailyQuest dailyQuest in dailyQuestGame)
 		{
-			JSONObject jSONObject3 = new JSONObject();
-			jSONObject3.AddField("quest_id", item3.ID);
-			jSONObject3.AddField("quest_progress", item3.Progress + 1);
-			dailyQuestJSON.Add(jSONObject3);
+			JSONObject dailyQuestEntry = new JSONObject();
+			dailyQuestEntry.AddField("quest_id", dailyQuest.ID);
+			dailyQuestEntry.AddField("quest_progress", dailyQuest.Progress + 1);
+			dailyQuestJSON.Add(dailyQuestEntry);
 		}
 		MonoSingleton<ServerHelper>.Instance.UpgradeSkill(Account.Instance.CurrentCharacter.CharacterID, skillID, questJSON, dailyQuestJSON, delegate (JSONObject requestJSON, string error)
 		{
@@ -595,19 +595,19 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 		if (m_Slots[m_SelectedSlot].SkillIndex == m_CurSkillIndex)
 		{
 			isUnequip = true;
-			UILabel componentInChildren = m_EquipBtn.GetComponentInChildren<UILabel>();
-			if (componentInChildren != null)
+			UILabel equipLabel = m_EquipBtn.GetComponentInChildren<UILabel>();
+			if (equipLabel != null)
 			{
-				componentInChildren.text = Localization.Get("Unequip");
+				equipLabel.text = Localization.Get("Unequip");
 			}
 		}
 		else
 		{
 			isUnequip = false;
-			UILabel componentInChildren2 = m_EquipBtn.GetComponentInChildren<UILabel>();
-			if (componentInChildren2 != null)
+			UILabel equipLabel = m_EquipBtn.GetComponentInChildren<UILabel>();
+			if (equipLabel != null)
 			{
-				componentInChildren2.text = Localization.Get("Equip");
+				equipLabel.text = Localization.Get("Equip");
 			}
 		}
 	}
@@ -619,12 +619,12 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 	public void SaveSkillOrder(System.Action callback)
 	{
 		NormalizeSkillOrder();
-		List<string> list = new List<string>();
+		List<string> skillIDs = new List<string>();
 		foreach (int equippedIndex in Account.Instance.CurrentCharacter.Skills.EquippedSkillOrder)
 		{
-			list.Add(Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[equippedIndex].ID);
+			skillIDs.Add(Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[equippedIndex].ID);
 		}
-		MonoSingleton<ServerHelper>.Instance.EquipSkills(Account.Instance.CurrentCharacter.CharacterID, list, delegate (JSONObject resultJSON, string error)
+		MonoSingleton<ServerHelper>.Instance.EquipSkills(Account.Instance.CurrentCharacter.CharacterID, skillIDs, delegate (JSONObject resultJSON, string error)
 		{
 			if (error != null)
 			{
@@ -653,7 +653,7 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 	private void NormalizeSkillOrder()
 	{
 		Account.Instance.CurrentCharacter.Skills.EquippedSkillOrder.Clear();
-		int[] array = new int[5] { -1, -1, -1, -1, -1 };
+		int[] skillBySlot = new int[5] { -1, -1, -1, -1, -1 };
 		for (int i = 0; i < Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills.Count; i++)
 		{
 			PlayerSkillData playerSkillData = Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[i];
@@ -661,17 +661,16 @@ public class SkillsSys : MonoSingleton<SkillsSys>
 			{
 				// Order must be between 1 and 5; if two skills share an order the later one in the
 				// list wins.
-				array[playerSkillData.Order - 1] = i;
+				skillBySlot[playerSkillData.Order - 1] = i;
 			}
 		}
-		int num = 0;
-		int[] array2 = array;
-		foreach (int num2 in array2)
+		int order = 0;
+		foreach (int skillIndex in skillBySlot)
 		{
-			if (num2 != -1)
+			if (skillIndex != -1)
 			{
-				Account.Instance.CurrentCharacter.Skills.EquippedSkillOrder.Add(num2);
-				Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[num2].Order = ++num;
+				Account.Instance.CurrentCharacter.Skills.EquippedSkillOrder.Add(skillIndex);
+				Account.Instance.CurrentCharacter.Skills.CharacterActiveSkills[skillIndex].Order = ++order;
 			}
 		}
 	}
