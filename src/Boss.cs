@@ -203,7 +203,7 @@ public class Boss : Enemy
 
 	public override void CheckAttackState()
 	{
-		bool flag = false;
+		bool attacking = false;
 		// if player is close enough to attack
 
 		if (PlayerComp != null && PlayerComp.CState != CharState.Dead &&
@@ -221,11 +221,11 @@ public class Boss : Enemy
 				CurrentDirection = (TargetPosition - CurrentPosition).normalized;
 
 				SetState(CharState.Attack);
-				flag = true;
+				attacking = true;
 			}
 		}
 		// Leaves Attack only after the current swing has finished.
-		if (!flag) // out of attack range
+		if (!attacking) // out of attack range
 		{
 			if (CurrentAttackTime <= 0 && CState == CharState.Attack)
 			{

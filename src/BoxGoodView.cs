@@ -33,10 +33,10 @@ public class BoxGoodView : MonoBehaviour
 			break;
 		case "item":
 		{
-			string value2 = goodJSON["item_type"].str;
-			m_Icon.spriteName = "Equip/" + value2 + "/" + goodJSON["name"].str.ConvertName();
-			int num = (int)goodJSON["star"].f;
-			string spriteName = Extensions.ConvertStarToRarityNoColor(num).ConvertName();
+			string itemType = goodJSON["item_type"].str;
+			m_Icon.spriteName = "Equip/" + itemType + "/" + goodJSON["name"].str.ConvertName();
+			int star = (int)goodJSON["star"].f;
+			string spriteName = Extensions.ConvertStarToRarityNoColor(star).ConvertName();
 			// Trash rarity uses the common frame.
 			if (spriteName == "trash")
 			{
@@ -45,34 +45,34 @@ public class BoxGoodView : MonoBehaviour
 			m_Bg.spriteName = "Layout/bg-item-slot-" + spriteName;
 			// Main stat grows 10% per star above one, so 100 at 4 stars gives 130; 1 star leaves
 			// it unchanged.
-			float num2 = goodJSON["main_indicator"].f * (1f + (float)(num - 1) * 0.1f);
+			float newValue = goodJSON["main_indicator"].f * (1f + (star - 1) * 0.1f);
 			// An item_type outside the five cases compares against 0.
-			float num3 = 0f;
-			switch (value2)
+			float equippedValue = 0f;
+			switch (itemType)
 			{
 			case "weapon":
-				num3 = Account.Instance.CurrentCharacter.Items.CharacterWeaponEquipped.GetItemValue();
+				equippedValue = Account.Instance.CurrentCharacter.Items.CharacterWeaponEquipped.GetItemValue();
 				break;
 			case "armor":
-				num3 = Account.Instance.CurrentCharacter.Items.CharacterArmorEquipped.GetItemValue();
+				equippedValue = Account.Instance.CurrentCharacter.Items.CharacterArmorEquipped.GetItemValue();
 				break;
 			case "amulet":
-				num3 = Account.Instance.CurrentCharacter.Items.CharacterAmuletEquipped.GetItemValue();
+				equippedValue = Account.Instance.CurrentCharacter.Items.CharacterAmuletEquipped.GetItemValue();
 				break;
 			case "helmet":
-				num3 = Account.Instance.CurrentCharacter.Items.CharacterHelmetEquipped.GetItemValue();
+				equippedValue = Account.Instance.CurrentCharacter.Items.CharacterHelmetEquipped.GetItemValue();
 				break;
 			case "shoes":
-				num3 = Account.Instance.CurrentCharacter.Items.CharacterShoesEquipped.GetItemValue();
+				equippedValue = Account.Instance.CurrentCharacter.Items.CharacterShoesEquipped.GetItemValue();
 				break;
 			}
 			m_Arrow.gameObject.SetActive(true);
 			// A tie counts as a loss: equal values flip the arrow down and colour it red.
-			m_Arrow.flip = (num2 > num3) ? UISprite.Flip.Nothing : UISprite.Flip.Vertically;
-			m_Arrow.color = ((num2 > num3) ? Color.cyan : Color.red);
+			m_Arrow.flip = (newValue > equippedValue) ? UISprite.Flip.Nothing : UISprite.Flip.Vertically;
+			m_Arrow.color = ((newValue > equippedValue) ? Color.cyan : Color.red);
 			// NGUI colour tags; the int cast truncates toward zero, so a loss of 0.7 shows as red
 			// 0.
-			m_LbChange.text = (((num2 > num3) ? "[01f0ff]" : "[ff0000]") + (int)(num2 - num3) + "[-]");
+			m_LbChange.text = (((newValue > equippedValue) ? "[01f0ff]" : "[ff0000]") + (int)(newValue - equippedValue) + "[-]");
 			break;
 		}
 		case "avatar":

@@ -413,14 +413,14 @@ public class GameScene : MonoSingleton<GameScene> {
         }
     }
 
-    IEnumerator RaiseFromTheDark(Enemy obj) {
+    IEnumerator RaiseFromTheDark(Enemy enemy) {
         float duration = 1f;
         // Spreads a 7-unit rise over one second of fixed steps. Enemies spawn at y = -7 and end at
         // y = 0. Example: with fixedDeltaTime 0.02 that is 0.14 per step over about 50 steps.
         // Float leftovers are cleared by the y = 0 snap below.
         float raiseRate = 7f / duration * Time.fixedDeltaTime;
         while (duration > 0f) {
-            obj.m_Transform.Translate(0f, raiseRate, 0f, Space.Self);
+            enemy.m_Transform.Translate(0f, raiseRate, 0f, Space.Self);
             yield return new WaitForFixedUpdate();
             duration -= Time.fixedDeltaTime;
         }
@@ -431,25 +431,25 @@ public class GameScene : MonoSingleton<GameScene> {
             yield return new WaitForSeconds(0.5f);
         }
 
-        obj.m_Transform.localPosition = new Vector3(obj.m_Transform.localPosition.x, 0, obj.m_Transform.localPosition.z);
-        obj.EnableController = true;
-        Global.m_Enemies.Add(obj);
+        enemy.m_Transform.localPosition = new Vector3(enemy.m_Transform.localPosition.x, 0, enemy.m_Transform.localPosition.z);
+        enemy.EnableController = true;
+        Global.m_Enemies.Add(enemy);
 
-        if (obj.CType == CharType.Boss) {
-            StartCoroutine(MoveCamToBoss(obj.m_Transform, obj.GetComponent<Boss>()));
+        if (enemy.CType == CharType.Boss) {
+            StartCoroutine(MoveCamToBoss(enemy.m_Transform, enemy.GetComponent<Boss>()));
         }
     }
 
-    IEnumerator MoveCamToBoss(Transform bossTrans, Boss b) {
+    IEnumerator MoveCamToBoss(Transform bossTrans, Boss boss) {
         while(true) {
             // Waits until the boss is at least 5 units inside the X bounds and 7 inside the Z
             // bounds, so the camera pan shows it within the arena.
-            if(b.AlreadyAppeared || (bossTrans.localPosition.x+5 < maxX && bossTrans.localPosition.x-5 > minX && bossTrans.localPosition.z+7 < maxZ && bossTrans.localPosition.z-7 > minZ)) {
+            if(boss.AlreadyAppeared || (bossTrans.localPosition.x+5 < maxX && bossTrans.localPosition.x-5 > minX && bossTrans.localPosition.z+7 < maxZ && bossTrans.localPosition.z-7 > minZ)) {
                     break;
             }
             yield return null;
         }
-        if (!b.AlreadyAppeared) {
+        if (!boss.AlreadyAppeared) {
             // Freezes the game for the pan, which is why MoveCamUnscale is used. The speech later
             // only restores timeScale when it is not 0.
             Time.timeScale = 0f;
@@ -457,7 +457,7 @@ public class GameScene : MonoSingleton<GameScene> {
             Cam.Instance.target = bossTrans;
             Cam.Instance.smoothTime = 0.5f;
             Cam.Instance.MoveCamUnscale(2f);
-            m_BossAppearID = b.GetSetting().ID;
+            m_BossAppearID = boss.GetSetting().ID;
             BossIsAppeared = true;
         }
     }

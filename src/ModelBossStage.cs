@@ -20,10 +20,10 @@ public class ModelBossStage
         BSONObject tempBoss = null;
         for (int i = 0; i < AllBossStageConfig.Count; ++i)
         {
-            BSONObject temp = (BSONObject)AllBossStageConfig["" + i];
-            if (temp["stage"].int32Value == order)
+            BSONObject stageConfig = (BSONObject)AllBossStageConfig["" + i];
+            if (stageConfig["stage"].int32Value == order)
             {
-                tempBoss = temp;
+                tempBoss = stageConfig;
                 break;
             }
         }
@@ -145,9 +145,9 @@ public class ModelBossStage
         if(MaxBossStage == null)return 0;
         for (int i = 0; i < AllBossStageConfig.Count; ++i)
         {
-            BSONObject temp = (BSONObject)AllBossStageConfig["" + i];
-            if(temp["id"].stringValue == MaxBossStage)
-                return temp["stage"].int32Value;
+            BSONObject stageConfig = (BSONObject)AllBossStageConfig["" + i];
+            if(stageConfig["id"].stringValue == MaxBossStage)
+                return stageConfig["stage"].int32Value;
         }
         return 0;
     }

@@ -49,20 +49,20 @@ public static class ModelQuest
     public static void PopulateQuestTypes(BSONArray questsJSON)
     {
         Quests.Clear();
-        foreach(BSONObject obj in questsJSON)
+        foreach(BSONObject typeConfig in questsJSON)
         {
             Quest quest = new Quest();
-            quest.TypeID = obj["id"].stringValue;
-            quest.Unit = obj["unit"].int32Value;
-            quest.Name = obj["name"][Localization.Get("lang")].stringValue;
-            quest.LevelRequired = obj["level_require"].int32Value;
-            quest.Description = obj["description"][Localization.Get("lang")].stringValue;
-            quest.Reward = obj["reward"].int32Value;
-            quest.RewardType = obj["reward_unit"].stringValue;
-            quest.Type = (QuestType)(int)System.Enum.Parse(typeof(QuestType), obj["type"].stringValue);
-            if (!obj["target"].isNone)
+            quest.TypeID = typeConfig["id"].stringValue;
+            quest.Unit = typeConfig["unit"].int32Value;
+            quest.Name = typeConfig["name"][Localization.Get("lang")].stringValue;
+            quest.LevelRequired = typeConfig["level_require"].int32Value;
+            quest.Description = typeConfig["description"][Localization.Get("lang")].stringValue;
+            quest.Reward = typeConfig["reward"].int32Value;
+            quest.RewardType = typeConfig["reward_unit"].stringValue;
+            quest.Type = (QuestType)(int)System.Enum.Parse(typeof(QuestType), typeConfig["type"].stringValue);
+            if (!typeConfig["target"].isNone)
             {
-                quest.Target = obj["target"].stringValue;
+                quest.Target = typeConfig["target"].stringValue;
             }
             Quests.Add(quest);
         }
@@ -74,21 +74,21 @@ public static class ModelQuest
     /// </summary>
     public static void PopulateQuests(JSONObject questsJSON)
     {
-        foreach(JSONObject obj in questsJSON.list)
+        foreach(JSONObject questData in questsJSON.list)
         {
             for(int i=0; i<Quests.Count; i++)
             {
                 Quest quest = Quests[i];
 
-                if(quest.TypeID == obj["quest_type"].str)
+                if(quest.TypeID == questData["quest_type"].str)
                 {
-                    quest.ID = obj["id"].str;
+                    quest.ID = questData["id"].str;
                     // Spaces are removed so that a multi-word state matches an enum name.
-                    quest.State = (QuestState)(int)System.Enum.Parse(typeof(QuestState), obj["state"].str.Replace(" ", string.Empty));
-                    quest.Hash = obj["hash"];
+                    quest.State = (QuestState)(int)System.Enum.Parse(typeof(QuestState), questData["state"].str.Replace(" ", string.Empty));
+                    quest.Hash = questData["hash"];
                     // State is set first so that the Progress setter checks completion against the
                     // server state.
-                    quest.Progress = (int)obj["progress"].f;
+                    quest.Progress = (int)questData["progress"].f;
                     quest.tempProgress = 0;
                     Quests[i] = quest;
                     break;
@@ -102,16 +102,16 @@ public static class ModelQuest
     /// </summary>
     public static void PopulateSomeQuests(JSONObject questsJSON)
     {
-        foreach(JSONObject obj in questsJSON.list)
+        foreach(JSONObject questData in questsJSON.list)
         {
             for(int i=0; i<Quests.Count; i++)
             {
                 Quest quest = Quests[i];
-                if(quest.ID == obj["id"].str)
+                if(quest.ID == questData["id"].str)
                 {
-                    quest.State = (QuestState)(int)System.Enum.Parse(typeof(QuestState), obj["state"].str.Replace(" ", string.Empty));
-                    quest.Hash = obj["hash"];
-                    quest.Progress = (int)obj["progress"].f;
+                    quest.State = (QuestState)(int)System.Enum.Parse(typeof(QuestState), questData["state"].str.Replace(" ", string.Empty));
+                    quest.Hash = questData["hash"];
+                    quest.Progress = (int)questData["progress"].f;
                     quest.tempProgress = 0;
                     Quests[i] = quest;
                     break;
@@ -140,15 +140,15 @@ public static class ModelQuest
     /// </summary>
     public static bool IsHasCompleted()
     {
-        bool flag = false;
+        bool found = false;
         for(int i=0; i<Quests.Count; i++)
         {
             if(Quests[i].State == QuestState.Completed)
             {
-                flag = true;
+                found = true;
                 break;
             }
         }
-        return flag;
+        return found;
     }
 }

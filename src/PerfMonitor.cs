@@ -85,11 +85,11 @@ public class PerfMonitor : MonoBehaviour
 		StringBuilder text = new StringBuilder();
 		text.Append("Currently allocated\t\t\t");
 		// Divides by 1,000,000, so 52,400,000 bytes shows "52mb".
-		text.Append(((float)allocMem / 1000000.0F).ToString("0") + "mb\n");
+		text.Append((allocMem / 1000000.0F).ToString("0") + "mb\n");
 		text.Append("Peak allocated\t\t\t\t");
-		text.Append(((float)peakAlloc / 1000000.0F).ToString("0") + "mb\n");
+		text.Append((peakAlloc / 1000000.0F).ToString("0") + "mb\n");
 		text.Append("Last collected\t\t\t\t");
-		text.Append(((float)collectAlloc / 1000000.0F).ToString("0") + "mb\n");
+		text.Append((collectAlloc / 1000000.0F).ToString("0") + "mb\n");
 		text.Append("Collection frequency\t\t");
 		text.Append(delta.ToString("0.00")+ "s\n");
 		text.Append("Last collect\t\t\t");
