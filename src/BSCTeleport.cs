@@ -39,7 +39,7 @@ public class BSCTeleport : BossSkillComponent
 	/// </summary>
 	private Vector3 Teleport()
 	{
-		Vector3 vec = Vector3.zero;
+		Vector3 destination = Vector3.zero;
 		posX = user.CurrentPosition.x + 10;
 		negX = user.CurrentPosition.x - 10;
 		posZ = user.CurrentPosition.z + 10;
@@ -60,8 +60,8 @@ public class BSCTeleport : BossSkillComponent
 		{
 			negZ = GameScene.Instance.minZ + 3;
 		}
-		vec.x = Random.Range(negX, posX);
-		vec.z = Random.Range(negZ, posZ);
-		return vec;
+		destination.x = Random.Range(negX, posX);
+		destination.z = Random.Range(negZ, posZ);
+		return destination;
 	}
 }

@@ -489,19 +489,19 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 			// it still uses the stone being removed. The shared soul stone slot is refreshed while
 			// stones remain and destroyed when the last one goes.
 			for(int i=0; i<soulList.Length; i++) {
-				string obj = Constants.ITEM_PREFIX_SOUL_STONE + ModelMiscItem.SoulStone.Price.ToString("000000") + " " + Account.Instance.CurrentCharacter.Misc.CharacterSoulStone[0];
+				string slotName = Constants.ITEM_PREFIX_SOUL_STONE + ModelMiscItem.SoulStone.Price.ToString("000000") + " " + Account.Instance.CurrentCharacter.Misc.CharacterSoulStone[0];
 
 				Account.Instance.CurrentCharacter.Misc.CharacterSoulStone.RemoveAt(0);
 
 				for(int j=MonoSingleton<BagSys>.Instance.m_ScrollParent.transform.childCount-1; j >= 0; j--)
 				{
-					GameObject t = MonoSingleton<BagSys>.Instance.m_ScrollParent.transform.GetChild(j).gameObject;
-					if(t.name == obj)
+					GameObject slot = MonoSingleton<BagSys>.Instance.m_ScrollParent.transform.GetChild(j).gameObject;
+					if(slot.name == slotName)
 					{
 						if(Account.Instance.CurrentCharacter.Misc.CharacterSoulStone.Count > 0)
-							t.GetComponent<ItemSlotView>().SetMiscData(ModelMiscItem.SoulStone, ItemSlotStage.Bag);
+							slot.GetComponent<ItemSlotView>().SetMiscData(ModelMiscItem.SoulStone, ItemSlotStage.Bag);
 						else
-							NGUITools.Destroy(t);
+							NGUITools.Destroy(slot);
 						break;
 					}
 				}
@@ -602,8 +602,8 @@ public class ForcePanel : MonoSingleton<ForcePanel> {
 		{
 			for(int i=m_TributeParent.transform.childCount-1; i >= 0 ; i--)
 			{
-				GameObject materialItem = m_TributeParent.transform.GetChild(i).gameObject;
-				Item materialItemData = materialItem.GetComponent<ItemSlotView>().itemData;
+				GameObject tributeSlot = m_TributeParent.transform.GetChild(i).gameObject;
+				Item materialItemData = tributeSlot.GetComponent<ItemSlotView>().itemData;
 				// This is the same rank-up filter as in RefreshTributeList. It is applied to the
 				// existing slots after a fuse fills the target, instead of rebuilding the list.
 				if(materialItemData.EXP < materialItemData.Star * 200 || materialItemData.data != m_Item.data || materialItemData.Star != m_Item.Star)

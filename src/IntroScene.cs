@@ -37,11 +37,11 @@ public class IntroScene : MonoBehaviour
 
 	private void Start()
 	{
-		Texture[] array = new Texture[3];
+		Texture[] textures = new Texture[3];
 		// These defaults are used only if the class is none of the three handled below.
-		string[] array2 = new string[4];
-		Vector2[] array3 = new Vector2[3];
-		Vector2[] array4 = new Vector2[3];
+		string[] scripts = new string[4];
+		Vector2[] tweenFrom = new Vector2[3];
+		Vector2[] tweenTo = new Vector2[3];
 
 		// Each localized intro is split on '~': the first part is the title and part i+1 is the
 		// caption for texture i, so it needs at least m_Textures.Length+1 parts.
@@ -52,38 +52,38 @@ public class IntroScene : MonoBehaviour
 		switch (Account.Instance.CurrentCharacter.ClassType)
 		{
 		case CharacterClassType.WARRIOR:
-			array = m_Warrior;
-			array2 = m_WarriorScripts;
-			array3 = m_TweenFromPosWar;
-			array4 = m_TweenTargetPosWar;
+			textures = m_Warrior;
+			scripts = m_WarriorScripts;
+			tweenFrom = m_TweenFromPosWar;
+			tweenTo = m_TweenTargetPosWar;
 			break;
 		case CharacterClassType.WITCH:
-			array = m_Witch;
-			array2 = m_WitchScripts;
-			array3 = m_TweenFromPosWit;
-			array4 = m_TweenTargetPosWit;
+			textures = m_Witch;
+			scripts = m_WitchScripts;
+			tweenFrom = m_TweenFromPosWit;
+			tweenTo = m_TweenTargetPosWit;
 			break;
 		case CharacterClassType.TAOIST:
-			array = m_Taoist;
-			array2 = m_TaoistScripts;
-			array3 = m_TweenFromPosTao;
-			array4 = m_TweenTargetPosTao;
+			textures = m_Taoist;
+			scripts = m_TaoistScripts;
+			tweenFrom = m_TweenFromPosTao;
+			tweenTo = m_TweenTargetPosTao;
 			break;
 		}
 		
-		m_Labels[0].text = array2[0];
+		m_Labels[0].text = scripts[0];
 		// Every per-class array must hold at least m_Textures.Length entries, and m_Labels one
 		// more.
 		for (int i = 0; i < m_Textures.Length; i++)
 		{
-			m_Textures[i].mainTexture = array[i];
-			m_Labels[i + 1].text = array2[i + 1];
-			TweenPosition component = m_Textures[i].GetComponent<TweenPosition>();
+			m_Textures[i].mainTexture = textures[i];
+			m_Labels[i + 1].text = scripts[i + 1];
+			TweenPosition tween = m_Textures[i].GetComponent<TweenPosition>();
 			// Panels without a TweenPosition keep their own placement.
-			if (component != null)
+			if (tween != null)
 			{
-				component.from = array3[i];
-				component.to = array4[i];
+				tween.from = tweenFrom[i];
+				tween.to = tweenTo[i];
 			}
 		}
 	}

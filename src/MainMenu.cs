@@ -17,7 +17,7 @@ public class MainMenu : MonoBehaviour
 		// first frame.
 		MapScene.needRequestNewData = true;
 		ReloadCharacter();
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		// Sign-up is only usable by guest accounts.
 		if (Account.Instance.isGuest) {
 			m_SignUp.GetComponent<UIButton>().SetState(UIButtonColor.State.Normal, true);

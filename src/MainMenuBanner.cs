@@ -34,14 +34,14 @@ public class MainMenuBanner : MonoBehaviour {
 			Application.OpenURL("https://www.facebook.com/examplestudio");
 		}
 	}
-	public void OnNotShowClick(GameObject obj) {
+	public void OnNotShowClick(GameObject toggleObject) {
 		// The first call is skipped; it comes from the toggle's start-up state, not from the
 		// player.
 		if (justStart) {
 			justStart = false;
 		}
 		else {
-			UIToggle toggle = obj.GetComponent<UIToggle>();
+			UIToggle toggle = toggleObject.GetComponent<UIToggle>();
 			if (toggle.value) {
 				PlayerPrefsX.SetInt("Banner", DateTime.Now.Day);
 			}

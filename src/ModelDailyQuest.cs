@@ -41,24 +41,24 @@ public static class ModelDailyQuest
     {
         foreach (JSONObject dailyQuestJSON in dailyJSON.list)
         {
-            DailyQuest temp = null;
+            DailyQuest matchingQuest = null;
             foreach (DailyQuest quest in DailyQuests)
             {
                 if (quest.TypeID == dailyQuestJSON["daily_quest_type"].str)
                 {
-                    temp = quest;
+                    matchingQuest = quest;
                 }
             }
-            if (temp == null)
+            if (matchingQuest == null)
             {
                 continue;
             }
-            temp.ID = dailyQuestJSON["id"].str;
+            matchingQuest.ID = dailyQuestJSON["id"].str;
             // The server's state text, with spaces removed, must match a DailyQuestState name, or
             // Enum.Parse throws.
-            temp.State = (DailyQuestState) System.Enum.Parse(typeof(DailyQuestState), dailyQuestJSON["state"].str.Replace(" ", string.Empty));
+            matchingQuest.State = (DailyQuestState) System.Enum.Parse(typeof(DailyQuestState), dailyQuestJSON["state"].str.Replace(" ", string.Empty));
 
-            temp.Progress = (int) dailyQuestJSON["progress"].f;
+            matchingQuest.Progress = (int) dailyQuestJSON["progress"].f;
         }
     }
 

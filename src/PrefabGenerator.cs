@@ -10,7 +10,7 @@ public class PrefabGenerator : MonoBehaviour
 	public Vector3 m_PosFrom;
 	public Vector3 m_PosTo;
 	public Vector3 m_Rot;
-	private Vector3 temp = Vector3.zero;
+	private Vector3 randomRotation = Vector3.zero;
 	private Transform[] m_Objects;
 	private float gap;
 	
@@ -40,9 +40,9 @@ public class PrefabGenerator : MonoBehaviour
 	{
 		for (int i = 0; i < m_Amount; i++)
 		{
-			temp = new Vector3(Random.Range(-m_Rot.x, m_Rot.x), Random.Range(-m_Rot.y, m_Rot.y), Random.Range(-m_Rot.z, m_Rot.z));
+			randomRotation = new Vector3(Random.Range(-m_Rot.x, m_Rot.x), Random.Range(-m_Rot.y, m_Rot.y), Random.Range(-m_Rot.z, m_Rot.z));
 			// Rotations add up across uses because Rotate is relative to the current rotation.
-			m_Objects[i].Rotate(temp, Space.World);
+			m_Objects[i].Rotate(randomRotation, Space.World);
 			m_Objects[i].localPosition = new Vector3(Random.Range(m_PosFrom.x, m_PosTo.x), Random.Range(m_PosFrom.y, m_PosTo.y), Random.Range(m_PosFrom.z, m_PosTo.z));
 			m_Objects[i].GetChild(0).animation.Play();
 			yield return new WaitForSeconds(gap);

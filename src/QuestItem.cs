@@ -119,7 +119,7 @@ public class QuestItem : MonoBehaviour {
 					// A server-side refusal stops further requests, and the item stays in the list
 					// with its claim button still enabled.
 					ServerHelper.Instance.ForceStopRequesting = true;
-					Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, (string)requestJSON["errors"].str);
+					Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, requestJSON["errors"].str);
 					return;
 				}
 				
@@ -178,7 +178,7 @@ public class QuestItem : MonoBehaviour {
 			} else {
 				if (requestJSON["status"].str != "success") {
 					ServerHelper.Instance.ForceStopRequesting = true;
-					Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, (string)requestJSON["errors"].str);
+					Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, requestJSON["errors"].str);
 					return;
 				}
 				

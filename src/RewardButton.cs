@@ -66,7 +66,7 @@ public class RewardButton : MonoBehaviour {
 			} else {
 				if (requestJSON["status"].str != "success") {
 					ServerHelper.Instance.ForceStopRequesting = true;
-					Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, (string)requestJSON["errors"].str);
+					Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, requestJSON["errors"].str);
 				} else {
 					Messenger.Broadcast<string>(Constants.NOTIFICATION_SHOW_ALERT_NOTICE, Localization.Get("Friend Request Sent"));
 					// The button is hidden and the ally flagged so no second request is sent for

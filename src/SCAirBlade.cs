@@ -38,10 +38,10 @@ public class SCAirBlade : PlayerSkillComponent
 		m_MainEffect.SetPositionY(1);
 		m_MainEffect.rotation = user.m_Transform.rotation * m_OriginalQuaternion;
 		
-		Vector3 tmp = m_TargetObj.position;
-		tmp.y = 0.1f;
+		Vector3 markPosition = m_TargetObj.position;
+		markPosition.y = 0.1f;
 		// The ground mark is placed on the target point, 0.1 units up.
-		m_SubEffect.localPosition = tmp;
+		m_SubEffect.localPosition = markPosition;
 		m_SubEffect.rotation = user.m_Transform.rotation * m_SubQuaternion;
 		m_Eff.Play();
 		m_SubAni.StartAnimation();

@@ -85,7 +85,7 @@ public class TutDataLoader : MonoBehaviour {
 		// A tap during typing shows the full line instead of advancing.
 		if (m_isRunning) {
 			m_isRunning = false;
-			m_Label.text = (string)m_curText;
+			m_Label.text = m_curText;
 			return;
 		}
 		// A script with an "object" takes two taps: the first one, after its text, hides the
@@ -93,7 +93,7 @@ public class TutDataLoader : MonoBehaviour {
 		if (arrowObject != null) {
 			m_InnerCollider.SetActive(false);
 			m_Arrow.SetActive(true);
-			m_Collider.transform.localPosition = (Vector3)CalculateTargetPosition(arrowObject);
+			m_Collider.transform.localPosition = CalculateTargetPosition(arrowObject);
 			ShowArrow();
 			if (arrowObject.HasField("name")) {
 				m_clickedObjName = arrowObject["name"].str;
@@ -232,11 +232,11 @@ public class TutDataLoader : MonoBehaviour {
 	}
 	
 	void ShowArrow() {
-		var vector = m_CenterPoint - m_Collider.transform.localPosition;
+		var toCentre = m_CenterPoint - m_Collider.transform.localPosition;
 		// Turns the arrow to face from the target toward the centre; +90 makes up for the sprite's
 		// own rotation.
-		m_Arrow.transform.eulerAngles = new Vector3(0, 0, Mathf.Atan2(vector.y, vector.x) * 180 / Mathf.PI + 90);
+		m_Arrow.transform.eulerAngles = new Vector3(0, 0, Mathf.Atan2(toCentre.y, toCentre.x) * 180 / Mathf.PI + 90);
 		// Puts the arrow 115 units from the target, on the side facing the centre.
-		m_Arrow.transform.localPosition = m_Collider.transform.localPosition + (vector.normalized * 115) - m_CenterPoint;
+		m_Arrow.transform.localPosition = m_Collider.transform.localPosition + (toCentre.normalized * 115) - m_CenterPoint;
 	}
 }
