@@ -49,9 +49,9 @@ public class ArenaPlayer : MonoBehaviour {
 				if (pWeapon.CompareTag("EnemyWeapon") || pWeapon.CompareTag("EnemySkill")) {
 					// Stun objects are named like "Stun <seconds>"; the second word is parsed as
 					// the stun length and a name without it throws.
-					string[] strArray = pWeapon.name.Split(new char[] { ' ' });
+					string[] words = pWeapon.name.Split(new char[] { ' ' });
 					
-					StartCoroutine(MonoSingleton<StatusManagerSystem>.Instance.Stun(m_Player, float.Parse(strArray[1], System.Globalization.CultureInfo.InvariantCulture)));
+					StartCoroutine(MonoSingleton<StatusManagerSystem>.Instance.Stun(m_Player, float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)));
 				}
 			}
 		}

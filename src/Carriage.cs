@@ -95,7 +95,7 @@ public class Carriage : MonoBehaviour
 		m_CurrentHP -= pDamage; 
 		// Bar fraction is current over max HP, e.g. 30 of 120 HP gives 0.25; HP can go below zero
 		// here.
-		MonoSingleton<CarriageHealthBar>.Instance.Adjust((float)m_CurrentHP/(float)ModelScene.Scene.CarriageHP);
+		MonoSingleton<CarriageHealthBar>.Instance.Adjust((float)m_CurrentHP/ModelScene.Scene.CarriageHP);
 		if (m_CurrentHP <= 0) {
 			Messenger.Broadcast("carriage state changer", CarriageState.Die);
 		}

@@ -39,7 +39,7 @@ public class EngagementCheckInfoButton : MonoBehaviour
             // enabled.
             if ( PlayerCheckInfoRoot.isInstanced == false )
             {
-                GameObject tmp = Instantiate(Resources.Load("Prefabs/UI/RootInfoView", typeof(GameObject))) as GameObject;
+                GameObject infoView = Instantiate(Resources.Load("Prefabs/UI/RootInfoView", typeof(GameObject))) as GameObject;
             }
             ModelOpponent.Instance.PopulateOpponent(requestJSON["character"]);
             PlayerCheckInfoRoot.Instance.Enable();

@@ -11,20 +11,20 @@ public class EngagementLeaderBroadItem : MonoBehaviour
 
         // Index is zero-based. The top three get a colour and suffix, e.g. index 0 shows "1st";
         // the rest show the plain number.
-        string tmp = (index+1).ToString();
+        string rankText = (index+1).ToString();
         if ( index == 0 )
         {
-            tmp = "[c600ff]" + tmp + "[sub]st[/sub][-]";
+            rankText = "[c600ff]" + rankText + "[sub]st[/sub][-]";
         }
         else if ( index == 1 )
         {
-            tmp = "[ff9600]" + tmp + "[sub]nd[/sub][-]";
+            rankText = "[ff9600]" + rankText + "[sub]nd[/sub][-]";
         }
         else if ( index == 2 )
         {
-            tmp = "[00f0ff]" + tmp + "[sub]rd[/sub][-]";
+            rankText = "[00f0ff]" + rankText + "[sub]rd[/sub][-]";
         }
-        rankLabel.text = tmp;
+        rankLabel.text = rankText;
         nameLabel.text = name;
         // Whatever is passed as value appears in the level label.
         levelLabel.text = value; 

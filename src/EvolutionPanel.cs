@@ -20,8 +20,8 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 
 	public void SetActive(bool active) {
 		isActive = active;
-		foreach (Transform ts in transform) {
-			ts.gameObject.SetActive(active);
+		foreach (Transform child in transform) {
+			child.gameObject.SetActive(active);
 		}
 	}
 	
@@ -119,7 +119,7 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 	public void EvolveItem () {
 		// Room for three materials times the required amount; unused entries stay null in the
 		// joined list.
-		string[] strings = new string[m_Item.data.AmountEvolutionMaterial * 3];
+		string[] materialIds = new string[m_Item.data.AmountEvolutionMaterial * 3];
 		int j = 0;
 		for (int i=0; i<m_Materials.Length; i++) {
 			if (!Account.Instance.CurrentCharacter.Misc.CharacterMaterials.ContainsKey(m_Materials[i])) {
@@ -133,7 +133,7 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 			for (int k=0; k<m_Item.data.AmountEvolutionMaterial; k++) {
 				// Sends the first N ids of each material; the success handler removes them from
 				// the front in the same order.
-				strings[j] = Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]][k];
+				materialIds[j] = Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]][k];
 				j++;
 			}
 		}
@@ -143,7 +143,7 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 			return;
 		}
 		
-		string materialSequence = string.Join(",", strings);
+		string materialSequence = string.Join(",", materialIds);
 		
         JSONObject questJSON = JSONObject.arr;
 		System.Collections.ArrayList templateQuest = MonoSingleton<QuestSystem>.Instance.GameStatistic(QuestType.HAS_GOLD);
@@ -171,17 +171,17 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 				for (int n=0; n<m_Item.data.AmountEvolutionMaterial; n++) {
 					// Bag slot names are built from the material prefix, the price padded to 6
 					// digits and the material id.
-					string s = Constants.ITEM_PREFIX_MATERIAL + m_Materials[i].Price.ToString("000000") + " " + Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]][0];
+					string slotName = Constants.ITEM_PREFIX_MATERIAL + m_Materials[i].Price.ToString("000000") + " " + Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]][0];
 					Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]].RemoveAt(0);
 					for (int k=MonoSingleton<BagSys>.Instance.m_ScrollParent.transform.childCount - 1; k>=0; k--) {
-						var temp = MonoSingleton<BagSys>.Instance.m_ScrollParent.transform.GetChild(k).gameObject;
-						if (temp.name == s) {
+						var slot = MonoSingleton<BagSys>.Instance.m_ScrollParent.transform.GetChild(k).gameObject;
+						if (slot.name == slotName) {
 							// The slot is kept and refreshed while any of that material remains;
 							// otherwise it is destroyed.
 							if (Account.Instance.CurrentCharacter.Misc.CharacterMaterials[m_Materials[i]].Count > 0) {
-								temp.GetComponent<ItemSlotView> ().SetMiscData (m_Materials[i], ItemSlotStage.Bag);
+								slot.GetComponent<ItemSlotView> ().SetMiscData (m_Materials[i], ItemSlotStage.Bag);
 							} else {
-								NGUITools.Destroy (temp);
+								NGUITools.Destroy (slot);
 							}
 							break;
 						}
@@ -230,22 +230,22 @@ public class EvolutionPanel : MonoSingleton<EvolutionPanel> {
 		m_EvolvedItem = new Item(item);
 		// The previewed item keeps half of the current EXP, using integer division (7 becomes 3).
 		m_EvolvedItem.EXP = item.EXP / 2;
-		List<ItemType> list = new List<ItemType>();
+		List<ItemType> itemTypes = new List<ItemType>();
 		switch (m_EvolvedItem.data.Type) {
-			case "weapon": list = ModelItem.WeaponType; break;
-			case "armor": list = ModelItem.ArmorType; break;
-			case "amulet": list = ModelItem.AmuletType; break;
-			case "helmet": list = ModelItem.HelmetType; break;
-			case "shoes": list = ModelItem.ShoesType; break;
+			case "weapon": itemTypes = ModelItem.WeaponType; break;
+			case "armor": itemTypes = ModelItem.ArmorType; break;
+			case "amulet": itemTypes = ModelItem.AmuletType; break;
+			case "helmet": itemTypes = ModelItem.HelmetType; break;
+			case "shoes": itemTypes = ModelItem.ShoesType; break;
 			default: Debug.LogWarning("Invalid item Type: " + m_EvolvedItem.data.Type + " id: " + m_EvolvedItem.data.ID); break;
 		}
-		int i = list.IndexOf(item.data);
+		int i = itemTypes.IndexOf(item.data);
 		// At the last entry, or where the next entry belongs to another class, the preview shows
 		// the same grade. An item not in the list gives -1 and previews the first entry.
-		if (i == list.Count - 1 || list[i].CharacterClass != list[i+1].CharacterClass) {
+		if (i == itemTypes.Count - 1 || itemTypes[i].CharacterClass != itemTypes[i+1].CharacterClass) {
 			i--;
 		}
-		m_EvolvedItem.data = list[i+1];
+		m_EvolvedItem.data = itemTypes[i+1];
 		m_Cost = Constants.EVOLVE_ITEM_COST(m_EvolvedItem.data.LevelRequired);
 		// Red when gold is short, even for items bought with gems.
 		if (m_Cost <= Account.Instance.Gold) {

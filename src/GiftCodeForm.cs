@@ -49,32 +49,32 @@ public class GiftCodeForm : MonoSingleton<GiftCodeForm>
 					// Every material in the list gets its own row, showing the number of its ids.
 					for (int l = 0; l < currJSON["value"].list.Count; l++)
 					{
-						MiscItem m = new MiscItem();
-						m = Account.Instance.CurrentCharacter.Misc.AddCharacterMaterials(currJSON["value"][l]);
-						NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem(m.Name.DisplayMiscName(), "Consume/Material/" + m.SpriteName.ConvertName(), currJSON["value"][l]["ids"].Count, true);
+						MiscItem material = new MiscItem();
+						material = Account.Instance.CurrentCharacter.Misc.AddCharacterMaterials(currJSON["value"][l]);
+						NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem(material.Name.DisplayMiscName(), "Consume/Material/" + material.SpriteName.ConvertName(), currJSON["value"][l]["ids"].Count, true);
 					}
 					continue;
 				case "soul_stone": 
-					MiscItem i = new MiscItem();
+					MiscItem stone = new MiscItem();
 					// Adds one soul stone per unit of "amount"; only the last returned item is
 					// used to draw the row, so every copy is assumed to be the same.
-					for (int j = 0; (float)j < currJSON["amount"].f; j++)
+					for (int j = 0; j < currJSON["amount"].f; j++)
 					{
-						i = Account.Instance.CurrentCharacter.Misc.AddCharacterSoulStone(currJSON["value"]);
+						stone = Account.Instance.CurrentCharacter.Misc.AddCharacterSoulStone(currJSON["value"]);
 					}
-					// If "amount" is zero the loop never runs and i stays a fresh MiscItem with
+					// If "amount" is zero the loop never runs and stone stays a fresh MiscItem with
 					// default fields.
-					NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem(i.Name.DisplayMiscName(), "Consume/" + i.SpriteName.ConvertName(), (int)currJSON["amount"].f, true);
+					NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem(stone.Name.DisplayMiscName(), "Consume/" + stone.SpriteName.ConvertName(), (int)currJSON["amount"].f, true);
 					continue;
 				case "item": 
-					Item r = new Item();
+					Item item = new Item();
 					// Same pattern as soul stones: one AddCharacterItem call per unit of "amount",
 					// and the row shows the last one added.
-					for (int m = 0; (float)m < currJSON["amount"].f; m++)
+					for (int m = 0; m < currJSON["amount"].f; m++)
 					{
-						r = Account.Instance.CurrentCharacter.Items.AddCharacterItem(currJSON["value"]);
+						item = Account.Instance.CurrentCharacter.Items.AddCharacterItem(currJSON["value"]);
 					}
-					NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem(r.data.Name.DisplayNameWithRarity(r.Star), "Equip/" + r.data.Type + "/" + r.data.Name.ConvertName(), (int)currJSON["amount"].f, true);
+					NGUITools.AddChild(m_ScrollParent, m_ObjRewardScroll).GetComponent<GiftCodeRewardScrollItem>().DisplayGiftcodeItem(item.data.Name.DisplayNameWithRarity(item.Star), "Equip/" + item.data.Type + "/" + item.data.Name.ConvertName(), (int)currJSON["amount"].f, true);
 					continue;
 				default: break;
 			}

@@ -31,9 +31,9 @@ public class Item
     }
     public Item(){}
 
-    public Item(string pID, ItemType pWd)
+    public Item(string pID, ItemType pData)
     {
-        data = pWd;
+        data = pData;
         this.ID = pID;
     }
 

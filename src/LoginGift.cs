@@ -25,15 +25,15 @@ public class LoginGift : MonoBehaviour {
 	/// reward.
 	/// </summary>
 	public void ClaimReward() {
-		ArrayList quest = MonoSingleton<QuestSystem>.Instance.GameStatistic(QuestType.HAS_GOLD, string.Empty);
+		ArrayList quests = MonoSingleton<QuestSystem>.Instance.GameStatistic(QuestType.HAS_GOLD, string.Empty);
 		JSONObject questJSON = JSONObject.arr;
-		foreach(Quest q in quest) {
+		foreach(Quest q in quests) {
 			JSONObject questRequestJSON = new JSONObject();
 			questRequestJSON.AddField("quest_id", q.ID);
 			questJSON.Add(questRequestJSON);
 		}
-		quest = MonoSingleton<QuestSystem>.Instance.GameStatistic(QuestType.HAS_GEM, string.Empty);
-		foreach(Quest q in quest) {
+		quests = MonoSingleton<QuestSystem>.Instance.GameStatistic(QuestType.HAS_GEM, string.Empty);
+		foreach(Quest q in quests) {
 			JSONObject questRequestJSON = new JSONObject();
 			questRequestJSON.AddField("quest_id", q.ID);
 			questJSON.Add(questRequestJSON);
@@ -65,9 +65,9 @@ public class LoginGift : MonoBehaviour {
 				rewardMessage = requestJSON["honor"].f + " " + Localization.Get ("Honor");
 			}
 			if (requestJSON.HasField("material")) {
-				MiscItem mi = Account.Instance.CurrentCharacter.Misc.AddCharacterMaterials(requestJSON["material"][0]);
+				MiscItem material = Account.Instance.CurrentCharacter.Misc.AddCharacterMaterials(requestJSON["material"][0]);
 				// The amount shown is the number of material ids in the first entry.
-				rewardMessage = mi.Name + " x" + requestJSON["material"][0]["ids"].Count;
+				rewardMessage = material.Name + " x" + requestJSON["material"][0]["ids"].Count;
 			}
 			if (requestJSON.HasField("stone")) {
 				Account.Instance.CurrentCharacter.Misc.AddCharacterSoulStones(requestJSON["stone"][0]);

@@ -10,7 +10,7 @@ public class MapModeBtn : MonoBehaviour {
 	void OnClick() {
 		switch(m_btnName) {
 		case "normal":
-			ModelScene.Scene.PlayedMode = 0;
+			ModelScene.Scene.PlayedMode = (int)SceneModelMode.MODE_STORY;
 			break;
 		case "time":
 			ModelScene.Scene.PlayedMode = 1;

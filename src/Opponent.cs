@@ -33,17 +33,17 @@ public class Opponent : Player
 	{
 		base._Start();
 		
-		m_Target = ((GameScene)MonoSingleton<GameScene>.Instance).getPlayer;
+		m_Target = MonoSingleton<GameScene>.Instance.getPlayer;
 		m_Trigger = this.GetComponent<EnemyTrigger>();
 		m_Trigger.player = m_Target;
 		m_Trigger.user = this;
 		
-		GameObject go = Resources.Load("Prefabs/UI/OpponentAvatar") as GameObject;
+		GameObject avatarPrefab = Resources.Load("Prefabs/UI/OpponentAvatar") as GameObject;
 		var healthBar = NGUITools.AddChild(MonoSingleton<GameScene>.Instance.m_BarAnchor, 
-									go).GetComponent<OpponentHpBar>();
+									avatarPrefab).GetComponent<OpponentHpBar>();
 		healthBar.SetOpp(ModelOpponent.Instance.Opponent.Name, CharClass);
 		// Keeps the prefab's own position instead of the anchor-relative default from AddChild.
-		healthBar.transform.localPosition = go.transform.localPosition;
+		healthBar.transform.localPosition = avatarPrefab.transform.localPosition;
 		m_HealthBar = healthBar;
 	}
 
@@ -89,15 +89,15 @@ public class Opponent : Player
 	{
 		if (m_Target != null && m_Target.CState != CharState.Dead)
 		{
-			float sqr = (m_Target.m_Transform.localPosition - m_Transform.localPosition).sqrMagnitude;
+			float sqrDistance = (m_Target.m_Transform.localPosition - m_Transform.localPosition).sqrMagnitude;
 			
 			// Squared distance, so the reach is about 3.16 units.
-			if (sqr <= 10)
+			if (sqrDistance <= 10)
 			{
-				float dot = Vector3.Angle(m_Target.m_Transform.localPosition - m_Transform.localPosition, m_Transform.forward);
+				float angle = Vector3.Angle(m_Target.m_Transform.localPosition - m_Transform.localPosition, m_Transform.forward);
 				
 				// Hit cone widens by 10 degrees per combo step, e.g. 80 degrees on step 2.
-				if (dot < 60 + m_AtkOrder * 10)
+				if (angle < 60 + m_AtkOrder * 10)
 				{
 					m_Target.ApplyDamage(CalculateDamage());
 					
@@ -135,7 +135,7 @@ public class Opponent : Player
 	
 	public override void UpdateHpBar()
 	{
-		m_HealthBar.Adjust((float)CurrentHP / (float)MaxHP);
+		m_HealthBar.Adjust((float)CurrentHP / MaxHP);
 	}
 	
 	protected override void UpdateMpBar()
@@ -152,7 +152,7 @@ public class Opponent : Player
 		Slide.Stop();
 		Slide.Clear();
 		
-		var gameScene = (GameScene)MonoSingleton<GameScene>.Instance;
+		var gameScene = MonoSingleton<GameScene>.Instance;
 		// Killing the rival ends the battle as won.
 		gameScene.State = GameState.Win;
 	}
@@ -210,32 +210,32 @@ public class Opponent : Player
 		return base.IsEnable();
 	}
 	
-	protected virtual void OnTriggerEnter(Collider obj)
+	protected virtual void OnTriggerEnter(Collider other)
 	{	
-		if (obj == null) return;
+		if (other == null) return;
 		if (CState == CharState.Dead) return;
-		if (obj.CompareTag("Item"))
+		if (other.CompareTag("Item"))
 		{
-			MonoSingleton<ItemManager>.Instance.itemsList.Remove(obj.transform);
-			switch (obj.gameObject.name)
+			MonoSingleton<ItemManager>.Instance.itemsList.Remove(other.transform);
+			switch (other.gameObject.name)
 			{
 				case "HP":
 					// Heal is a percentage of max HP passed as negative damage; integer maths,
 					// e.g. 20 percent of 350 is 70.
-					this.ApplyDamage(-(ModelItemInGame.ItemIndicator[obj.name] * MaxHP / 100));
+					this.ApplyDamage(-(ModelItemInGame.ItemIndicator[other.name] * MaxHP / 100));
 					StartCoroutine(PlayHealEffect(2f));
 					break;
 				case "SP":
-					this.ReduceMP(-(ModelItemInGame.ItemIndicator[obj.name] * MaxMP / 100));
+					this.ReduceMP(-(ModelItemInGame.ItemIndicator[other.name] * MaxMP / 100));
 					Circle.SetColor(Color.yellow);
 					Circle.StartAnimation();
 					break;
 				case "ChaosStone":
-					m_Chaos.AbsorbChaosPower(ModelItemInGame.ItemIndicator[obj.name]);
+					m_Chaos.AbsorbChaosPower(ModelItemInGame.ItemIndicator[other.name]);
 					break;
 			}
 			// Removed from the item list before despawning so it is not picked up twice.
-			PoolManager.Despawn(obj.gameObject);
+			PoolManager.Despawn(other.gameObject);
 		}
 	}
 }

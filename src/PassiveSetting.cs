@@ -202,6 +202,6 @@ public class PassiveSetting {
 		HP = HP_Skill + HP_Item;
 		MP = MP_Skill + MP_Item;
 		//Round
-		DodgeRate = (float) Math.Round((double)DodgeRate, 3);
+		DodgeRate = (float) Math.Round(DodgeRate, 3);
 	}
 }

@@ -298,12 +298,12 @@ public class Player : Character
 					}
 					
 					// weapon audio
-					float index = Random.Range(0, 100);
+					float roll = Random.Range(0, 100);
 					// A 10% chance plays the first attack sound, 10% the second, and the rest play
 					// nothing.
-					if(index < 10) m_Audio.PlayOneShot (Sound.audioAtk1);
+					if(roll < 10) m_Audio.PlayOneShot (Sound.audioAtk1);
 					else
-					if(index < 20) m_Audio.PlayOneShot (Sound.audioAtk2);
+					if(roll < 20) m_Audio.PlayOneShot (Sound.audioAtk2);
 
 				break;
 				
@@ -605,12 +605,12 @@ public class Player : Character
 	
 	public override void UpdateHpBar()
 	{
-		MonoSingleton<PlayerHealthBar>.Instance.Adjust((float)CurrentHP / (float)MaxHP);
+		MonoSingleton<PlayerHealthBar>.Instance.Adjust((float)CurrentHP / MaxHP);
 	}
 	
 	protected virtual void UpdateMpBar()
 	{
-		MonoSingleton<PlayerManaBar>.Instance.Adjust(	(float)CurrentMP / (float)MaxMP);
+		MonoSingleton<PlayerManaBar>.Instance.Adjust(	CurrentMP / MaxMP);
 	}
 	
 	protected virtual void ManaRegen()
@@ -932,23 +932,23 @@ public class Player : Character
 	
 	protected virtual void LoadWeapon()
 	{
-		GameObject Temp = null;
+		GameObject weaponObject = null;
 		try
 		{
-			Temp = Instantiate(Resources.Load("Prefabs/Weapons/" + CharClass + "/" + GetItem("weapon").data.Name.ConvertName(), typeof(GameObject))) as GameObject;
+			weaponObject = Instantiate(Resources.Load("Prefabs/Weapons/" + CharClass + "/" + GetItem("weapon").data.Name.ConvertName(), typeof(GameObject))) as GameObject;
 			if(GetItem("weapon").Star >= 4)
 			{
 				// Weapons with 4 or more stars get a rarity effect child, and 4-star weapons also
 				// copy the weapon mesh into it.
-				GameObject Weapon_Config= Resources.Load("Prefabs/WeaponEffects/" + CharClass + "/" + GetItem("weapon").Star.ConvertStarToRarityNoColor()) as GameObject; 
-				if(Weapon_Config!=null)
+				GameObject effectPrefab= Resources.Load("Prefabs/WeaponEffects/" + CharClass + "/" + GetItem("weapon").Star.ConvertStarToRarityNoColor()) as GameObject; 
+				if(effectPrefab!=null)
 				{
-					GameObject obj = NGUITools.AddChild(Temp, Weapon_Config);
-					obj.transform.localRotation=Weapon_Config.transform.localRotation;
-					obj.transform.localPosition= Weapon_Config.transform.localPosition;
+					GameObject effect = NGUITools.AddChild(weaponObject, effectPrefab);
+					effect.transform.localRotation=effectPrefab.transform.localRotation;
+					effect.transform.localPosition= effectPrefab.transform.localPosition;
 					if(GetItem("weapon").Star == 4)
 					{
-						obj.GetComponent<MeshFilter>().mesh=Temp.GetComponent<MeshFilter>().mesh;
+						effect.GetComponent<MeshFilter>().mesh=weaponObject.GetComponent<MeshFilter>().mesh;
 					}
 				}
 			}
@@ -959,7 +959,7 @@ public class Player : Character
 			Debug.LogError(GetItem("weapon").data.Name);
 		}
 			
-		weapon = Temp.transform;
+		weapon = weaponObject.transform;
 		weapon.parent = WeaponParent;
 		// The prefab's own pose becomes its offset under WeaponParent.
 		weapon.localPosition = weapon.position;

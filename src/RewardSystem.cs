@@ -258,7 +258,7 @@ public class RewardSystem : MonoSingleton<RewardSystem> {
 			Account.Instance.CurrentCharacter.Character.CurrentConfig.PlayedSceneID,
 			Account.Instance.CurrentCharacter.CharacterID,
 			m_Chest,
-			(int)MonoSingleton<ComboSystem>.Instance.MaxCombo + this.m_Gold - receivedGold,
+			MonoSingleton<ComboSystem>.Instance.MaxCombo + this.m_Gold - receivedGold,
 			isWon ? "win" : "lose",
 			Account.Instance.tmpEXP,
 			ModelScene.Scene.PlayedMode + 1,
@@ -754,7 +754,7 @@ public class RewardSystem : MonoSingleton<RewardSystem> {
 		
 		// Total shown and credited is max combo plus the server's requestGold, plus scene_reward
 		// only on a win. For example, 12 + 80 + 50 = 142.
-		m_TotalGold = (int)MonoSingleton<ComboSystem>.Instance.MaxCombo + m_Gold + (isWon ? (int)requestJSON["rewarded"]["scene_reward"].f : 0);
+		m_TotalGold = MonoSingleton<ComboSystem>.Instance.MaxCombo + m_Gold + (isWon ? (int)requestJSON["rewarded"]["scene_reward"].f : 0);
 		// m_ReviveGem is set only by a story report, so it stays 0 until one succeeds.
 		m_ReviveGem = (int)requestJSON["revive_cost"].f;
 		
@@ -765,7 +765,7 @@ public class RewardSystem : MonoSingleton<RewardSystem> {
 		
 		Analytics.gua.sendEventHit(Account.Instance.ID, Constants.ANALYTICS_ACTION_FINISH_SCENE, "Scene " + ModelScene.Scene.Order + " " + ModelScene.Scene.Name + " - Mode: " + ModelScene.Scene.PlayedMode, isWon ? 1 : 0);
 		
-		m_GoldCombo = (int)MonoSingleton<ComboSystem>.Instance.MaxCombo;
+		m_GoldCombo = MonoSingleton<ComboSystem>.Instance.MaxCombo;
 		GenerateRewardPanel(isWon, (int)requestJSON["rewarded"]["honor_rewarded"].f);
 	}
 	

@@ -42,9 +42,9 @@ public class SCIllusion : PlayerSkillComponent {
     private System.Collections.IEnumerator Explode() {
         yield return new WaitForSeconds(1.5f);
         // The explosion is placed at the image's spot before the image is hidden below.
-        Vector3 tmp = m_MainEffect.localPosition;
-        tmp.y = 1f;
-        m_SubEffect.localPosition = tmp;
+        Vector3 explosionPos = m_MainEffect.localPosition;
+        explosionPos.y = 1f;
+        m_SubEffect.localPosition = explosionPos;
         m_Eff.Play();
         for (int i = 0; i < targets.Count; i++) {
             if (targets[i] != null && !targets[i].isInvulnerable) {

@@ -13,11 +13,11 @@ public class SCSlideSword : PlayerSkillComponent
 		m_MainEffect.localRotation = m_OriginalQuaternion;
 		m_MainEffect.gameObject.SetActive(false);
 		
-		GameObject obj = Resources.Load(Constants.EFFECT_PREFABS + "Skills/" + m_SkillName + "_Sub") as GameObject;
-		m_SubEffect = Instantiate(obj.transform) as Transform;
+		GameObject subPrefab = Resources.Load(Constants.EFFECT_PREFABS + "Skills/" + m_SkillName + "_Sub") as GameObject;
+		m_SubEffect = Instantiate(subPrefab.transform) as Transform;
 		m_SubEffect.parent = user.m_Transform;
 		// The sub effect keeps the offset defined in its prefab, relative to the hero.
-		m_SubEffect.localPosition = obj.transform.localPosition;
+		m_SubEffect.localPosition = subPrefab.transform.localPosition;
 		m_sEff = m_SubEffect.particleSystem;
 	}
 	

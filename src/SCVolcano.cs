@@ -29,9 +29,9 @@ public class SCVolcano : PlayerSkillComponent {
 
     private System.Collections.IEnumerator VolcanoExplode(float delay, float duration) {
         yield return new WaitForSeconds(delay);
-        Vector3 tmp = m_TargetObj.position;
-        tmp.y = 0.1f;
-        m_MainEffect.localPosition = tmp;
+        Vector3 eruptionPos = m_TargetObj.position;
+        eruptionPos.y = 0.1f;
+        m_MainEffect.localPosition = eruptionPos;
         m_mEff.Play();
         CamShake.Instance.DoShake();
         // base.Activate is called here rather than in Activate, so it runs only at the moment of
