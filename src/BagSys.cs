@@ -18,11 +18,6 @@ public class BagSys : MonoSingleton<BagSys> {
 
 	public AudioClip m_AudioCash;
 
-    static Dictionary<string, int> BoxChest;
-    static Dictionary<string, int> BoxTreasure;
-	static Dictionary<string, int> BoxVaultTreasure;
-    static Dictionary<string, int> BoxDevTreasure;
-
 	void Start () {
 		itemSlotPrefab = (GameObject) Resources.Load("Prefabs/UI/ScrollItemSlot", typeof(GameObject));
 		numItem =0;

@@ -1,14 +1,11 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 public class BossCaveBoost : MonoBehaviour
 {
     public UILabel m_HealthCount;
     public UILabel m_AttackCount;
 
-    static Dictionary<string, int> all;
-    static Dictionary<string, int> alm;
 
     private void Start()
     {

@@ -5,8 +5,6 @@ public class DamageSystem
 {
     public static bool isCoop = false;
 
-    private static Dictionary<string, int> damageLookup;
-
     public static void PlayerDealDamage(Player player, Character target, int pOrder = -1, int damage = 0)
     {
         if (isCoop)

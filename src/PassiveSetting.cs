@@ -34,7 +34,6 @@ public class PassiveSetting {
 	private float CritDamage_Item;
 	private float HP_Item;
 	private float MP_Item;
-	static Dictionary<string, int> avs;
 	
 	public PassiveSetting(){
 	}

@@ -16,8 +16,6 @@ public class QuestClaimReward : MonoBehaviour {
     [HideInInspector]
     public bool isDone;
 	
-	private static Dictionary<string, int> materialIndices;
-
     public void DisplayMisc(MiscItem mid){
         ResetFromBeginning();
         m_Unbox.GetComponent<UISprite>().spriteName = "Consume/Materials/" + mid.Name.ToLower().Replace(" ", string.Empty);

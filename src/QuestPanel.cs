@@ -19,8 +19,8 @@ public class QuestPanel : MonoBehaviour {
 	{
 		// Every QuestItem broadcasts its reward with itself as sender; the panel shows the reward
 		// and forgets that row.
-		Messenger.AddListener<string, int, GameObject>(Constants.NOTIFICATION_QUEST_CLAIM_TREASURE, DisplayClaimReward1);
-		Messenger.AddListener<MiscItem, GameObject>(Constants.NOTIFICATION_QUEST_CLAIM_MISC, DisplayClaimReward2);
+		Messenger.AddListener<string, int, GameObject>(Constants.NOTIFICATION_QUEST_CLAIM_TREASURE, DisplayClaimTreasure);
+		Messenger.AddListener<MiscItem, GameObject>(Constants.NOTIFICATION_QUEST_CLAIM_MISC, DisplayClaimMisc);
 		// Populate player quests
 		foreach (Quest quest in ModelQuest.Quests) {
 			if (quest.State == QuestState.Inprogress || quest.State == QuestState.Completed) {
@@ -52,15 +52,15 @@ public class QuestPanel : MonoBehaviour {
 
 	private void OnDestroy()
 	{
-		Messenger.RemoveListener<string, int, GameObject>(Constants.NOTIFICATION_QUEST_CLAIM_TREASURE, DisplayClaimReward1);
-		Messenger.RemoveListener<MiscItem, GameObject>(Constants.NOTIFICATION_QUEST_CLAIM_MISC, DisplayClaimReward2);
+		Messenger.RemoveListener<string, int, GameObject>(Constants.NOTIFICATION_QUEST_CLAIM_TREASURE, DisplayClaimTreasure);
+		Messenger.RemoveListener<MiscItem, GameObject>(Constants.NOTIFICATION_QUEST_CLAIM_MISC, DisplayClaimMisc);
 	}
 
 	/// <summary>
 	/// A claimed row is in only one of the lists; the Contains checks make removal a no-op for the
 	/// other.
 	/// </summary>
-	private void DisplayClaimReward1(string currency, int value, GameObject qItem)
+	private void DisplayClaimTreasure(string currency, int value, GameObject qItem)
 	{
 		m_ClaimObject.gameObject.SetActive(true);
 		m_ClaimObject.DisplayTreasure(currency, value);
@@ -69,7 +69,7 @@ public class QuestPanel : MonoBehaviour {
 		if (m_DailyQuests.Contains(qItem)) m_DailyQuests.Remove(qItem);
 	}
 
-	private void DisplayClaimReward2(MiscItem misc, GameObject qItem)
+	private void DisplayClaimMisc(MiscItem misc, GameObject qItem)
 	{
 		m_ClaimObject.gameObject.SetActive(true);
 		m_ClaimObject.DisplayMisc(misc);
